@@ -1,0 +1,7 @@
+public class BTreeInput
+{
+
+    public BTreeInput()
+    {
+    }
+}

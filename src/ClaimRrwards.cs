@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ClaimRrwards {
+    public string id;
+    public bool status;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class FoodIcon
+{
+    public string icon;
+    public int partId;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace JALDATIX.Robot
+{
+    public class RobotTaskMulti : RobotTaskAuto
+    {
+    }
+}

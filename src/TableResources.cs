@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+[System.Serializable]
+public class TableResources
+{
+    const string TAB_FILE = "resources";
+    public int id;
+    public string dir;
+    public string group;
+    public bool isRecursive;
+    public bool oneBundle;
+    public bool inApp;
+    public bool inWeb;
+    public int mapId;
+    public bool preload;
+    public bool inactive;
+    public static string GetInstanceFile()
+    {
+        return TAB_FILE;
+    }
+    public static List<TableResources> LoadTable(AssetBundle bundle, string ABTestSuffix = "")
+    {
+        string name = GetInstanceFile() + ABTestSuffix;
+        if (!bundle.Contains(name))
+        {
+            name = GetInstanceFile();
+        }
+        TextAsset asset = (TextAsset)bundle.LoadAsset(name, typeof(TextAsset)) as TextAsset;
+        if (asset == null)
+        {
+            Debug.LogError("TextAsset Error:" + GetInstanceFile());
+            return null;
+        }
+        return JsonHelper.FromListJson<TableResources>(asset.text);
+    }
+    public static List<TableResources> LoadTable(string filePath, string ABTestSuffix = "")
+    {
+        string fileName = GetInstanceFile() + ABTestSuffix;
+        TextAsset asset = (TextAsset)Resources.Load(filePath + fileName, typeof(TextAsset)) as TextAsset;
+        if (asset == null)
+        {
+            fileName = GetInstanceFile();
+            asset = (TextAsset)Resources.Load(filePath + fileName, typeof(TextAsset)) as TextAsset;
+            if (asset == null)
+            {
+                Debug.LogError("TextAsset Error:" + GetInstanceFile());
+                return null;
+            }
+        }
+        return JsonHelper.FromListJson<TableResources>(asset.text);
+    }
+    public static List<TableResources> LoadTable(Dictionary<string, string> assets, string ABTestSuffix = "")
+    {
+        string fileName = GetInstanceFile() + ABTestSuffix;
+        if (!assets.ContainsKey(fileName))
+        {
+            fileName = GetInstanceFile();
+            if (!assets.ContainsKey(fileName))
+            {
+                Debug.LogError("TextAsset Error:" + fileName);
+                return null;
+            }
+        }
+        return JsonHelper.FromListJson<TableResources>(assets[fileName]);
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+[System.Serializable]
+public class TableStory
+{
+    const string TAB_FILE = "story";
+    public int id;
+    public int storyId;
+    public string note;
+    public string role;
+    public string pose;
+    public string animation;
+    public int position;
+    public string text;
+    public string note2;
+    public static string GetInstanceFile()
+    {
+        return TAB_FILE;
+    }
+    public static List<TableStory> LoadTable(AssetBundle bundle, string ABTestSuffix = "")
+    {
+        string name = GetInstanceFile() + ABTestSuffix;
+        if (!bundle.Contains(name))
+        {
+            name = GetInstanceFile();
+        }
+        TextAsset asset = (TextAsset)bundle.LoadAsset(name, typeof(TextAsset)) as TextAsset;
+        if (asset == null)
+        {
+            Debug.LogError("TextAsset Error:" + GetInstanceFile());
+            return null;
+        }
+        return JsonHelper.FromListJson<TableStory>(asset.text);
+    }
+    public static List<TableStory> LoadTable(string filePath, string ABTestSuffix = "")
+    {
+        string fileName = GetInstanceFile() + ABTestSuffix;
+        TextAsset asset = (TextAsset)Resources.Load(filePath + fileName, typeof(TextAsset)) as TextAsset;
+        if (asset == null)
+        {
+            fileName = GetInstanceFile();
+            asset = (TextAsset)Resources.Load(filePath + fileName, typeof(TextAsset)) as TextAsset;
+            if (asset == null)
+            {
+                Debug.LogError("TextAsset Error:" + GetInstanceFile());
+                return null;
+            }
+        }
+        return JsonHelper.FromListJson<TableStory>(asset.text);
+    }
+    public static List<TableStory> LoadTable(Dictionary<string, string> assets, string ABTestSuffix = "")
+    {
+        string fileName = GetInstanceFile() + ABTestSuffix;
+        if (!assets.ContainsKey(fileName))
+        {
+            fileName = GetInstanceFile();
+            if (!assets.ContainsKey(fileName))
+            {
+                Debug.LogError("TextAsset Error:" + fileName);
+                return null;
+            }
+        }
+        return JsonHelper.FromListJson<TableStory>(assets[fileName]);
+    }
+}

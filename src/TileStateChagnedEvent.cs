@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TileStateChagnedEvent : Subject<TileStateChagnedEvent> {
+	public TileStateItem item;
+
+	public TileStateChagnedEvent Data (TileStateItem item) {
+		this.item = item;
+		return this;
+	}
+}

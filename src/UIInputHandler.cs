@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIInputHandler : MonoBehaviour
+{
+    public InputSystem.InputState inputHanlder;
+}
