@@ -20,6 +20,11 @@ public class BTreeSequenceNode : BTreeCompositeNode
         return node;
     }
 
+    public static BTreeSequenceNode Create(string name, params BTreeBaseNode[] nodes)
+    {
+        return Create(name, new List<BTreeBaseNode>(nodes));
+    }
+
     public BTreeSequenceNode Clone()
     {
         return Create(name, nodes);

@@ -33,14 +33,14 @@ public class FacebookLoginController : UIMsgBox
 		if (m_IsConnect)
 		{
 			SingletonPersistent<SceneMan>.Instance.ChangeNextScene(SceneMan.Scene.Login,
-				args: null,
-				PreLoadMethod: LoginLoader.PreLoad,
-				afterLoad: () =>
+				null,
+				onPostProgress: LoginLoader.PreLoad,
+				onPostFinished: () =>
 				{
 					Singleton<UIManager>.Instance.ShowIndicator();
 					Singleton<LoginManager>.Instance.ChangeState(new SocialBindLoginState());
 				},
-				useLoadingScreen: true);
+				showLoading: true);
 			SingletonPersistent<SoundManager>.Instance.StopAllEffects();
 			SingletonPersistent<SoundManager>.Instance.StopMusic();
 		}

@@ -6,6 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.U2D;
 using Drarevex;
+using PluginStructs = Drarevex.PluginStructs;
 using Fenvitec;
 
 

@@ -537,7 +537,7 @@ public class GiftBoxController : UIPopWindow
 
     void RefreshFriends()
     {
-        Singleton<SocialManager>.Instance.HasPermission((uint)(Permission.REQ_FRIEND), delegate (bool ret, string status)
+        Singleton<SocialManager>.Instance.HasPermission((int)(Permission.REQ_FRIEND), delegate (bool ret, string status)
         {
             if (ret)
             {

@@ -221,7 +221,7 @@ public class IslandController : SingletonOnce<IslandController>, IEventHandler<A
                 {
                     Application.Quit();
                 }
-            }, isNative: true, isClickBackHide: true);
+            }, autoClose: true, destroyOnLoad: true);
     }
 
     public bool IsInStoryGuide()

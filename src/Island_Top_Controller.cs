@@ -360,7 +360,7 @@ IEventHandler<PromotionEvent>
         || (Singleton<UIManager>.Instance.GetTopPopWindow() != null
             && Singleton<UIManager>.Instance.GetTopPopWindow().name != "store/Prefabs/store"))
             {
-		        Singleton<UIManager>.Instance.OpenPopWindow("store/Prefabs/store", param1: StoreProductType.Diamond);
+		        Singleton<UIManager>.Instance.OpenPopWindow("store/Prefabs/store", args: StoreProductType.Diamond);
             }
 	}
 	
@@ -529,7 +529,7 @@ IEventHandler<PromotionEvent>
 			var oldStep = nextStep;
 			return () => {
 				Singleton<UIManager>.Instance.OpenPopWindow("daily_bonus/Prefabs/daily_bonus",
-					param1: oldStep);
+					callBack: oldStep);
 			};
 		}
 
@@ -552,7 +552,7 @@ IEventHandler<PromotionEvent>
 			{
 				var oldStep = nextStep;
 				return () => {
-					Singleton<UIManager>.Instance.OpenPopWindow("popup/Prefabs/Reward_video", param1: oldStep); 
+					Singleton<UIManager>.Instance.OpenPopWindow("popup/Prefabs/Reward_video", callBack: oldStep); 
 				};
 			}
 			else 
@@ -572,7 +572,7 @@ IEventHandler<PromotionEvent>
 			return () => {
 				RewardLetterController.RewardLetterArg arg = new RewardLetterController.RewardLetterArg();
 				arg.rewards = Singleton<BackgroundDataManager>.Instance.RewardsList;
-				Singleton<UIManager>.Instance.OpenPopWindow("popup/Prefabs/thanks_letter", param1: arg, param2: oldStep);
+				Singleton<UIManager>.Instance.OpenPopWindow("popup/Prefabs/thanks_letter", args: arg, callBack: oldStep);
 				Singleton<BackgroundDataManager>.Instance.RewardsList = null;
 			};
 		}
@@ -682,6 +682,12 @@ IEventHandler<PromotionEvent>
 [Serializable]
 public class LetterRewards
 {
+    // The type of a letter from the server's /reward list.
+    public enum LetterType
+    {
+        Like_Us_Dialog_Reward = 4,
+    }
+
     [Serializable] public class RewardContent
 	{
 	    public int energy;

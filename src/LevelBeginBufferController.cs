@@ -80,7 +80,7 @@ public class LevelBeginBufferController : MonoBehaviour
         {
             PropsStoreController.PropsStorePara para = new PropsStoreController.PropsStorePara();
             para.m_propId = m_Id;
-            Singleton<UIManager>.Instance.OpenPopWindow("store/Prefabs/Buy_buff", param1: para);
+            Singleton<UIManager>.Instance.OpenPopWindow("store/Prefabs/Buy_buff", args: para);
         }
         else
         {

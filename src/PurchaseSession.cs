@@ -1,3 +1,45 @@
+/*
+ * One purchase of a shop product, carried through its steps (PurchaseState). The pay channel's
+ * session and payment ids are set once the player has paid. A step sets NextState and calls
+ * CheckSwitchState, which enters the next step.
+ */
+public class PurchaseSession
+{
+    public PurchaseSession(string productId, string desc)
+    {
+        ProductId = productId;
+        Description = desc;
+        shopData = TableManager.GetShop(delegate (TableShop data) { return data.product_id == productId; });
+    }
+
+    public TableShop shopData;
+
+    public string ProductId { get; private set; }
+    public string Description { get; private set; }
+    public string PaymentId { get; set; }
+    public string PurchaseReceipt { get; set; }
+    public string PurchaseSignature { get; set; }
+    public Drarevex.IAPSession IapSession { get; set; }
+    public PurchaseState CurrentState { get; set; }
+    public PurchaseState NextState { get; set; }
+
+    public void SessionStart()
+    {
+        NextState = new PurchaseStateBuy();
+        CheckSwitchState();
+    }
+
+    public void CheckSwitchState()
+    {
+        if (NextState != null)
+        {
+            CurrentState = NextState;
+            NextState = null;
+            CurrentState.OnEnter(this);
+        }
+    }
+}
+
 public class PurchaseStateClaim : PurchaseState
 {
     public PurchaseStateClaim() { }
@@ -122,7 +164,7 @@ public class PurchaseStateRestore : PurchaseState
         UnityEngine.WWWForm form = new UnityEngine.WWWForm();
         form.AddField("paymentId", session.PurchaseReceipt);
 
-        Singleton<NetworkManager>.Instance.Send<C2SRestore>(c2s,
+        Singleton<NetworkManager>.Instance.Send(c2s,
                 delegate (S2CBaseProtocol obj, string response)
                 {
                     UnityEngine.Debug.Log("C2SRestore OnFinished.");
@@ -199,7 +241,7 @@ public class PurchaseStateVAF : PurchaseState
         c2sVerify.signature = session.PurchaseSignature;
         c2sVerify.levelid = Singleton<BackgroundDataManager>.Instance.LastEnterLevelId;
 
-        Singleton<NetworkManager>.Instance.Send<C2SVerifyFulfilled>(c2sVerify,
+        Singleton<NetworkManager>.Instance.Send(c2sVerify,
                 //delegate success
                 delegate (S2CBaseProtocol obj, string response)
                 {

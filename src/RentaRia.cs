@@ -1,5 +1,6 @@
 using System.Linq;
 using Drarevex;
+using PluginStructs = Drarevex.PluginStructs;
 using Drarevex.Json;
 
 using UnityEngine;

@@ -45,7 +45,7 @@ public class ShareNodeController : MonoBehaviour
             int ranNum = Random.Range(1, m_MessageList.Count + 1);
             string URL = Config.GetServerURL(ServerURLType.SHARE_URL) + string.Format("share{0:D2}.html", ranNum);
             string message = JALDATIX.Slots3.L(m_MessageList[ranNum - 1]);
-            Singleton<SocialManager>.Instance.ShareFeed(URL, message);
+            Singleton<SocialManager>.Instance.ShareFeed(URL, message, null);
         }
     }
 }

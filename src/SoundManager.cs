@@ -173,7 +173,7 @@ public class SoundManager : SingletonPersistent<SoundManager>
         }
     }
 
-    public void StopMusic(bool isBackground, string actionKey = null)
+    public void StopMusic(bool isBackground = true, string actionKey = null)
     {
         if (isBackground)
         {

@@ -75,6 +75,104 @@ public class StorageMap : StorageItem
 		}
 	}
 
+	//========================================================================
+	public StorageLevel GetLevel(int id)
+	{
+		return Array.Find(this._levs, item => item.id == id);
+	}
+
+	public void AddLevel(StorageLevel level)
+	{
+		List<StorageLevel> list = new List<StorageLevel>(this._levs);
+		list.Add(level);
+		this.levs = list.ToArray();
+	}
+
+	// The highest level passed (with a star). With includeNext, the level after it: the newest one
+	// the player may play, or the map's first level while none is passed.
+	public int GetNewestLevel(bool includeNext = true)
+	{
+		int newest = 0;
+		for (int i=0;i<this._levs.Length;++i){
+			if (this._levs[i].star > 0 && this._levs[i].id > newest){
+				newest = this._levs[i].id;
+			}
+		}
+		MapTableManager man = Singleton<MainDataManager>.Instance.GetMapTableManByMapId(this._mapId);
+		if (!includeNext || man == null){
+			return newest;
+		}
+		if (newest == 0){
+			TableLevel first = man.GetLevelByIndex(0);
+			return first != null ? first.id : 0;
+		}
+		return man.GetLevelByID(newest + 1) != null ? newest + 1 : newest;
+	}
+
+	public int GetTotalStar()
+	{
+		int star = 0;
+		for (int i=0;i<this._levs.Length;++i){
+			star += this._levs[i].star;
+		}
+		return star;
+	}
+
+	// A cooker or food never upgraded is at level 1.
+	public int GetContentLevel(int id)
+	{
+		StorageContent content = Array.Find(this._contents, item => item.id == id);
+		return content != null ? content.lv : 1;
+	}
+
+	public void SetContentLevel(int id, int level)
+	{
+		StorageContent content = Array.Find(this._contents, item => item.id == id);
+		if (content == null){
+			content = new StorageContent() { id = id };
+			List<StorageContent> list = new List<StorageContent>(this._contents);
+			list.Add(content);
+			this.contents = list.ToArray();
+		}
+		content.lv = level;
+	}
+
+	public int GetFoodLevel(int id)
+	{
+		StorageFood food = Array.Find(this._foods, item => item.id == id);
+		return food != null ? food.lv : 1;
+	}
+
+	public void SetFoodLevel(int id, int level)
+	{
+		StorageFood food = Array.Find(this._foods, item => item.id == id);
+		if (food == null){
+			food = new StorageFood() { id = id };
+			List<StorageFood> list = new List<StorageFood>(this._foods);
+			list.Add(food);
+			this.foods = list.ToArray();
+		}
+		food.lv = level;
+	}
+
+	public int GetCurrentTotalCookUpgradeLevel()
+	{
+		int total = 0;
+		for (int i=0;i<this._contents.Length;++i){
+			total += this._contents[i].lv;
+		}
+		return total;
+	}
+
+	public int GetCurrentTotalFoodUpgradeLevel()
+	{
+		int total = 0;
+		for (int i=0;i<this._foods.Length;++i){
+			total += this._foods[i].lv;
+		}
+		return total;
+	}
+
 
 	//========================================================================
 	public override bool IsDirty{

@@ -30,6 +30,19 @@ public class StorageMapProxy : StorageItem
 		}
 	}
 
+	//========================================================================
+	public StorageMap GetStorageMap(int mapId, bool create = false)
+	{
+		StorageMap map = Array.Find(this._maps, item => item.mapId == mapId);
+		if (map == null && create){
+			map = new StorageMap() { mapId = mapId };
+			List<StorageMap> list = new List<StorageMap>(this._maps);
+			list.Add(map);
+			this.maps = list.ToArray();
+		}
+		return map;
+	}
+
 
 	//========================================================================
 	public override bool IsDirty{

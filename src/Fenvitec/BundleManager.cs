@@ -606,7 +606,7 @@ namespace Fenvitec
             List<string> keys = new List<string>(pool.Keys);
             for (int i = 0; i < keys.Count; i++)
             {
-                if (!Dormezo.Optimization.OptimizationManager.Instance.IsGroupGC(keys[i]))
+                if (!OptimizationManager.Instance.IsGroupGC(keys[i]))
                 {
                     continue;
                 }

@@ -1,0 +1,7 @@
+/// 顾客当前走向的目标
+public enum AimType
+{
+    None,
+    Bar,
+    Exit,
+}

@@ -1,0 +1,7 @@
+public class AvataCloseEvent : Subject<AvataCloseEvent>
+{
+    public AvataCloseEvent Data()
+    {
+        return this;
+    }
+}

@@ -1,0 +1,8 @@
+public enum BTreeResult
+{
+    NONE,
+    RUNNING,
+    SUCCESS,
+    FAILURE,
+    BREAK,
+}

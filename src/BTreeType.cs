@@ -1,0 +1,11 @@
+public enum BTreeType
+{
+    Action,
+    Composite,
+    Condition,
+    Parallel,
+    Selector,
+    Sequence,
+    Switch,
+    While,
+}

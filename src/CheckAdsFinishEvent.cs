@@ -1,0 +1,7 @@
+public class CheckAdsFinishEvent : Subject<CheckAdsFinishEvent>
+{
+    public CheckAdsFinishEvent Data()
+    {
+        return this;
+    }
+}

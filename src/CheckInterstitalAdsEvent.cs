@@ -1,0 +1,7 @@
+public class CheckInterstitalAdsEvent : Subject<CheckInterstitalAdsEvent>
+{
+    public CheckInterstitalAdsEvent Data()
+    {
+        return this;
+    }
+}

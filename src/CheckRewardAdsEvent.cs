@@ -1,0 +1,7 @@
+public class CheckRewardAdsEvent : Subject<CheckRewardAdsEvent>
+{
+    public CheckRewardAdsEvent Data()
+    {
+        return this;
+    }
+}

@@ -1,0 +1,7 @@
+public class CheckRewardEvent : Subject<CheckRewardEvent>
+{
+    public CheckRewardEvent Data()
+    {
+        return this;
+    }
+}

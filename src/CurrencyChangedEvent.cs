@@ -1,0 +1,12 @@
+public class CurrencyChangedEvent : Subject<CurrencyChangedEvent>
+{
+    public enum CurrencyType
+    {
+        All,
+        Coin,
+        Diamond,
+        Energy,
+    }
+
+    public CurrencyType type;
+}

@@ -1,0 +1,8 @@
+public enum CustomerState
+{
+    Invalid,
+    EnterRoom,
+    AtBar,
+    Leave,
+    OutRoom,
+}

@@ -1,0 +1,5 @@
+public class FoodBurnEvent : Subject<FoodBurnEvent>
+{
+    public Content content;
+    public int foodId;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class GameObject_Hierarchy
+{
+    public static void ChangeParent(GameObject child, GameObject parent)
+    {
+        child.transform.SetParent(parent != null ? parent.transform : null, false);
+    }
+}

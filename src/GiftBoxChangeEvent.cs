@@ -1,0 +1,10 @@
+public class GiftBoxChangeEvent : Subject<GiftBoxChangeEvent>
+{
+    public bool haveGift;
+
+    public GiftBoxChangeEvent Data(bool haveGift)
+    {
+        this.haveGift = haveGift;
+        return this;
+    }
+}

@@ -1,0 +1,5 @@
+public enum HttpType
+{
+    GET,
+    POST,
+}

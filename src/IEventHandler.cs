@@ -1,0 +1,4 @@
+public interface IEventHandler<T>
+{
+    void OnNotify(T message);
+}

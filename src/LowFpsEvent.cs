@@ -1,0 +1,10 @@
+public class LowFpsEvent : Subject<LowFpsEvent>
+{
+    public int fps;
+
+    public LowFpsEvent Data(int fps)
+    {
+        this.fps = fps;
+        return this;
+    }
+}

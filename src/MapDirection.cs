@@ -1,0 +1,7 @@
+public enum MapDirection
+{
+    Left,
+    Up,
+    Down,
+    Right,
+}

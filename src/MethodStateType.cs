@@ -1,0 +1,12 @@
+public enum MethodStateType
+{
+    Invalid,
+    None,
+    Idle,
+    Prepare,
+    Cooking,
+    Done,
+    Burn,
+    Lock,
+    Empty,
+}

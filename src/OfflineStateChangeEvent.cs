@@ -1,0 +1,7 @@
+public class OfflineStateChangeEvent : Subject<OfflineStateChangeEvent>
+{
+    public OfflineStateChangeEvent Data()
+    {
+        return this;
+    }
+}

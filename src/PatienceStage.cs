@@ -1,0 +1,7 @@
+public enum PatienceStage
+{
+    Angry,
+    Upset,
+    Normal,
+    Happy,
+}

@@ -1,0 +1,7 @@
+public class ReadComplainEvent : Subject<ReadComplainEvent>
+{
+    public ReadComplainEvent Data()
+    {
+        return this;
+    }
+}

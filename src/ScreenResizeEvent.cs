@@ -1,0 +1,7 @@
+public class ScreenResizeEvent : Subject<ScreenResizeEvent>
+{
+    public ScreenResizeEvent Data()
+    {
+        return this;
+    }
+}

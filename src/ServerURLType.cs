@@ -1,0 +1,9 @@
+public enum ServerURLType
+{
+    LOGIN_SERVER_URL,
+    RESOURCES_SERVER_URL,
+    FB_CDN_RESOURCE_URL,
+    LOG_SERVER_URL,
+    PURCHASE_URL,
+    SHARE_URL,
+}

@@ -1,0 +1,5 @@
+public enum TaskResult
+{
+    SUCCESS,
+    FAILURE,
+}

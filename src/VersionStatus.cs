@@ -1,0 +1,6 @@
+public enum VersionStatus
+{
+    RELEASE,
+    DEBUG,
+    LOCAL,
+}

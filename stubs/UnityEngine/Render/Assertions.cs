@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Assertions: a failed check throws AssertionException.
+namespace UnityEngine.Assertions
+{
+    public class AssertionException : System.Exception
+    {
+        public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + "\n" + userMessage) { }
+    }
+
+    public static class Assert
+    {
+        public static void IsTrue(bool condition, string message = null)
+        {
+            if (!condition) throw new AssertionException("Value was False", message);
+        }
+    }
+}

@@ -1,0 +1,61 @@
+// Runs the real program in-process through the player's loop, each run in its own load context so that
+// the game's statics start fresh, with its own persistent folder and settings.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public sealed class GameRun : IDisposable
+    {
+        class Context : AssemblyLoadContext
+        {
+            static readonly string[] Own = { "UnityEngine", "Plugins", "Game", "Player" };
+            public Context() : base("game", true) { }
+            protected override Assembly Load(AssemblyName name)
+            {
+                if (Array.IndexOf(Own, name.Name) < 0) return null;
+                return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+            }
+        }
+
+        readonly Context m_Context = new Context();
+        readonly object m_Host;
+        readonly MethodInfo m_Command;
+        readonly StringWriter m_Log = new StringWriter();
+        readonly TextWriter m_Out = Console.Out;
+        public readonly string Persistent;
+
+        public GameRun(string persistent = null, string scene = null, Dictionary<string, string> settings = null)
+        {
+            Persistent = persistent ?? Directory.CreateTempSubdirectory("game-").FullName;
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DIR", Persistent);
+            foreach (string key in new[] { "GAME_NETWORK", "GAME_URL_MAP", "GAME_FB_USER", "GAME_ADS_FILL", "GAME_LANGUAGE" })
+                Environment.SetEnvironmentVariable(key, settings != null && settings.TryGetValue(key, out string v) ? v : null);
+            Console.SetOut(m_Log);
+            Type host = m_Context.LoadFromAssemblyName(new AssemblyName("Player")).GetType("Player.Host");
+            m_Host = Activator.CreateInstance(host, scene);
+            m_Command = host.GetMethod("Command");
+        }
+
+        public string Do(params string[] commands)
+        {
+            string output = "";
+            foreach (string c in commands) output += (string)m_Command.Invoke(m_Host, new object[] { c });
+            return output;
+        }
+        public string Screen() { return Do("screen"); }
+        public string Log { get { return m_Log.ToString(); } }
+
+        public void Dispose()
+        {
+            Console.SetOut(m_Out);
+            m_Context.Unload();
+        }
+    }
+}
