@@ -17,6 +17,8 @@ namespace Player
 
         public Host(string scene)
         {
+            var context = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Host).Assembly);
+            foreach (string name in new[] { "Plugins", "Game" }) context.LoadFromAssemblyName(new AssemblyName(name));
             Engine.Reset();
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadNow(scene ?? "AppLoader");
@@ -93,7 +95,9 @@ namespace Player
                 for (Transform t = go.transform; t != null && handler == null; t = t.parent) handler = t.GetComponent<IPointerClickHandler>();
                 handler?.OnPointerClick(new PointerEventData(EventSystem.current));
             }
+            EventSystem.current?.SetPointerOver(canvas != null ? go : null);
             FingerGestures.SimulateTap(go, screen);
+            EventSystem.current?.SetPointerOver(null);
             Frames(1);
             return "";
         }

@@ -78,7 +78,7 @@ namespace UnityEngine
             {
                 object v = f.GetValue(src);
                 bool engine = f.DeclaringType.Assembly == s_Engine;
-                if (engine && v != null && !(v is Object) && !f.FieldType.IsValueType && !(v is string) && !(v is IList)) continue;
+                if (engine && v != null && !(v is Object) && !f.FieldType.IsValueType && !(v is string) && !(v is IList) && !v.GetType().IsSerializable) continue;
                 f.SetValue(dst, Copy(v, f.FieldType, map, 0));
             }
         }

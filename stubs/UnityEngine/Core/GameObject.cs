@@ -55,6 +55,17 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform) && !(transform is RectTransform))
+            {
+                var rt = (RectTransform)Activator.CreateInstance(type, true);
+                Transform old = transform;
+                rt.m_GameObject = this;
+                rt.m_Parent = old.m_Parent;
+                rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
+                if (old.m_Parent != null) old.m_Parent.m_Children[old.m_Parent.m_Children.IndexOf(old)] = rt;
+                foreach (Transform ch in old.m_Children) { rt.m_Children.Add(ch); ch.m_Parent = rt; }
+                m_Components[0] = rt;
+            }
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })

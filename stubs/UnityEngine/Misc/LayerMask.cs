@@ -9,10 +9,6 @@ namespace UnityEngine
         static readonly List<string> s_Names = new List<string>
             { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
 
-        public int value;
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;

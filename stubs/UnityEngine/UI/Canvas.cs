@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Canvas, UnityEngine.UI's CanvasScaler, layout groups and LayoutRebuilder, and
-// UnityEngine.RectOffset: settings holders; there is no rendering and no automatic layout.
+// Stand-in for UnityEngine.Canvas and RectOffset, and UnityEngine.UI's CanvasScaler, layout groups and LayoutRebuilder:
+// settings holders; there is no rendering and no automatic layout.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
