@@ -5,12 +5,12 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void TheStartLoadsTheFirstSceneRunsFramesAndAnswersScreen()
+        public void TheStartOpensTheUpdatingScreenFromTheLoginBundle()
         {
             using (var run = new GameRun())
             {
                 run.Do("frames 3");
-                Assert.StartsWith("AppLoader", run.Screen());
+                Assert.StartsWith("update(Clone)\n  Slider slider=0", run.Screen());
             }
         }
     }
