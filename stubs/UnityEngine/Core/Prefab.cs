@@ -5,7 +5,9 @@
 //                              numbers, text, true/false, enum names, "x, y[, z[, w]]" vectors and colours,
 //                              [a; b; c] lists, *N for N blank elements, @path/in/prefab[:Type] for a reference
 //                              ("@" alone is the root), a bare name for an art asset; dotted paths (a.b, a[1].b) reach into
-//                              [Serializable] values.
+//                              [Serializable] values; "null" keeps an Object field empty.
+//   onClick = @path:Type.Method [arg]   on a UnityEvent field (Button.onClick, Toggle.onValueChanged...): a call
+//                              wired as the inspector does; more lines add more calls.
 //   event = KEY SECONDS Message [arg]   on an Animator: when state or trigger KEY starts, after SECONDS,
 //                              the message is sent to the object, as the clip's animation event would.
 // A serialized field of an Object type that the file leaves unset gets a fresh blank child carrying that type.
@@ -77,12 +79,14 @@ namespace UnityEngine
                 }
             }
             if (root == null) throw new FormatException(label + ": empty prefab");
+            var explicitNull = new HashSet<(Component, string)>();
             foreach (var p in pending)
             {
+                if (p.value == "null") explicitNull.Add((p.c, p.field));
                 try { Assign(p.c, p.field, p.value, root); }
                 catch (Exception e) { throw new FormatException(label + ":" + p.line + ": " + p.field + ": " + e.Message, e); }
             }
-            foreach (Component c in root.GetComponentsInChildren<Component>(true)) FillBlankFields(c, 0);
+            foreach (Component c in root.GetComponentsInChildren<Component>(true)) FillBlankFields(c, 0, explicitNull);
             return root;
         }
 
@@ -90,6 +94,14 @@ namespace UnityEngine
         {
             if (c == null) throw new FormatException("a field line needs a component above it");
             if (c is Animator anim && path == "event") { anim.AddEvent(value); return; }
+            if (value.StartsWith("@") && value.Contains(".") && Member(c, path).Item1.IsSubclassOf(typeof(UnityEngine.Events.UnityEventBase)))
+            {
+                string[] call = value.Split(new[] { ' ' }, 2);
+                int dot = call[0].LastIndexOf('.');
+                var callee = (Object)Convert(call[0].Substring(0, dot), typeof(Object), root, c);
+                ((UnityEngine.Events.UnityEventBase)Member(c, path).Item2()).AddPersistentCall(callee, call[0].Substring(dot + 1), call.Length > 1 ? call[1] : null);
+                return;
+            }
             object target = c;
             string[] parts = path.Split('.');
             for (int i = 0; i < parts.Length; i++)
@@ -203,14 +215,14 @@ namespace UnityEngine
         static bool IsGameType(Type t) { return t.Assembly != typeof(Object).Assembly; }
 
         // Unset serialized fields of an Object type get a blank child (or a blank art asset) of that type.
-        public static void FillBlankFields(Component c, int depth)
+        public static void FillBlankFields(Component c, int depth, HashSet<(Component, string)> keepNull = null)
         {
             if (c == null || !IsGameType(c.GetType()) || depth > 3) return;
             for (Type t = c.GetType(); t != null && IsGameType(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Inst | BindingFlags.DeclaredOnly))
                 {
                     if (!Cloner.IsSerialized(f) || !typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
-                    if (f.GetValue(c) as Object != null) continue;
+                    if (f.GetValue(c) as Object != null || keepNull != null && keepNull.Contains((c, f.Name))) continue;
                     f.SetValue(c, Blank(f.FieldType, c, f.Name, depth));
                 }
         }
