@@ -50,6 +50,14 @@ namespace Game.Tests
             return output;
         }
         public string Screen() { return Do("screen"); }
+        public bool Quit { get { return (bool)m_Host.GetType().GetProperty("Quit").GetValue(m_Host); } }
+
+        // Boots offline to the login screen and plays on to the island.
+        public GameRun ToIsland()
+        {
+            Do("wait 5", "touch Play", "wait 8");
+            return this;
+        }
         public string Log { get { return m_Log.ToString(); } }
 
         public void Dispose()

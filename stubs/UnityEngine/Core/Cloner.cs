@@ -64,6 +64,8 @@ namespace UnityEngine
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
 
+        static bool IsSerializable(Type t) { return t.IsSerializable || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t); }
+
         static IEnumerable<FieldInfo> FieldsOf(Type t)
         {
             for (Type b = t; b != null && b != typeof(Component) && b != typeof(Object); b = b.BaseType)
@@ -78,7 +80,7 @@ namespace UnityEngine
             {
                 object v = f.GetValue(src);
                 bool engine = f.DeclaringType.Assembly == s_Engine;
-                if (engine && v != null && !(v is Object) && !f.FieldType.IsValueType && !(v is string) && !(v is IList) && !v.GetType().IsSerializable) continue;
+                if (engine && v != null && !(v is Object) && !f.FieldType.IsValueType && !(v is string) && !(v is IList) && !IsSerializable(v.GetType())) continue;
                 f.SetValue(dst, Copy(v, f.FieldType, map, 0));
             }
         }
@@ -104,7 +106,7 @@ namespace UnityEngine
                 return l;
             }
             if (vt.IsValueType && vt.Assembly == s_Engine) return v;
-            if (!vt.IsSerializable && !vt.IsValueType) return null;
+            if (!IsSerializable(vt) && !vt.IsValueType) return null;
             if (vt.IsGenericType) return v;
             object copy = vt.IsValueType ? v : Activator.CreateInstance(vt, true);
             for (Type b = vt; b != null && b != typeof(object); b = b.BaseType)
