@@ -6,6 +6,7 @@ public class CurrencyChangedEvent : Subject<CurrencyChangedEvent>
         Coin,
         Diamond,
         Energy,
+        Exp,
     }
 
     public CurrencyType type;

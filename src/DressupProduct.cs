@@ -229,6 +229,10 @@ public class DressupProduct : MonoBehaviour
         {
             OnSelectChanged();
         }
+        else
+        {
+            GetComponentInParent<DressupShop>().Controller.BuyCount--;
+        }
         Singleton<LogMan>.Instance.AvataBuyRecord("buy_one", cloth, hairStyle, adorn, csownedBefore, hsownedBefore, asownedBefore, diamondBefore, coinBefore, diamondAmount, coinAmount);
     }
 }

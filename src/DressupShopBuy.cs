@@ -63,6 +63,8 @@ public class DressupShopBuy : DressupShop
     {
         coinAmount = 0;
         diamondAmount = 0;
+        flagClothes = flagHair = true;
+        flagAdornments.Clear();
         this.clothes = clothes;
         this.adornments.Clear();
         this.adornments.AddRange(adornments);

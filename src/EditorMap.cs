@@ -43,12 +43,9 @@ public class EditorMap : Map, IEventHandler<ScreenResizeEvent> {
 	}
 	
 	public override void Init() {
-		// The rebuild runs only while isInited is false, so repeated Init calls do not duplicate
-		// tiles.
+		// The panels are made once; the view is built by Reload, which always follows Init.
 		if (!isInited) {
 			base.Init();
-			
-			ReloadMapContents();
 		}
 	}
 	

@@ -128,6 +128,7 @@ IEventHandler<PromotionEvent>
         else if(storage.IsEnergyFull())
         {
             m_EnergyTimeText.text = Singleton<LanguageManager>.Instance.GetStringByKey(EnumTextKey.ui_energy_full);
+            m_EnergyText.gameObject.SetActive(true);
             m_EnergyUnlimited.SetActive(Singleton<EnergyManager>.Instance.IsEnergyUnlimit());
         }
         

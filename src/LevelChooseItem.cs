@@ -45,6 +45,8 @@ public class LevelChooseItem : MonoBehaviour
     public void Init(TableLevel table, bool isShowCurrentAnimation, int currntLevel, bool isShowNextAnimation, int nextLevel, bool isDefault)
     {
         this.table = table;
+        m_CurrentStorage = null;
+        if (m_Gift != null) m_Gift.m_NeedShowOpen = false;
         m_Complete.SetVisible(false, string.Empty, 1);
         m_Unlock.SetVisible(false, string.Empty, 1);
 

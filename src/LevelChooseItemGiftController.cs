@@ -9,8 +9,8 @@ public class LevelChooseItemGiftController : MonoBehaviour
 
     public bool m_NeedShowOpen = false;
 
-    // Use this for initialization
-    private void Start ()
+    // Each time the item shows (its line is pooled and reused)
+    private void OnEnable ()
     {
         if (m_Animator == null)
             m_Animator = GetComponent<Animator>();

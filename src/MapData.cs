@@ -2,7 +2,14 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// 关卡地图数据(json), 由地图编辑器保存
+// 关卡地图数据(json), 由地图编辑器保存。文件格式(JsonUtility, 坐标单位为世界坐标/像素):
+// {"tileWidth":40, "tileHeight":40, "mapWidth":28, "mapHeight":16,   格子大小与格子数
+//  "bg":"map1_bg", "bgPos":{"x":0,"y":0},                             背景图及其相对地图中心的偏移
+//  "prepare":{"x":13,"y":9},                                          服务员待命的格子
+//  "areas":[{"id":1, "cid":1, "p":{..}, "o":{..}, "ses":[{..}]}],    厨具区域: cooker表id(负数为空), 格子, 像素偏移, 服务员站的格子
+//  "dinners":[{"p":{..}, "ses":[{..}]}],                              餐桌: 顾客的座位, 服务员上菜站的格子
+//  "inouts":[{"i":{..}, "o":{..}}],                                   顾客的入口和出口
+//  "tiles":[{"width":40, "height":40, "tile":{..}, "state":0}]}       可省略; 按列存放, state 1为不可通行
 [Serializable]
 public class MapData
 {

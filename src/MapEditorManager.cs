@@ -96,8 +96,11 @@ public class MapEditorManager : LevelManager {
 		
 		IsEditor = true;
 		
-		ResourceManager.LoadCommonTableData(null, string.Empty);
-		Singleton<MainDataManager>.Instance.Init(null);
+		// The bundles are found through the local version list, so it is loaded first, as the game's start does;
+		// the map tables are read once the common ones (the map table) are in.
+		Fenvitec.BundleUpdate.Instance.BeginInit(string.Empty, delegate (System.Exception err) {
+			ResourceManager.LoadCommonTableData(delegate { Singleton<MainDataManager>.Instance.Init(null); }, string.Empty);
+		}, new string[0], 1, false);
 		
 		// Tile size is truncated from float to int; the defaults give 32 by 32 pixel tiles on a 36
 		// by 24 grid.
@@ -109,8 +112,13 @@ public class MapEditorManager : LevelManager {
 		m_EditorMap.m_CanvasUI = m_CanvasUI;
 		m_EditorMap.m_CanvasTile = m_CanvasTile;
 		m_EditorMap.m_TilePanel = m_TilePanel;
+		// The map made here has no label prototype wired: a tile's label is a plain Text.
+		m_EditorMap.m_PrototypeTileText = new GameObject("TileText", typeof(UnityEngine.UI.Text));
+		m_EditorMap.m_PrototypeTileText.transform.SetParent(transform, false);
 		
 		m_Map = m_EditorMap;
+		m_Map.Init();
+		Reload();
 	}
 	
 	protected override void Update() {
@@ -233,6 +241,8 @@ public class MapEditorManager : LevelManager {
 		if (mapId == -1) return;
 		
 		m_Map.mapId = mapId;
+		// The map's cookers are looked up in its own tables.
+		Singleton<MainDataManager>.Instance.CurrentMapTableMan = Singleton<MainDataManager>.Instance.GetMapTableManByMapId(mapId);
 		
 		string s = File.ReadAllText(path, Encoding.UTF8);
 		Load(s);
@@ -316,10 +326,11 @@ public class MapEditorManager : LevelManager {
 	
 	public void DeleteArea(int areaId) {
 		var areaList = m_Map.GetMapAreas();
-		// Nothing happens when no area has the id; only the first match is removed and its content
-		// destroyed.
+		// Nothing happens when no area has the id; only the first match is removed from the map data
+		// and the map, and its content destroyed.
 		var area = areaList.Find(delegate(AreaBase areaBase) { return areaBase.AreaId == areaId; });
 		if (area != null) {
+			m_Map.data.areas.Remove(area.data);
 			var prototypeContent = area.CookContent;
 			if (prototypeContent != null) {
 				Object.DestroyObject(prototypeContent.gameObject);

@@ -3,8 +3,8 @@ public class MapEditorStateFactory : Singleton<MapEditorStateFactory> {
 	public readonly MapEditorState IdleState = new MapEditorState ();
 	public readonly MapEditorState TileState = new MapEditorTileState ();
 	public readonly MapEditorInOutState InOutState = new MapEditorInOutState ();
-	public readonly MapEditorState AreaState = new MapEditorPrototypeState ();
-	public readonly MapEditorState PrepareState = new MapEditorPrototypeState ();
-	public readonly MapEditorState CustomerState = new MapEditorPrototypeState ();
+	public readonly MapEditorState AreaState = new MapEditorPrototypeState (MapEditorPrototypeState.BuildAreas);
+	public readonly MapEditorState PrepareState = new MapEditorPrototypeState (MapEditorPrototypeState.BuildPrepare);
+	public readonly MapEditorState CustomerState = new MapEditorPrototypeState (MapEditorPrototypeState.BuildDinners);
 	public readonly MapEditorState PlayState = new MapEditorPlayState ();
 }

@@ -47,6 +47,7 @@ public class StorageCurrency : StorageItem
 				Singleton<UIManager>.Instance.OpenPopWindow("popup/Prefabs/level_up", null, _lv);
 				next = TableManager.GetChefLevelByID(_lv + 1);
 			}
+			Changed(CurrencyChangedEvent.CurrencyType.Exp);
 		}
 	}
 

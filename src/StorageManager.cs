@@ -1,9 +1,10 @@
 /*
  * Holds the player's Storage. It is kept as JSON in a file under persistentDataPath: saved again in
  * the frame after any part changes (IsAutoDirty), and on pause and quit. While online, the changed
- * parts go to the game server every upload period (HttpManager.UploadStorage); a failed upload
- * marks them changed again. updatingPath records the time of every upload, so that IsSame can tell
- * which of the device's and the server's copies continued the other.
+ * parts go to the game server every upload period and on return from the background
+ * (HttpManager.UploadStorage); a failed upload marks them changed again. updatingPath records the
+ * time of every upload, so that IsSame can tell which of the device's and the server's copies
+ * continued the other.
  */
 using System;
 using System.Collections.Generic;
@@ -225,11 +226,16 @@ public class StorageManager : SingletonPersistent<StorageManager>
         }
     }
 
+    // Saved on the way to the background; the changed parts go up on the way back.
     private void OnApplicationPause(bool pause)
     {
         if (pause && m_Storage != null)
         {
             SaveToLocal();
+        }
+        else if (!pause)
+        {
+            m_UploadImmediately = true;
         }
     }
 

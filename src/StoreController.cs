@@ -26,6 +26,13 @@ public class StoreController : UIPopWindow
         }
 
         Singleton<LogMan>.Instance.PopupShop();
+
+        // Started once the window shows: UIManager deactivates it right after OnOpened, which stops coroutines.
+        var session = Singleton<StoreManager>.Instance.DealUnfinishedSession();
+        if (session != null)
+        {
+            StartCoroutine(session);
+        }
     }
     void OnDestroy()
     {
@@ -34,12 +41,6 @@ public class StoreController : UIPopWindow
 
     protected override void OnOpened(System.Object arg)
     {
-        var session = Singleton<StoreManager>.Instance.DealUnfinishedSession();
-        if (session != null)
-        {
-            StartCoroutine(session);
-        }
-
         m_StoreType = (StoreProductType)arg;
         EnumTextKey key = EnumTextKey.ui_store_title_diamond;
         switch (m_StoreType)

@@ -23,6 +23,11 @@ public class UIRoot : SingletonPersistent<UIRoot>
             gameObject.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
         }
         m_Level = Node(m_Level, "Level");
+        // The level's head reads its sorting order from the canvas of this node.
+        if (m_Level.GetComponent<Canvas>() == null)
+        {
+            m_Level.gameObject.AddComponent<Canvas>();
+        }
         m_Top = Node(m_Top, "Top");
         m_Pop = Node(m_Pop, "Pop");
         m_Guide = Node(m_Guide, "Guide");

@@ -731,6 +731,8 @@ namespace Fenvitec
                         verLocal.groups[g].FileCount = verRemote.groups[g].fileCount;
                         verLocal.groups[g].GroupHash = verRemote.groups[g].hash;
                     }
+                    if (!verRemote.groups.ContainsKey(g))
+                        continue;
                     foreach (var item in verRemote.groups[g].files)
                     {
                         if (verLocal.groups[g].rvList.ContainsKey(item.Key))

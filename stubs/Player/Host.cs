@@ -1,6 +1,7 @@
 // The host's part of running the game, which Unity's player does on the phone: it starts the first scene,
-// runs frames, and takes typed commands (see README): wait, frames, tap, touch, key, pause, resume, screen, quit.
+// runs frames, and takes typed commands (see README): wait, frames, tap, touch, drag, key, pause, resume, screen, quit.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -19,9 +20,21 @@ namespace Player
         {
             var context = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Host).Assembly);
             foreach (string name in new[] { "Plugins", "Game" }) context.LoadFromAssemblyName(new AssemblyName(name));
+            PointServersAt(Environment.GetEnvironmentVariable("GAME_SERVER"));
             Engine.Reset();
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadNow(scene ?? "AppLoader");
+        }
+
+        // GAME_SERVER names the game-server stand-in; each server base URL of Config.GetServerURL is pointed at its part.
+        static void PointServersAt(string server)
+        {
+            if (string.IsNullOrEmpty(server) || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_URL_MAP"))) return;
+            var parts = new Dictionary<ServerURLType, string> { { ServerURLType.LOGIN_SERVER_URL, "/game" }, { ServerURLType.RESOURCES_SERVER_URL, "/cdn" },
+                { ServerURLType.FB_CDN_RESOURCE_URL, "/cdn/fb/" }, { ServerURLType.LOG_SERVER_URL, "/log" }, { ServerURLType.PURCHASE_URL, "/pay/" }, { ServerURLType.SHARE_URL, "/share/" } };
+            var map = parts.Select(p => (from: Config.GetServerURL(p.Key), to: server.TrimEnd('/') + p.Value))
+                .Where(m => m.from.Length > 0).OrderByDescending(m => m.from.Length).Select(m => m.from + "=" + m.to);
+            Environment.SetEnvironmentVariable("GAME_URL_MAP", string.Join(";", map));
         }
 
         public void Frames(int n)
@@ -45,6 +58,7 @@ namespace Player
                 case "frames": Frames(int.Parse(arg)); return "";
                 case "tap": return Tap(arg);
                 case "touch": return Touch(arg);
+                case "drag": return Drag(arg);
                 case "key": Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg)); Frames(1); return "";
                 case "pause": Engine.ApplicationPause(true); Frames(1); return "";
                 case "resume": Engine.ApplicationPause(false); Frames(1); return "";
@@ -69,19 +83,62 @@ namespace Player
             MonoBehaviour target = FindActive(p[0].Substring(0, dot));
             if (target == null) return "no active " + p[0].Substring(0, dot);
             string name = p[0].Substring(dot + 1);
+            // One parameter takes the whole argument; several take space-separated values, in order.
+            string[] a = p.Length > 1 ? p[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
             MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .Where(x => x.Name == name).OrderBy(x => Math.Abs(x.GetParameters().Length - (p.Length > 1 ? 1 : 0))).FirstOrDefault();
+                .Where(x => x.Name == name).OrderBy(x => Math.Abs(x.GetParameters().Length - a.Length)).FirstOrDefault();
             if (m == null) return "no method " + p[0];
-            object[] args = m.GetParameters().Select(pi => p.Length > 1 ? Convert.ChangeType(p[1], pi.ParameterType, CultureInfo.InvariantCulture) : (pi.HasDefaultValue ? pi.DefaultValue : null)).ToArray();
+            ParameterInfo[] ps = m.GetParameters();
+            object[] args = ps.Select((pi, i) => ps.Length == 1 && a.Length > 0 ? Arg(p[1], pi.ParameterType) : i < a.Length ? Arg(a[i], pi.ParameterType)
+                : pi.HasDefaultValue ? pi.DefaultValue : pi.ParameterType.IsValueType ? Activator.CreateInstance(pi.ParameterType) : null).ToArray();
             try { m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             Frames(1);
             return "";
         }
 
+        // A value typed for a handler: a number, text, true/false, an enum member's name, or "x,y" for a value of
+        // several fields (Tile2, Vector2, Color), in field order.
+        static object Arg(string s, Type type)
+        {
+            if (type.IsEnum) return Enum.Parse(type, s);
+            if (!type.IsValueType || type.IsPrimitive || s.IndexOf(',') < 0) return Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
+            object v = Activator.CreateInstance(type);
+            string[] parts = s.Split(',');
+            FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+            for (int i = 0; i < parts.Length && i < fields.Length; i++) fields[i].SetValue(v, Convert.ChangeType(parts[i], fields[i].FieldType, CultureInfo.InvariantCulture));
+            return v;
+        }
+
+        static Vector2 ScreenPoint(GameObject go)
+        {
+            Vector3 pos = go.transform.position;
+            Camera cam = Camera.main;
+            return go.GetComponentInParent<Canvas>() == null && cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : new Vector2(pos.x, pos.y);
+        }
+
+        static GameObject FindNamed(string name)
+        {
+            return Engine.AllSceneObjects().Where(g => g.activeInHierarchy).LastOrDefault(g => g.name == name || Path(g).EndsWith("/" + name));
+        }
+
+        // A finger pressed on the named object, moved to another object (or screen point "X Y") and lifted.
+        string Drag(string arg)
+        {
+            string[] p = (arg ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            GameObject go = p.Length > 0 ? FindNamed(p[0]) : null;
+            if (go == null) return "no active object " + (p.Length > 0 ? p[0] : "");
+            Vector2 to;
+            if (p.Length > 2) to = new Vector2(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture));
+            else { GameObject target = p.Length > 1 ? FindNamed(p[1]) : null; if (target == null) return "no active object " + (p.Length > 1 ? p[1] : ""); to = ScreenPoint(target); }
+            FingerGestures.SimulateDrag(go, ScreenPoint(go), to);
+            Frames(1);
+            return "";
+        }
+
         string Touch(string name)
         {
-            GameObject go = Engine.AllSceneObjects().Where(g => g.activeInHierarchy).LastOrDefault(g => g.name == name || Path(g) .EndsWith("/" + name));
+            GameObject go = FindNamed(name);
             if (go == null) return "no active object " + name;
             Vector3 pos = go.transform.position;
             var canvas = go.GetComponentInParent<Canvas>();
@@ -111,6 +168,14 @@ namespace Player
             return sb.ToString();
         }
 
+        // A Spine character as drawn: its atlas files and the attachment each slot shows.
+        static string Skeleton(Spine.Unity.SkeletonRenderer r)
+        {
+            string atlas = string.Join(",", (r.SkeletonDataAsset.atlasAssets ?? new Spine.Unity.AtlasAsset[0]).Where(a => a != null && a.atlasFile != null).Select(a => a.atlasFile.name));
+            string slots = string.Join(",", r.Skeleton.Slots.Where(s => s.Attachment != null).Select(s => s.Data.name + ":" + s.Attachment.Name));
+            return (atlas.Length > 0 ? " atlas=" + atlas : "") + (slots.Length > 0 ? " slots=" + slots : "");
+        }
+
         static void Print(GameObject go, int depth, StringBuilder sb)
         {
             if (!go.activeSelf) return;
@@ -123,6 +188,7 @@ namespace Player
                 else if (c is Image i && i.sprite != null) sb.Append(" sprite=").Append(i.sprite.name);
                 else if (c is Toggle tg) sb.Append(" toggle=").Append(tg.isOn ? "on" : "off");
                 else if (c is Button bt) sb.Append(bt.interactable ? " [button]" : " [button disabled]");
+                else if (c is Spine.Unity.SkeletonRenderer sr) sb.Append(Skeleton(sr));
             }
             sb.Append('\n');
             foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);

@@ -35,7 +35,7 @@ namespace Game.Tests
         {
             Persistent = persistent ?? Directory.CreateTempSubdirectory("game-").FullName;
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DIR", Persistent);
-            foreach (string key in new[] { "GAME_NETWORK", "GAME_URL_MAP", "GAME_FB_USER", "GAME_ADS_FILL", "GAME_LANGUAGE" })
+            foreach (string key in new[] { "GAME_NETWORK", "GAME_SERVER", "GAME_URL_MAP", "GAME_FB_USER", "GAME_FB_FRIENDS", "GAME_ADS_FILL", "GAME_LANGUAGE", "GAME_PLATFORM" })
                 Environment.SetEnvironmentVariable(key, settings != null && settings.TryGetValue(key, out string v) ? v : null);
             Console.SetOut(m_Log);
             Type host = m_Context.LoadFromAssemblyName(new AssemblyName("Player")).GetType("Player.Host");

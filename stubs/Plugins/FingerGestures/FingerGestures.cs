@@ -1,8 +1,9 @@
 // Stands in for the FingerGestures library: gestures and finger events, the recognizers (Tap, Drag, LongPress, Pinch,
 // Twist, Swipe) and detectors (FingerDown, FingerUp, FingerMotion) as components with typed events, and the
-// FingerGestures hub. No touch input exists: the host delivers a tap with FingerGestures.SimulateTap(target, position),
-// which, like the real library, raises each active component's event and sends its message ("OnFingerDown",
-// "OnFingerUp", "OnTap") to the component's own object and to the selected object.
+// FingerGestures hub. No touch input exists: the host delivers a tap with FingerGestures.SimulateTap(target, position)
+// and a drag with SimulateDrag(target, from, to), which, like the real library, raise each active component's event
+// and send its message ("OnFingerDown", "OnFingerMove", "OnFingerUp", "OnTap", "OnDrag") to the component's own
+// object and to the selected object.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -107,6 +108,7 @@ public class FingerMotionDetector : FingerEventDetector
 {
     public event FingerEventHandler<FingerMotionEvent> OnFingerMove;
     public event FingerEventHandler<FingerMotionEvent> OnFingerStationary;
+    internal void Raise(FingerMotionEvent e) { OnFingerMove?.Invoke(e); Send("OnFingerMove", e, e.Selection); }
 }
 
 public class FingerGestures : MonoBehaviour
@@ -123,6 +125,25 @@ public class FingerGestures : MonoBehaviour
         foreach (var d in Active<FingerUpDetector>()) d.Raise(new FingerUpEvent { Position = screenPosition, Selection = target });
         foreach (var r in Active<TapRecognizer>())
             if (r.RequiredTaps == 1) r.Raise(new TapGesture { Position = screenPosition, Selection = target, Taps = 1 });
+    }
+
+    // A drag from one screen point to another in steps of at most 10 pixels: finger down, drag started, moves with
+    // the drag updated, finger up, drag ended.
+    public static void SimulateDrag(GameObject target, Vector2 from, Vector2 to)
+    {
+        int steps = (int)((to - from).magnitude / 10f) + 1;
+        touches.Add(from);
+        foreach (var d in Active<FingerDownDetector>()) d.Raise(new FingerDownEvent { Position = from, Selection = target });
+        foreach (var r in Active<DragRecognizer>()) r.Raise(new DragGesture { Position = from, Selection = target, Phase = ContinuousGesturePhase.Started });
+        for (int i = 1; i <= steps; i++)
+        {
+            Vector2 p = from + (to - from) / (steps / (float)i);
+            foreach (var d in Active<FingerMotionDetector>()) d.Raise(new FingerMotionEvent { Position = p, Selection = target });
+            foreach (var r in Active<DragRecognizer>()) r.Raise(new DragGesture { Position = p, Selection = target, Phase = ContinuousGesturePhase.Updated });
+        }
+        touches.Remove(from);
+        foreach (var d in Active<FingerUpDetector>()) d.Raise(new FingerUpEvent { Position = to, Selection = target });
+        foreach (var r in Active<DragRecognizer>()) r.Raise(new DragGesture { Position = to, Selection = target, Phase = ContinuousGesturePhase.Ended });
     }
 
     static List<T> Active<T>() where T : FingerGestureComponent

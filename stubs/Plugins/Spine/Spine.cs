@@ -1,5 +1,6 @@
 // Stands in for the Spine runtime (spine-csharp): Skeleton, SkeletonData, Slot, Skin, Attachment, AtlasRegion,
-// AnimationState and TrackEntry. No skeleton file is read: a skeleton has no slots, so slot look-ups find nothing.
+// AnimationState and TrackEntry. No skeleton file is read: a skeleton has the slots its data asset lists, with no
+// setup attachments.
 // Slot.Data.attachmentName and Skeleton.flipX are public here (internal in spine-csharp, reached from the same assembly).
 using System;
 using System.Collections.Generic;
@@ -62,28 +63,28 @@ namespace Spine
     {
         public SkeletonData Data { get; private set; }
         public bool flipX;
-        readonly List<Slot> slots = new List<Slot>();
+        public List<Slot> Slots { get; } = new List<Slot>();
         Skin skin;
 
         public Skeleton(SkeletonData data)
         {
             Data = data;
-            foreach (var s in data.slots) slots.Add(new Slot(s));
+            foreach (var s in data.slots) Slots.Add(new Slot(s));
             SetToSetupPose();
         }
 
-        public Slot FindSlot(string slotName) { return slots.Find(s => s.Data.name == slotName); }
+        public Slot FindSlot(string slotName) { return Slots.Find(s => s.Data.name == slotName); }
 
-        public int FindSlotIndex(string slotName) { return slots.FindIndex(s => s.Data.name == slotName); }
+        public int FindSlotIndex(string slotName) { return Slots.FindIndex(s => s.Data.name == slotName); }
 
         public void SetSkin(Skin newSkin) { skin = newSkin; }
 
         public void SetToSetupPose()
         {
-            for (int i = 0; i < slots.Count; i++)
+            for (int i = 0; i < Slots.Count; i++)
             {
-                string name = slots[i].Data.attachmentName;
-                slots[i].Attachment = name == null ? null : GetAttachment(i, name);
+                string name = Slots[i].Data.attachmentName;
+                Slots[i].Attachment = name == null ? null : GetAttachment(i, name);
             }
         }
 
@@ -99,7 +100,7 @@ namespace Spine
             Attachment a = null;
             if (attachmentName != null && (a = GetAttachment(i, attachmentName)) == null)
                 throw new Exception("Attachment not found: " + attachmentName + ", for slot: " + slotName);
-            slots[i].Attachment = a;
+            Slots[i].Attachment = a;
         }
     }
 

@@ -1,5 +1,6 @@
 // Stands in for spine-unity (Spine.Unity): SkeletonDataAsset, AtlasAsset, SkeletonAnimator, SkeletonGraphic and the
-// [SpineAnimation] attribute. They keep the skeleton, skin and animation state; nothing is drawn.
+// [SpineAnimation] attribute. They keep the skeleton, skin and animation state; nothing is drawn. The skeleton file is
+// not read: a data asset lists the names of the skeleton's slots (`slots`, set in the prefab).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -26,11 +27,18 @@ namespace Spine.Unity
     {
         public AtlasAsset[] atlasAssets;
         public float scale = 0.01f;
+        public string[] slots;
         SkeletonData skeletonData;
 
         public void Clear() { skeletonData = null; }
 
-        public SkeletonData GetSkeletonData(bool quiet) { return skeletonData ?? (skeletonData = new SkeletonData()); }
+        public SkeletonData GetSkeletonData(bool quiet)
+        {
+            if (skeletonData != null) return skeletonData;
+            skeletonData = new SkeletonData();
+            foreach (string s in slots ?? new string[0]) skeletonData.slots.Add(new SlotData { name = s });
+            return skeletonData;
+        }
     }
 
     public abstract class SkeletonRenderer : MonoBehaviour

@@ -1,7 +1,12 @@
 // Stand-in for the phone's Java side (AndroidJavaObject, AndroidJavaClass). No Java runs here: the plug-in
 // manager keeps the Java-side plug-ins of the configuration it is given ("loadPlugin"; those whose className is a
-// Java class name) and lists them per service ("getPluginList"), so the plug-in layer starts; every other call
-// does nothing, and a call for a value answers empty.
+// Java class name) and lists them per service ("getPluginList"), so the plug-in layer starts. Its pay-service caller
+// is the store's billing: the products asked for are answered as they were asked (no store prices); a payment always
+// comes back unpaid (declined by the store); the unfinished purchases it answers are those in Unconsumed, which
+// nothing here fills (only a test puts a paid one there); consume takes one out. Billing answers reach the plug-in
+// layer's message object after the frame, as Java's UnitySendMessage would. The URL that opened the app (the OS
+// service's unprocessed URL request) is the GAME_LAUNCH_URL setting, handed over once. Every other call does
+// nothing, and a call for a value answers empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,11 +17,16 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         static readonly List<(string id, string cls, int[] services)> s_JavaPlugins = new List<(string, string, int[])>();
+        public static readonly List<JObject> Unconsumed = new List<JObject>();
+        static readonly List<string> s_Answers = new List<string>();
+        const string kPayCaller = "getPayServiceCaller";
+        static string s_LaunchUrl = Environment.GetEnvironmentVariable("GAME_LAUNCH_URL");
         readonly string m_ClassName;
         public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
         public void Call(string methodName, params object[] args)
         {
+            if (m_ClassName == kPayCaller) { Billing(methodName, args); return; }
             if (methodName != "loadPlugin" || !(args[0] is string json)) return;
             s_JavaPlugins.Clear();
             foreach (JToken p in (JArray)JObject.Parse(json)["plugins"] ?? new JArray())
@@ -27,6 +37,8 @@ namespace UnityEngine
         {
             if (methodName == "getPluginList" && typeof(T) == typeof(string))
                 return (T)(object)string.Join("|", s_JavaPlugins.Where(p => p.services.Contains((int)args[0])).Select(p => p.id + "|" + p.cls + "|1.0"));
+            if (methodName == kPayCaller) return (T)(object)new AndroidJavaObject(kPayCaller);
+            if (methodName == "getUnprocessedURLRequest") { string url = s_LaunchUrl ?? ""; s_LaunchUrl = null; return (T)(object)url; }
             return Empty<T>();
         }
         public T Get<T>(string fieldName) { return Empty<T>(); }
@@ -37,6 +49,43 @@ namespace UnityEngine
             if (typeof(T) == typeof(string)) return (T)(object)"";
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject("java.lang.Object");
             return default(T);
+        }
+
+        void Billing(string methodName, object[] args)
+        {
+            string context = (string)args[args.Length - 1];
+            switch (methodName)
+            {
+                case "requestProductList":
+                    Answer("GetProductListOver", context, 0, null, new JObject { ["items"] = new JArray(((string[])args[0]).Select(id => new JObject { ["productId"] = id })) });
+                    break;
+                case "pay":
+                    JObject pay = JObject.Parse((string)args[0]);
+                    Answer("PaymentOver", context, 2, "The payment was declined", new JObject { ["productId"] = pay["productId"], ["payload"] = pay["payload"] });
+                    break;
+                case "requestUnfinished":
+                    Answer("GetUnfinishedOver", context, 0, null, new JObject { ["items"] = new JArray(Unconsumed) });
+                    break;
+                case "consume":
+                    JObject info = JObject.Parse((string)args[0]);
+                    Unconsumed.RemoveAll(p => (string)p["paymentId"] == (string)info["paymentId"]);
+                    Answer("ConsumeOver", context, 0, null, info);
+                    break;
+            }
+        }
+        static void Answer(string name, string context, int err, string errmsg, JObject data)
+        {
+            string plugin = s_JavaPlugins.FirstOrDefault(p => p.services.Contains(1)).id;
+            if (s_Answers.Count == 0) Engine.AfterFrame += Deliver;
+            s_Answers.Add(new JObject { ["name"] = name, ["context"] = context, ["pluginId"] = plugin, ["err"] = err, ["channelErrno"] = err == 0 ? 0 : 6,
+                ["errmsg"] = errmsg, ["data"] = data.ToString(Newtonsoft.Json.Formatting.None) }.ToString(Newtonsoft.Json.Formatting.None));
+        }
+        static void Deliver()
+        {
+            Engine.AfterFrame -= Deliver;
+            string[] answers = s_Answers.ToArray();
+            s_Answers.Clear();
+            foreach (string a in answers) GameObject.Find("__Drarevex_PluginMessageListener__")?.SendMessage("OnPluginMessage", a);
         }
         public void Dispose() { }
     }

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Step 4: online against the game-server stand-in: login, save sync, hot update, reward letters, fan-page key.
+    public class ServerTests
+    {
+        // The server stand-in in-process on a free port, with its own data and CDN folders.
+        sealed class TestServer : IDisposable
+        {
+            static readonly HttpClient s_Http = new HttpClient();
+            public readonly string Data = Directory.CreateTempSubdirectory("server-").FullName;
+            public readonly GameServer.Server Server;
+            public string Url { get { return "http://127.0.0.1:" + Server.Port; } }
+            public string Cdn { get { return Path.Combine(Data, "cdn", "android", "1.0.0"); } }
+            public TestServer() { Server = GameServer.Server.Start(0, Data, Path.Combine(Data, "cdn")); }
+
+            public Dictionary<string, string> Settings { get { return new Dictionary<string, string> { { "GAME_NETWORK", "wifi" }, { "GAME_SERVER", Url } }; } }
+            public void Admin(string path, string json) { s_Http.PostAsync(Url + "/admin/" + path, new StringContent(json)).Result.EnsureSuccessStatusCode(); }
+            public JsonNode Store { get { return JsonNode.Parse(s_Http.GetStringAsync(Url + "/admin/store").Result); } }
+            public JsonNode Player(int n = 0) { return Store["players"].AsObject().ElementAt(n).Value; }
+            public string Log { get { string f = Path.Combine(Data, "log.jsonl"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
+
+            // Puts the installed bundle of a group (changed by edit) on the CDN as version ver, listed with its
+            // hash and size (or the hash given).
+            public void Publish(string ver, string group, Action<string> edit = null, string hash = null)
+            {
+                string dir = Path.Combine(Cdn, ver, group, group + ".bdl");
+                CopyDir(Path.Combine(Root, "Assets", "StreamingAssets", group, group + ".bdl"), dir);
+                edit?.Invoke(dir);
+                byte[] zip = s_Http.GetByteArrayAsync(Url + "/cdn/android/1.0.0/" + ver + "/" + group + "/" + group + ".bdl").Result;
+                Directory.CreateDirectory(Path.Combine(Cdn, ver, "ver"));
+                File.WriteAllText(Path.Combine(Cdn, ver, "ver", group + ".ver.txt"),
+                    "Ver:" + ver + "|FileCount:1\n" + group + ".bdl|" + (hash ?? Convert.ToBase64String(SHA1.HashData(zip))) + "|" + zip.Length + "|0\n");
+                string all = Path.Combine(Cdn, "ver", "all.ver.txt");
+                Directory.CreateDirectory(Path.GetDirectoryName(all));
+                File.WriteAllText(all, (File.Exists(all) ? File.ReadAllText(all) : "Ver:" + ver + "\n") + group + "\n");
+            }
+
+            public void Dispose() { Server.Stop(); }
+        }
+
+        static readonly string Root = FindRoot(AppContext.BaseDirectory);
+        static string FindRoot(string dir) { return Directory.Exists(Path.Combine(dir, "Assets", "StreamingAssets")) ? dir : FindRoot(Path.GetDirectoryName(dir)); }
+        static void CopyDir(string from, string to)
+        {
+            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(to, Path.GetRelativePath(from, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(f, target, true);
+            }
+        }
+        static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
+        static string Save(GameRun run) { return File.ReadAllText(Path.Combine(run.Persistent, "storage.json")); }
+        static void EditSave(string folder, params (string pattern, string value)[] edits)
+        {
+            string file = Path.Combine(folder, "storage.json");
+            string json = File.ReadAllText(file);
+            foreach (var e in edits) json = Regex.Replace(json, e.pattern, e.value);
+            File.WriteAllText(file, json);
+        }
+
+        [Fact]
+        public void ANewDeviceCreatesItsProfileOnTheServerAndASecondStartGetsItBack()
+        {
+            using (var server = new TestServer())
+            {
+                string folder;
+                using (var run = new GameRun(settings: server.Settings))
+                {
+                    run.Do("wait 5");
+                    Assert.Contains("create new storage", run.Log);
+                    Assert.Contains("Login end online", run.Log);
+                    Assert.Contains("login(Clone)", run.Screen());
+                    folder = run.Persistent;
+                }
+                JsonNode player = server.Player();
+                Assert.Contains((string)player["deviceId"], File.ReadAllText(Path.Combine(folder, "PlayerPrefs.json")));
+                long created = (long)player["storage"]["global"]["_createTime"];
+                Assert.True(created > 0);
+
+                // The same device without its save: the server's profile comes back.
+                File.Delete(Path.Combine(folder, "storage.json"));
+                using (var run = new GameRun(folder, settings: server.Settings))
+                {
+                    run.Do("wait 5");
+                    Assert.DoesNotContain("create new storage", run.Log);
+                    Assert.Contains("Login end online", run.Log);
+                    Assert.Contains("\"_createTime\":" + created, Save(run));
+                }
+                Assert.Single(server.Store["players"].AsObject());
+            }
+        }
+
+        [Fact]
+        public void WhenTheDeviceAndServerSavesWentApartTheChooseProfileWindowShowsBothAndKeepsTheOneChosen()
+        {
+            using (var server = new TestServer())
+            {
+                string folder;
+                using (var run = new GameRun(settings: server.Settings))
+                {
+                    run.Do("wait 5");
+                    folder = run.Persistent;
+                }
+                EditSave(folder, ("\"_coins\":\\d+", "\"_coins\":1234"), ("\"_updatingPath\":\\[[^\\]]*\\]", "\"_updatingPath\":[5]"));
+                using (var run = new GameRun(folder, settings: server.Settings))
+                {
+                    run.Do("wait 5");
+                    string screen = run.Screen();
+                    Assert.Contains("setting/Prefabs/Select_the_progress", screen);
+                    Assert.Matches("Local \\[button\\]\\n(\\s+.*\\n)*?\\s+m_CoinText text=\"1234\"", screen);
+                    Assert.Matches("Server \\[button\\]\\n(\\s+.*\\n)*?\\s+m_CoinText text=\"0\"", screen);
+                    run.Do("touch Local", "wait 3");
+                    Assert.DoesNotContain("Select_the_progress", run.Screen());
+                    Assert.Contains("login(Clone)", run.Screen());
+                }
+                Assert.Equal(1234, (int)server.Player()["storage"]["currency"]["_coins"]);
+
+                // Apart again: this time the server's is chosen, and the device takes it.
+                EditSave(folder, ("\"_coins\":\\d+", "\"_coins\":99"), ("\"_updatingPath\":\\[[^\\]]*\\]", "\"_updatingPath\":[7]"));
+                using (var run = new GameRun(folder, settings: server.Settings))
+                {
+                    run.Do("wait 5", "touch Server", "wait 3");
+                    Assert.Contains("\"_coins\":1234", Save(run));
+                }
+            }
+        }
+
+        [Fact]
+        public void TheSaveGoesUpWholeThenItsChangedPartsOnThePeriodAndOnReturnFromTheBackgroundAndTheHeartbeatRuns()
+        {
+            using (var server = new TestServer())
+            using (var run = new GameRun(settings: server.Settings))
+            {
+                run.ToIsland();
+                Assert.Contains("POST /game/profile/update 200", run.Log);
+                Assert.Equal(0, (int)server.Player()["storage"]["currency"]["_energies"]);
+
+                run.Do("wait 61");
+                Assert.Equal(1, Count(run.Log, "POST /game/profile/update_delta 200"));
+                Assert.Equal(5, (int)server.Player()["storage"]["currency"]["_energies"]);
+
+                run.Do("touch Setting", "wait 1", "touch RateUs", "pause", "resume", "wait 1");
+                Assert.Equal(2, Count(run.Log, "POST /game/profile/update_delta 200"));
+                Assert.Equal(1, (int)server.Player()["storage"]["rate"]["_liked"]);
+
+                int beats = Count(run.Log, "GET /game/session/heartBeat 200");
+                run.Do("wait 300");
+                Assert.Equal(beats + 1, Count(run.Log, "GET /game/session/heartBeat 200"));
+            }
+        }
+
+        [Fact]
+        public void AnExpiredTokenLogsInAgainAndLosingTheServerTurnsTheGameOfflineOnTheWifiIcon()
+        {
+            using (var server = new TestServer())
+            using (var run = new GameRun(settings: server.Settings))
+            {
+                run.ToIsland();
+                Assert.Matches("Wifi\\n\\s+On\\n", run.Screen());
+                server.Admin("expire", "{\"playerId\":" + server.Player()["id"] + "}");
+                run.Do("pause", "resume", "wait 1");
+                Assert.Equal(2, Count(run.Log, "POST /game/session/login 200"));
+                Assert.Matches("Wifi\\n\\s+On\\n", run.Screen());
+
+                server.Server.Stop();
+                run.Do("touch Setting", "wait 1", "touch RateUs", "wait 61");
+                Assert.Matches("Wifi\\n\\s+Off\\n", run.Screen());
+            }
+        }
+    }
+}
