@@ -268,10 +268,6 @@ public class HttpManager : Singleton<HttpManager>
                 {
                     S2CHeatbeat s2cHeartBeat = (obj as S2CHeatbeat);
 
-                    if(!string.IsNullOrEmpty(NetworkManager.Instance.token))
-                    {
-                        Singleton<LoginManager>.Instance.m_IsOffLine = false;
-                    }
                     NetworkManager.Instance.serverTime = s2cHeartBeat.data.timestamp;
                     NetworkManager.Instance.serverTimBias = s2cHeartBeat.data.timestamp - Utils.TotalMilliseconds();
                     

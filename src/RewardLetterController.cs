@@ -136,6 +136,7 @@ public class RewardLetterController : UIPopWindow
         DebugUtil.Log("C2SClaimRewardsrotocol send {0}", JsonUtility.ToJson(protocolData));
         Singleton<NetworkManager>.Instance.Send(protocolData, (obj, response) =>
         {
+            this.OnBtnClose();
             if (obj.errno == Singleton<HttpErrorCode>.Instance.V.SUCCESS)
             {
                 bool result = false;
@@ -193,7 +194,6 @@ public class RewardLetterController : UIPopWindow
                 }
 
             }
-            this.OnBtnClose();
         }, (arg1, arg2) =>
         {
             this.m_IsClaiming = false;

@@ -738,12 +738,15 @@ namespace Fenvitec
                         if (verLocal.groups[g].rvList.ContainsKey(item.Key))
                         {
                             ResVer rv = verLocal.groups[g].rvList[item.Key];
-                            // A known file is flagged when either its hash or its size differs.
+                            // A known file is flagged when either its hash or its size differs,
+                            // and takes the remote hash and size that its download is checked against.
                             // Entries are never removed here, and files that are already flagged
                             // stay flagged.
                             if (rv.hash != item.Value.hash || rv.size != item.Value.length)
                             {
                                 rv.needUpdate = true;
+                                rv.hash = item.Value.hash;
+                                rv.size = item.Value.length;
                                 updateResCount++;
                             }
                         }

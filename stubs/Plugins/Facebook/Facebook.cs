@@ -1,8 +1,8 @@
 // Stands in for the Facebook Unity SDK (Facebook.Unity): FB (Init, login, Graph API, app requests, canvas pay),
 // AccessToken, the result interfaces and Utilities.GetValueOrDefault. Settings: GAME_FB_USER names the user a login
 // signs in ("id" or "id:Name"; unset → the login is cancelled); GAME_FB_FRIENDS lists that user's friends the same way,
-// comma-separated. Graph answers come from those; canvas payments are always cancelled. Results reach the callbacks
-// on a later frame, as from the real SDK.
+// comma-separated. Graph answers come from those, and a Graph post is written to the log; canvas payments are always
+// cancelled. Results reach the callbacks on a later frame, as from the real SDK.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -147,6 +147,7 @@ namespace Facebook.Unity
 
         static Result Graph(string query, HttpMethod method)
         {
+            if (method == HttpMethod.POST) Debug.Log("Facebook: POST " + query);
             string path = query.Split('?')[0].Trim('/');
             var token = AccessToken.CurrentAccessToken;
             if (token == null) return Result.Failed("An active access token must be used to query information about the current user.");
