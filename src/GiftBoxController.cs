@@ -162,7 +162,6 @@ public class GiftBoxController : UIPopWindow
                     int exchangeCountSend = 0;
                     int exchangeCountAsk = 0;
                     int exchangeCountOther = 0;
-                    m_FriendsToSend.Clear();
                     foreach (KeyValuePair<string, bool> item in s2c.data)
                     {
                         string id = item.Key;

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -8,12 +9,18 @@ namespace Game.Tests
     // Step 7: the dress-up window, opened from the island's Avatar button.
     public class AvatarTests
     {
-        // Boots once to make a save, then writes the chef level, coins, diamonds and the map 1 levels passed
-        // (1-01 to 1-lastLevel) into it; the next run starts from there.
-        static string Save(int lastLevel, int lv = 1, int coins = 0, int diamonds = 0)
+        static readonly System.Lazy<string> s_Start = new System.Lazy<string>(() =>
         {
-            string folder;
-            using (var run = new GameRun()) { run.ToIsland(); folder = run.Persistent; }
+            using (var run = new GameRun()) return run.ToIsland().Persistent;
+        });
+
+        // Copies the save of a first boot, then writes the chef level, coins, diamonds and the map 1 levels passed
+        // (1-01 to 1-lastLevel) into it, and, dressed, the red apron, the ponytail and the chef hat owned and worn;
+        // the next run starts from there.
+        static string Save(int lastLevel, int lv = 1, int coins = 0, int diamonds = 0, bool dressed = false)
+        {
+            string folder = Directory.CreateTempSubdirectory("game-").FullName;
+            foreach (string file in Directory.GetFiles(s_Start.Value)) File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
             string path = Path.Combine(folder, "storage.json");
             JsonNode save = JsonNode.Parse(File.ReadAllText(path));
             JsonNode currency = save["currency"];
@@ -23,6 +30,9 @@ namespace Game.Tests
             var levels = new JsonArray();
             for (int id = 101; id <= lastLevel; id++) levels.Add(new JsonObject { ["_id"] = id, ["_times"] = 1, ["_star"] = 1 });
             save["mapProxy"]["_maps"][0]["_levs"] = levels;
+            if (dressed)
+                foreach (string key in new[] { "_clothes", "_hair", "_adorns", "_csowned", "_hsowned", "_asowned" })
+                    save["avatar"][key] = key == "_clothes" || key == "_hair" ? 2 : new JsonArray(key == "_csowned" || key == "_hsowned" ? 2 : 1);
             File.WriteAllText(path, save.ToJsonString());
             return folder;
         }
@@ -57,6 +67,7 @@ namespace Game.Tests
                 string window = run.Screen();
                 Assert.Contains("dress_up/Prefabs/dress_up", window);
                 Assert.DoesNotContain("Locked", window.Substring(0, window.IndexOf("Pop")));
+                Assert.DoesNotContain("Share [button]", window);
                 Assert.Contains("WaitressGraphic(Clone) atlas=clothes_1 slots=hair_back:hair_1_back,hair_side:hair_1_side,hair_front:hair_1_front", window);
                 Assert.Matches("Icon sprite=clothes_1\\n\\s+Skill text=\"Walk 0% faster\"\\n\\s+Owned text=\"Owned\"", window);
             }
@@ -146,6 +157,62 @@ namespace Game.Tests
                 Assert.Matches("Coin\\n\\s+Count text=\"5000\"", run.Screen());
                 JsonNode avatar = Avatar(run);
                 Assert.Equal("0 ", $"{avatar["_clothes"]} {Ids(avatar["_csowned"])}");
+            }
+        }
+
+        [Fact]
+        public void OnlineWithFacebookTheDressUpPhotoIsSharedThroughIt()
+        {
+            string data = Directory.CreateTempSubdirectory("server-").FullName;
+            GameServer.Server server = GameServer.Server.Start(0, data, Path.Combine(data, "cdn"));
+            try
+            {
+                var settings = new System.Collections.Generic.Dictionary<string, string> { { "GAME_NETWORK", "wifi" },
+                    { "GAME_SERVER", "http://127.0.0.1:" + server.Port }, { "GAME_FB_USER", "1001:Ann" } };
+                using (var run = new GameRun(Save(103), settings: settings))
+                {
+                    run.Do("wait 5", "touch Facebook", "wait 8", "touch Avatar", "wait 1", "touch Share", "wait 1");
+                    Assert.Matches("dress_up_share\\n\\s+Photo\\n\\s+Share \\[button\\]", run.Screen());
+                    run.Do("touch dress_up_share/Share", "wait 1");
+                    Assert.Contains("Facebook: POST me/photos", run.Log);
+                    Assert.DoesNotContain("dress_up_share", run.Screen());
+                }
+            }
+            finally { server.Stop(); }
+        }
+
+        // Runs half seconds until the screen matches (at most the seconds given) and returns it.
+        static string Until(GameRun run, string pattern, double seconds)
+        {
+            for (double t = 0; !Regex.IsMatch(run.Screen(), pattern) && t < seconds; t += 0.5) run.Do("wait 0.5");
+            return run.Screen();
+        }
+
+        // Level 1 of the burger shop, its three customers served: the grill's patty to the board, the burger to each.
+        [Fact]
+        public void TheWaitressWearsTheSavedOutfitInALevelAndItsSkillsCount()
+        {
+            using (var run = new GameRun(Save(0, dressed: true)))
+            {
+                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
+                Until(run, "OrderFrame", 30);
+                Assert.Contains("waitress(Clone) atlas=clothes_2 slots=hair_back:hair_2_back,hair_side:hair_2_side,hair_front:hair_2_front,"
+                    + "hat_back:adorn_1_back,hat_side:adorn_1_side,hat_front:adorn_1_front", run.Screen());
+                Assert.Contains("waiter's speed = 4.2", run.Log);
+                foreach (string customer in new[] { "boy", "girl", "grandpa" })
+                {
+                    run.Do("touch grill(Clone)");
+                    Until(run, "burger_board\\(Clone\\)\\n\\s+level1\\n\\s+food1\\n\\s+food_4", 15);
+                    run.Do("touch burger_board(Clone)", "wait 3");
+                    for (int i = 0; i < 10 && !run.Screen().Contains(customer + "(Clone)\n"); i++) run.Do("wait 1");
+                    for (int i = 0; i < 10 && !Regex.IsMatch(run.Screen(), "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right"); i++)
+                        run.Do("touch " + customer + "(Clone)", "wait 3");
+                }
+                string end = Until(run, "more_quest|level_successful", 40);
+                if (end.Contains("more_quest")) { run.Do("touch Close"); end = Until(run, "level_successful", 20); }
+                var m = Regex.Match(end, "Score text=\"(\\d+)\"(.|\\n)*Coins text=\"(\\d+)\"");
+                int stars = Regex.Matches(Regex.Match(end, "Stars(\\n\\s{8,}Star\\d)*").Value, "Star\\d").Count;
+                Assert.Equal(System.Math.Round(int.Parse(m.Groups[1].Value) * 1.08) + new[] { 20, 60, 120 }[stars - 1], int.Parse(m.Groups[3].Value));
             }
         }
 
