@@ -236,12 +236,14 @@ namespace GameServer
             return Ok(sent);
         }
 
+        // Helping a friend who asked (a claimed help request) sends them an energy gift.
         JsonObject ClaimGifts(JsonObject p, JsonNode r, NameValueCollection q)
         {
             var result = new JsonObject();
             foreach (JsonNode id in r?["giftIds"]?.AsArray() ?? new JsonArray())
             {
                 JsonObject g = Items("gifts").FirstOrDefault(x => Str(x["_id"]) == Str(id) && Str(x["to"]) == Str(p["fbId"]) && (Int(x["status"]) == 0 || Int(x["status"]) == 2));
+                if (g != null && Int(g["status"]) == 2) AddGift(Str(p["fbId"]), Str(g["from"]), 0, true, 0, 0, Str(GetPath(p, "storage.basic._fbName")));
                 if (g != null) { g["status"] = 1; g["updatedAt"] = Iso(Now); }
                 result[Str(id)] = g != null;
             }

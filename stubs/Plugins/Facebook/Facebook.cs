@@ -1,7 +1,7 @@
 // Stands in for the Facebook Unity SDK (Facebook.Unity): FB (Init, login, Graph API, app requests, canvas pay),
 // AccessToken, the result interfaces and Utilities.GetValueOrDefault. Settings: GAME_FB_USER names the user a login
 // signs in ("id" or "id:Name"; unset → the login is cancelled); GAME_FB_FRIENDS lists that user's friends the same way,
-// comma-separated. Graph answers come from those, and a Graph post is written to the log; canvas payments are always
+// comma-separated. Graph answers come from those, and a Graph post is written to the log with its form; canvas payments are always
 // cancelled. Results reach the callbacks on a later frame, as from the real SDK.
 using System;
 using System.Collections.Generic;
@@ -137,17 +137,17 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            Deliver(callback, (IGraphResult)Graph(query, method));
+            Deliver(callback, (IGraphResult)Graph(query, method, formData == null ? "" : string.Concat(formData.Where(f => f.Value != "").Select(f => " " + f.Key + "=" + f.Value))));
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
         {
-            Deliver(callback, (IGraphResult)Graph(query, method));
+            Deliver(callback, (IGraphResult)Graph(query, method, formData == null ? "" : " (a form of " + formData.data.Length + " bytes)"));
         }
 
-        static Result Graph(string query, HttpMethod method)
+        static Result Graph(string query, HttpMethod method, string form)
         {
-            if (method == HttpMethod.POST) Debug.Log("Facebook: POST " + query);
+            if (method == HttpMethod.POST) Debug.Log("Facebook: POST " + query + form);
             string path = query.Split('?')[0].Trim('/');
             var token = AccessToken.CurrentAccessToken;
             if (token == null) return Result.Failed("An active access token must be used to query information about the current user.");
