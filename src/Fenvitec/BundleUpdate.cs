@@ -731,6 +731,7 @@ namespace Fenvitec
                         verLocal.groups[g].FileCount = verRemote.groups[g].fileCount;
                         verLocal.groups[g].GroupHash = verRemote.groups[g].hash;
                     }
+                    // A group the remote list does not name keeps its local files.
                     if (!verRemote.groups.ContainsKey(g))
                         continue;
                     foreach (var item in verRemote.groups[g].files)

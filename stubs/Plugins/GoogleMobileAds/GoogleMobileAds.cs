@@ -63,7 +63,7 @@ namespace GoogleMobileAds.Api
 
         static EventArgs FailedToLoad(string message)
         {
-            Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("GoogleMobileAds.Api.AdFailedToLoadEventArgs")).FirstOrDefault(x => x != null);
+            Type t = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(AdStandIn).Assembly).Assemblies.Select(a => a.GetType("GoogleMobileAds.Api.AdFailedToLoadEventArgs")).FirstOrDefault(x => x != null);
             if (t == null) return EventArgs.Empty;
             var args = (EventArgs)Activator.CreateInstance(t);
             t.GetProperty("Message").SetValue(args, message);
