@@ -94,6 +94,7 @@ IEventHandler<PromotionEvent>
         EventManager.Instance.Subscribe<PlayRewardAdsEndEvent>(this);
 		EventManager.Instance.Subscribe<OfflineStateChangeEvent>(this);
 		EventManager.Instance.Subscribe<GiftBoxChangeEvent>(this);
+		EventManager.Instance.Subscribe<ReadComplainEvent>(this);
 		EventManager.Instance.Subscribe<AvataCloseEvent>(this);
 		EventManager.Instance.Subscribe<PromotionEvent>(this);
 
@@ -141,6 +142,7 @@ IEventHandler<PromotionEvent>
         EventManager.Instance.Unsubscribe<PlayRewardAdsEndEvent>(this);
 		EventManager.Instance.Unsubscribe<OfflineStateChangeEvent>(this);
 		EventManager.Instance.Unsubscribe<GiftBoxChangeEvent>(this);
+		EventManager.Instance.Unsubscribe<ReadComplainEvent>(this);
 		EventManager.Instance.Unsubscribe<AvataCloseEvent>(this);
 		EventManager.Instance.Unsubscribe<PromotionEvent>(this);
 	}
@@ -510,6 +512,8 @@ IEventHandler<PromotionEvent>
 			}
 		};
 		checker = CheckAds(checker);
+		var afterRate = checker;
+		checker = () => Singleton<BackgroundDataManager>.Instance.CanPopRateUsOrLikeUs(afterRate);
 		checker = CheckDailyBonus(checker);
 		checker = CheckFunpageReward(checker);
 		checker = CheckReward(checker);

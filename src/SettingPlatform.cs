@@ -21,6 +21,7 @@ public class SettingPlatform : UnityEngine.MonoBehaviour, IEventHandler<ReadComp
         m_MusicFlag.IsOpen = SoundManager.Instance.CanPlayMusic;
         m_NoticeFlag.IsOpen = false;
         m_ContactUsReadPoint.SetActive(BackgroundDataManager.Instance.m_HasUnreadMessage);
+        EventManager.Instance.Subscribe<ReadComplainEvent>(this);
         if (SocialManager.Instance.CheckBind()){
             SetFacebookEnabled(true);
         }else{

@@ -12,6 +12,9 @@ public class UIPopWindow : UIBase
 
     protected bool m_IsClose = false;
 
+    private System.Object m_OpenArg;
+    private bool m_IsOpened = false;
+
     public override void Awake()
     {
         base.Awake();
@@ -21,14 +24,20 @@ public class UIPopWindow : UIBase
         }
     }
 
+    // The window opens when it first shows: UIManager hides it after Open, which would stop what OnOpened starts.
     public override void Open(System.Object arg)
     {
-        OnOpened(arg);
+        m_OpenArg = arg;
     }
 
     public override void Show()
     {
         gameObject.SetActive(true);
+        if (!m_IsOpened)
+        {
+            m_IsOpened = true;
+            OnOpened(m_OpenArg);
+        }
         if (m_Animator != null)
         {
             m_Animator.ResetTrigger("hide");

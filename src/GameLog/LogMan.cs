@@ -471,6 +471,9 @@ public class LogMan : Singleton<LogMan>
         logData.mapId = map;
         logData.levelTag = tag;
         logData.levelStartTime = Utils.TotalMilliseconds();
+        logData.isNewPlayer = StorageManager.Instance.IsNewBee();
+        logData.isFirstStart = StorageManager.Instance.GetStorage().global.firstPlay == 1;
+        logData.isInfiniteEnergy = EnergyManager.Instance.IsEnergyUnlimit();
         this.SendToServer(logData, "EnterLevel", true);
         Drarevex.ObjectPool.Get<GameLog.EnterLevel>().Free(logData);
     }

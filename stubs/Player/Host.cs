@@ -1,5 +1,5 @@
 // The host's part of running the game, which Unity's player does on the phone: it starts the first scene,
-// runs frames, and takes typed commands (see README): wait, frames, tap, touch, drag, key, pause, resume, screen, quit.
+// runs frames, and takes typed commands (see README): wait, frames, tap, touch, drag, type, key, pause, resume, screen, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -59,6 +59,7 @@ namespace Player
                 case "tap": return Tap(arg);
                 case "touch": return Touch(arg);
                 case "drag": return Drag(arg);
+                case "type": return TypeText(arg);
                 case "key": Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg)); Frames(1); return "";
                 case "pause": Engine.ApplicationPause(true); Frames(1); return "";
                 case "resume": Engine.ApplicationPause(false); Frames(1); return "";
@@ -110,11 +111,34 @@ namespace Player
             return v;
         }
 
+        static Canvas RootCanvas(GameObject go)
+        {
+            Canvas root = null;
+            for (Transform t = go.transform; t != null; t = t.parent) root = t.GetComponent<Canvas>() ?? root;
+            return root;
+        }
+
+        // Where an object stands on screen: an overlay canvas's positions are screen points; a camera or world
+        // canvas, like a world object, is seen through its camera.
         static Vector2 ScreenPoint(GameObject go)
         {
             Vector3 pos = go.transform.position;
-            Camera cam = Camera.main;
-            return go.GetComponentInParent<Canvas>() == null && cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : new Vector2(pos.x, pos.y);
+            Canvas canvas = RootCanvas(go);
+            Camera cam = canvas != null && canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
+            return (canvas == null || canvas.renderMode != RenderMode.ScreenSpaceOverlay) && cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : new Vector2(pos.x, pos.y);
+        }
+
+        // Unity's raycast hits the front-most graphic: a graphic stretched over its canvas (a modal mask) drawn in
+        // front of the object takes its click. Front: world, then camera, then overlay canvases; then sorting order; then hierarchy.
+        static bool Blocked(GameObject go)
+        {
+            var order = new List<GameObject>();
+            void Walk(Transform t) { if (!t.gameObject.activeSelf) return; order.Add(t.gameObject); foreach (Transform c in t) Walk(c); }
+            foreach (GameObject root in Engine.RootObjects()) Walk(root.transform);
+            (int, int, int) Key(GameObject g) { Canvas c = RootCanvas(g); return (c == null ? -1 : c.renderMode == RenderMode.WorldSpace ? 0 : c.renderMode == RenderMode.ScreenSpaceCamera ? 1 : 2, c == null ? 0 : c.sortingOrder, order.IndexOf(g)); }
+            var key = Key(go);
+            return order.Any(g => g.GetComponent<Graphic>() is Graphic m && m.enabled && RootCanvas(g) != null && m.rectTransform.anchorMin == Vector2.zero
+                && m.rectTransform.anchorMax == Vector2.one && !go.transform.IsChildOf(g.transform) && Key(g).CompareTo(key) > 0);
         }
 
         static GameObject FindNamed(string name)
@@ -140,12 +164,11 @@ namespace Player
         {
             GameObject go = FindNamed(name);
             if (go == null) return "no active object " + name;
-            Vector3 pos = go.transform.position;
             var canvas = go.GetComponentInParent<Canvas>();
-            Camera cam = Camera.main;
-            Vector2 screen = canvas == null && cam != null ? (Vector2)cam.WorldToScreenPoint(pos) : new Vector2(pos.x, pos.y);
+            Vector2 screen = ScreenPoint(go);
             var toggle = go.GetComponent<Toggle>();
-            if (toggle != null) { if (toggle.isActiveAndEnabled && toggle.interactable) toggle.isOn = !toggle.isOn; }
+            if (canvas != null && Blocked(go)) { } // the mask in front takes the click
+            else if (toggle != null) { if (toggle.isActiveAndEnabled && toggle.interactable) toggle.isOn = !toggle.isOn; }
             else
             {
                 IPointerClickHandler handler = null;
@@ -155,6 +178,18 @@ namespace Player
             EventSystem.current?.SetPointerOver(canvas != null ? go : null);
             FingerGestures.SimulateTap(go, screen);
             EventSystem.current?.SetPointerOver(null);
+            Frames(1);
+            return "";
+        }
+
+        // Text typed into the named InputField (all that was there replaced), then the end of editing.
+        string TypeText(string arg)
+        {
+            string[] p = (arg ?? "").Split(new[] { ' ' }, 2);
+            InputField field = FindNamed(p[0])?.GetComponent<InputField>();
+            if (field == null || !field.isActiveAndEnabled || !field.interactable) return "no active input field " + p[0];
+            field.text = p.Length > 1 ? p[1] : "";
+            field.onEndEdit.Invoke(field.text);
             Frames(1);
             return "";
         }
@@ -186,6 +221,7 @@ namespace Player
                 if (c is Text t) sb.Append(" text=\"").Append(t.text?.Replace("\n", "\\n")).Append('"');
                 else if (c is Slider s) sb.Append(" slider=").Append(s.value.ToString("0.###", CultureInfo.InvariantCulture));
                 else if (c is Image i && i.sprite != null) sb.Append(" sprite=").Append(i.sprite.name);
+                else if (c is InputField f) sb.Append(" input=\"").Append(f.text.Replace("\n", "\\n")).Append('"');
                 else if (c is Toggle tg) sb.Append(" toggle=").Append(tg.isOn ? "on" : "off");
                 else if (c is Button bt) sb.Append(bt.interactable ? " [button]" : " [button disabled]");
                 else if (c is Spine.Unity.SkeletonRenderer sr) sb.Append(Skeleton(sr));

@@ -38,12 +38,14 @@ namespace Player
             SceneManager.RegisterScene("AppLoader", () => Root("AppLoader", "AppLoader"));
             SceneManager.RegisterScene("Updating", () => Camera("Main Camera"));
             SceneManager.RegisterScene("Login", () => { Camera("Main Camera"); Root("LoginLoader", "LoginLoader"); });
-            SceneManager.RegisterScene("Island", () => Camera("Main Camera"));
+            SceneManager.RegisterScene("Island", () => Camera("Main Camera").AddComponent(Prefab.FindType("ScreenAdaptiveCamera")));
             SceneManager.RegisterScene("MapUpdating", () => Camera("Main Camera"));
             // The level: a camera fitted to the screen; the manager (its map is made by the level, its world canvas
             // is cloned per sorting order) with the finger detectors whose messages reach it.
             SceneManager.RegisterScene("Level", () => { Camera("Main Camera").AddComponent(Prefab.FindType("ScreenAdaptiveCamera"));
-                Root("LevelManager", "LevelManager -m_Map", "FingerDownDetector", "FingerUpDetector"); });
+                Root("LevelManager", "LevelManager -m_Map", "FingerDownDetector", "FingerUpDetector");
+                // Its template canvas is a world canvas: the clones hold the frames and bills where the customers stand.
+                foreach (Canvas c in GameObject.Find("LevelManager").GetComponentsInChildren<Canvas>(true)) c.renderMode = RenderMode.WorldSpace; });
             SceneManager.RegisterScene("EmptyScene", () => { });
             // The map editor, a tool of its own (`--scene MapEditor`): the manager with the gestures it takes.
             SceneManager.RegisterScene("MapEditor", () => { Camera("Main Camera"); Root("MapEditor", "MapEditorManager -m_EditorMap -m_Map",

@@ -14,8 +14,8 @@ namespace Game.Tests
             using (var run = new GameRun()) return run.ToIsland().Persistent;
         });
 
-        // Copies the save of a first boot, then writes the chef level, coins, diamonds and the map 1 levels passed
-        // (1-01 to 1-lastLevel) into it, and, dressed, the red apron, the ponytail and the chef hat owned and worn;
+        // Copies the save of a first boot, then writes the chef level, coins, diamonds, the level tutorials seen and the
+        // map 1 levels passed (1-01 to 1-lastLevel) into it, and, dressed, the red apron, the ponytail and the chef hat owned and worn;
         // the next run starts from there.
         static string Save(int lastLevel, int lv = 1, int coins = 0, int diamonds = 0, bool dressed = false)
         {
@@ -27,6 +27,7 @@ namespace Game.Tests
             currency["_lv"] = lv;
             currency["_coins"] = coins;
             currency["_diamonds"] = diamonds;
+            save["guide"]["_steps"] = new JsonArray(91, 96);
             var levels = new JsonArray();
             for (int id = 101; id <= lastLevel; id++) levels.Add(new JsonObject { ["_id"] = id, ["_times"] = 1, ["_star"] = 1 });
             save["mapProxy"]["_maps"][0]["_levs"] = levels;

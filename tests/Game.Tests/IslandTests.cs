@@ -14,12 +14,12 @@ namespace Game.Tests
     {
         static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
-        // A save from a first start whose intro guide is done, changed by edit before the next start.
+        // A save from a first start whose tutorials are done, changed by edit before the next start.
         static string Save(Action<JsonNode> edit)
         {
             string folder;
             using (var run = new GameRun()) { run.Do("wait 5", "quit"); folder = run.Persistent; }
-            Edit(folder, save => { save["guide"]["_steps"] = new JsonArray(90); edit(save); });
+            Edit(folder, save => { save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96); edit(save); });
             return folder;
         }
 

@@ -54,7 +54,7 @@ namespace Game.Tests
         // Levels 101-104 played (gifts taken) and their guides done, so that the ads the adconfig table keeps from new players may show.
         static void Veteran(JObject save)
         {
-            save["guide"]["_steps"] = new JArray(90, 92);
+            save["guide"]["_steps"] = new JArray(90, 91, 92, 93, 94, 95, 96);
             save["mapProxy"]["_maps"][0]["_levs"] = new JArray(new[] { 101, 102, 103, 104 }.Select(id => new JObject { ["_id"] = id, ["_star"] = 3, ["_times"] = 1, ["_gift"] = 1 }));
         }
 
@@ -260,7 +260,9 @@ namespace Game.Tests
         [Fact]
         public void AnInterstitialShowsOnReturnFromTheBackgroundAsOftenAsTheTableAllows()
         {
-            using (var run = new GameRun(Save(Veteran), settings: AdsFill))
+            // The enter-game interstitial is used up for today, so that the island's entry shows none.
+            long tomorrow = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600;
+            using (var run = new GameRun(Save(s => { Veteran(s); s["ad"]["_adCount"] = new JArray(new JObject { ["_id"] = 1, ["_time"] = 2 }); s["ad"]["_adResetTime"] = tomorrow; }), settings: AdsFill))
             {
                 run.ToIsland().Do("pause", "resume", "wait 1");
                 Assert.Contains("IronSource.Agent.InterstitialAdShowSucceededEvent", run.Log);
@@ -275,7 +277,7 @@ namespace Game.Tests
         public void TheDaysInterstitialsStopAtThePlacesLimitAndCountAgainTheNextDay()
         {
             long tomorrow = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600;
-            string folder = Save(s => { Veteran(s); s["ad"]["_adCount"] = new JArray(new JObject { ["_id"] = 0, ["_time"] = 3 }); s["ad"]["_adResetTime"] = tomorrow; });
+            string folder = Save(s => { Veteran(s); s["ad"]["_adCount"] = new JArray(new JObject { ["_id"] = 0, ["_time"] = 3 }, new JObject { ["_id"] = 1, ["_time"] = 2 }); s["ad"]["_adResetTime"] = tomorrow; });
             using (var run = new GameRun(folder, settings: AdsFill))
             {
                 run.ToIsland().Do("pause", "resume", "wait 1");

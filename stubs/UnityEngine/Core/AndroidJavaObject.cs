@@ -8,8 +8,8 @@
 // service's unprocessed URL request) is the GAME_LAUNCH_URL setting, handed over once. The OS service's locale has
 // the region of GAME_REGION (default US); its privacy (GDPR) dialog is written to the log and answered as GAME_GDPR
 // says ("agree", or "close" to shut it unanswered; unset, it stays open); the local notifications it schedules are
-// kept in Notifications and logged, and clearing them empties it. Every other call does nothing, and a call for a
-// value answers empty.
+// kept in Notifications and logged, and clearing them empties it. The device is model "Headless", with the host's
+// OS and memory. Every other call does nothing, and a call for a value answers empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +44,9 @@ namespace UnityEngine
                 return (T)(object)string.Join("|", s_JavaPlugins.Where(p => p.services.Contains((int)args[0])).Select(p => p.id + "|" + p.cls + "|1.0"));
             if (methodName == kPayCaller || methodName == kOSCaller) return (T)(object)new AndroidJavaObject(methodName);
             if (methodName == "getLocale") return (T)(object)new JObject { ["region"] = Environment.GetEnvironmentVariable("GAME_REGION") ?? "US" }.ToString(Newtonsoft.Json.Formatting.None);
+            if (methodName == "getDeviceModel") return (T)(object)"Headless";
+            if (methodName == "getOSVersion") return (T)(object)System.Runtime.InteropServices.RuntimeInformation.OSDescription;
+            if (methodName == "getTotalRAMInBytes") return (T)(object)GC.GetGCMemoryInfo().TotalAvailableMemoryBytes;
             if (methodName == "getUnprocessedURLRequest") { string url = s_LaunchUrl ?? ""; s_LaunchUrl = null; return (T)(object)url; }
             return Empty<T>();
         }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI's controls: Selectable, Button, Toggle, Slider and InputField. State holders whose
-// events fire as in Unity; Button.Press() is the host's finger on the button.
+// events fire as in Unity; Button.Press() is the host's finger on the button, InputField.onEndEdit the end of typing.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -66,8 +66,17 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = "";
 
-        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public string text
+        {
+            get { return m_Text; }
+            set { if (m_Text == (value ?? "")) return; m_Text = value ?? ""; onValueChanged.Invoke(m_Text); }
+        }
     }
 }

@@ -1,0 +1,306 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Step 8: a level played from the island: customers, cooking, serving, the end, the pause window.
+    public class LevelTests
+    {
+        // Runs half seconds until the screen matches, as a player watches it; fails with the screen after the limit.
+        static string Until(GameRun run, string pattern, double seconds = 30)
+        {
+            for (double t = 0; ; t += 0.5)
+            {
+                string screen = run.Screen();
+                if (Regex.IsMatch(screen, pattern)) return screen;
+                if (t >= seconds) throw new Xunit.Sdk.XunitException("no " + pattern + " after " + seconds + " s:\n" + screen + "\nLog:\n" + run.Log.Substring(Math.Max(0, run.Log.Length - 3000)));
+                run.Do("wait 0.5");
+            }
+        }
+
+        // From the island to level N of the burger shop through its begin window, until the goal has gone.
+        static GameRun Play(GameRun run, int level)
+        {
+            run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item" + level, "wait 2", "touch Start");
+            Until(run, "goal\\(Clone\\)");
+            Until(run, "OrderFrame", 20);
+            return run;
+        }
+
+        static int Score(GameRun run) { return int.Parse(Regex.Match(run.Screen(), "Score slider=[\\d.]+\\n(?:\\s+Fill\\n)(?:\\s+Star\\d\\n)+\\s+Text text=\"(\\d+)\"").Groups[1].Value); }
+
+        const string BurgerOnBoard = "burger_board\\(Clone\\)\\n\\s+level1\\n\\s+food1\\n\\s+food_4";
+        const string WaiterHolds = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+food_";
+        const string WaiterEmpty = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right";
+
+        // A burger from the grill through the board into the waiter's hands, then to the customer.
+        static void Serve(GameRun run, string customer)
+        {
+            run.Do("touch grill(Clone)");
+            Until(run, BurgerOnBoard);
+            Deliver(run, customer);
+        }
+
+        // The burger on the board taken by the waiter to the customer (once it sits).
+        static void Deliver(GameRun run, string customer)
+        {
+            run.Do("touch burger_board(Clone)");
+            Until(run, WaiterHolds);
+            for (int i = 0; i < 10 && !Regex.IsMatch(run.Screen(), WaiterEmpty); i++) run.Do("touch " + customer + "(Clone)", "wait 3");
+            Until(run, WaiterEmpty, 1);
+        }
+
+        // A save that has passed the burger shop's levels up to the one given (and seen their guides), with the diamonds given.
+        static string SaveAt(int passed, int diamonds)
+        {
+            string folder;
+            using (var run = new GameRun()) { run.ToIsland(); folder = run.Persistent; }
+            string path = Path.Combine(folder, "storage.json");
+            JsonNode save = JsonNode.Parse(File.ReadAllText(path));
+            var levels = new JsonArray();
+            for (int id = 101; id <= passed; id++) levels.Add(new JsonObject { ["_star"] = 3, ["_gift"] = 0, ["_times"] = 1, ["_scores"] = 300, ["_id"] = id });
+            save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_newId"] = new JsonArray(), ["_owned"] = 1, ["_foods"] = new JsonArray(),
+                ["_contents"] = new JsonArray(), ["_levs"] = levels, ["_mapId"] = 1 });
+            save["currency"]["_diamonds"] = diamonds;
+            save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96);
+            File.WriteAllText(path, save.ToJsonString());
+            return folder;
+        }
+
+        static JsonNode Saved(GameRun run) { return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json"))); }
+
+        [Fact]
+        public void EnteringALevelSpendsEnergyLaysOutTheKitchenShowsTheGoalThenCustomersCome()
+        {
+            using (var run = new GameRun(SaveAt(100, 0)))
+            {
+                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
+                string goal = Until(run, "goal\\(Clone\\)");
+                Assert.Matches("Customers\\n\\s+Value text=\"3\"\\n\\s+Coins\\n\\s+Value text=\"Earn 37 coins\"", goal);
+                Assert.Matches("CookPanel\\n\\s+grill\\(Clone\\)\\n\\s+level1", goal);
+                Assert.Matches("cola_machine\\(Clone\\)\\n\\s+locked", goal);
+                Assert.Matches("diamond_counter\\(Clone\\)\\n\\s+locked", goal);
+                Assert.Contains("waitress(Clone)", goal);
+                string play = Until(run, "OrderFrame");
+                Assert.Contains(run.Log.Split('\n'), l => l.Contains("\"itemChangeReason\":\"play_level\"") && l.Contains("\"delta\":-1") && l.Contains("\"item\":\"Energy\""));
+                Assert.DoesNotContain("goal(Clone)", play);
+                Assert.Matches("main_left\\(Clone\\)\\(Clone\\)\\n\\s+Customers\\n\\s+Text text=\"[0-2]\"", play);
+            }
+        }
+
+        [Fact]
+        public void ChosenBoostersPlayTheirEffectsThenSpeedTheWaiterKeepFoodFromBurningAndRaiseTips()
+        {
+            using (var run = new GameRun(SaveAt(104, 0)))
+            {
+                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item5", "wait 2",
+                    "touch Boosters/SuperCooker", "touch Boosters/MagicShoes", "touch Boosters/Tip", "touch Start");
+                string effects = Until(run, "buff_move_effect");
+                Assert.Contains("buff_notburn_effect(Clone)", effects);
+                Assert.Equal(4, Regex.Matches(effects, "buff_tip_effect\\(Clone\\)").Count);
+                Assert.Contains("waiter's speed = 5.2", run.Log);
+                Until(run, "OrderFrame");
+                Assert.DoesNotContain("buff_", run.Screen());
+                run.Do("touch grill(Clone)");
+                Until(run, BurgerOnBoard);
+                run.Do("wait 12");
+                Assert.DoesNotContain("main_slider", run.Screen());
+                Deliver(run, "grandpa");
+                Until(run, "PayFrame", 20);
+                Assert.Contains("props:0.2]", run.Log);
+                Assert.DoesNotContain("TargetMask", run.Screen());
+            }
+        }
+
+        [Fact]
+        public void CustomersComeOneByOneToTheirSeatsOrderAndLosePatience()
+        {
+            using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
+            {
+                string first = Until(run, "OrderFrame[^\\n]*\\n\\s+Food1\\n\\s+food_4\\n\\s+burger_order");
+                double before = double.Parse(Regex.Match(first, "Patience slider=([\\d.]+)").Groups[1].Value);
+                string all = Until(run, "(OrderFrame(.|\\n)*){3}");
+                Assert.Contains("Customers\n        Text text=\"0\"", all);
+                foreach (string c in new[] { "boy", "girl", "grandpa" }) Assert.Contains(c + "(Clone)", all);
+                string later = Until(run, "Patience slider=[\\d.]+\\n\\s+Upset");
+                Assert.True(double.Parse(Regex.Match(later, "Patience slider=([\\d.]+)").Groups[1].Value) < before);
+            }
+        }
+
+        [Fact]
+        public void TheGrillHandsItsPattyToTheBoardTheBurgerBurnsIfLeftAndTheBinTakesIt()
+        {
+            using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
+            {
+                run.Do("touch grill(Clone)");
+                Assert.Matches("main_slider\\(Clone\\) slider=0\\.\\d+", Until(run, "main_slider"));
+                string done = Until(run, BurgerOnBoard);
+                Assert.Matches("grill\\(Clone\\)\\n\\s+level1\\n\\s+food1\\n\\s+progress", done);
+                run.Do("wait 9");
+                Assert.Contains("snd_CookBurnt", run.Screen());
+                run.Do("touch burger_board(Clone)");
+                Until(run, WaiterHolds);
+                run.Do("touch boy(Clone)", "wait 6");
+                string refused = run.Screen();
+                Assert.Matches(WaiterHolds, refused);
+                Assert.Matches("OrderFrame[^\\n]*\\n\\s+Food1\\n\\s+food_4", refused);
+                run.Do("touch bin(Clone)");
+                Until(run, WaiterEmpty, 10);
+            }
+        }
+
+        [Fact]
+        public void AServedCustomerEatsPaysTheBillWithATipAndLeavesHappy()
+        {
+            using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
+            {
+                Serve(run, "boy");
+                Assert.Matches("boy\\(Clone\\)\\n\\s+left\\n\\s+right\\n\\s+food_4", run.Screen());
+                string bill = Until(run, "PayFrame");
+                Assert.Matches("PayFrame\\(Clone\\)\\(Clone\\) \\[button\\]\\n\\s+Little\\n\\s+Tip", bill);
+                Until(run, "guest_disappear_succesfull");
+                run.Do("wait 4");
+                int first = Score(run);
+                Assert.InRange(first, 21, 40);
+                Assert.Contains("per_ordercoin:[total:" + first + " dish:20", run.Log);
+            }
+        }
+
+        [Fact]
+        public void AWonLevelSavesItsStarsCoinsAndExpAndTheIslandShowsThemWithTheNextLevelOpen()
+        {
+            using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
+            {
+                foreach (string c in new[] { "boy", "girl", "grandpa" }) Serve(run, c);
+                string end = Until(run, "more_quest|level_successful", 40);
+                if (end.Contains("more_quest")) { run.Do("touch Close"); end = Until(run, "level_successful", 20); }
+                int stars = Regex.Matches(Regex.Match(end, "Stars(\\n\\s{8,}Star\\d)*").Value, "Star\\d").Count;
+                Assert.InRange(stars, 1, 3);
+                int score = int.Parse(Regex.Match(end, "Score text=\"(\\d+)\"").Groups[1].Value);
+                int coins = int.Parse(Regex.Match(end, "Coins text=\"(\\d+)\"").Groups[1].Value);
+                Assert.Equal(score + new[] { 20, 60, 120 }[stars - 1], coins);
+                run.Do("touch Close", "wait 10");
+                Assert.Matches("Coin\\n\\s+Count text=\"" + coins + "\"", run.Screen());
+                run.Do("touch Restaurant1(Clone)", "wait 2");
+                string list = run.Screen();
+                Assert.Matches("Item1 \\[button\\]\\n\\s+Complete\\n(\\s+Star\\d\\n){" + stars + "}", list);
+                Assert.Matches("Item2 \\[button\\]\\n\\s+Unlock", list);
+                JsonNode save = Saved(run);
+                Assert.Equal(stars, (int)save["mapProxy"]["_maps"][0]["_levs"][0]["_star"]);
+                Assert.Equal(coins, (int)save["currency"]["_coins"]);
+                Assert.True((int)save["currency"]["_exp"] > 0);
+            }
+        }
+
+        [Fact]
+        public void ALevelLostByUnhappyCustomersShowsTheFailWindowAndRetryPlaysItAgain()
+        {
+            using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
+            {
+                Until(run, "guest_disappear_fail", 60);
+                string fail = Until(run, "level_fail", 60);
+                Assert.Contains("Title text=\"Level 1-1\"", fail);
+                Assert.Matches("Score text=\"0\"\\n\\s+Target\\n\\s+Text text=\"Earn 37 coins\"", fail);
+                run.Do("touch Retry");
+                Until(run, "goal\\(Clone\\)");
+                Until(run, "OrderFrame", 20);
+            }
+        }
+
+        [Fact]
+        public void ThePauseWindowStopsTheLevelResumesItRestartsItAfreshAndLeavesIt()
+        {
+            using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
+            {
+                run.Do("touch Pause", "wait 1");
+                string paused = run.Screen();
+                Assert.Contains("PausedFrame_stop(Clone)", paused);
+                string patience = Regex.Match(paused, "Patience slider=[\\d.]+").Value;
+                run.Do("wait 5");
+                Assert.Contains(patience, run.Screen());
+                run.Do("touch Resume", "wait 2");
+                Assert.DoesNotContain("PausedFrame_stop", run.Screen());
+                Assert.DoesNotContain(patience, run.Screen());
+                run.Do("touch grill(Clone)");
+                Until(run, BurgerOnBoard);
+                run.Do("touch Pause", "wait 1", "touch Restart", "wait 2", "touch Start");
+                string again = Until(run, "goal\\(Clone\\)");
+                Assert.Matches("Customers\\n\\s+Text text=\"3\"", again);
+                Assert.DoesNotMatch(BurgerOnBoard, again);
+                Assert.DoesNotContain("OrderFrame", again);
+                Until(run, "OrderFrame", 20);
+                run.Do("touch Pause", "wait 1", "touch Leave", "wait 1", "touch Button0", "wait 10");
+                Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"3\"", run.Screen());
+                Assert.Contains("island_scene(Clone)", run.Screen());
+            }
+        }
+        [Fact]
+        public void NearAStarAtTheEndMoreCustomersCanBeBoughtForDiamonds()
+        {
+            using (var run = Play(new GameRun(SaveAt(100, 20)).ToIsland(), 1))
+            {
+                Serve(run, "boy");
+                string extra = Until(run, "more_quest", 90);
+                Assert.Matches("Tip text=\"\\+ 3 customers\"", extra);
+                Assert.Matches("Buy \\[button\\]\\n\\s+Cost text=\"8\"", extra);
+                run.Do("touch Buy");
+                string more = Until(run, "Customers\\n\\s+Text text=\"[0-2]\"", 20);
+                Assert.DoesNotContain("more_quest", more);
+                Until(run, "OrderFrame", 20);
+                run.Do("touch Pause", "wait 1", "touch Leave", "wait 1", "touch Button0", "wait 10");
+                Assert.Matches("Diamond \\[button\\]\\n\\s+Count text=\"12\"", run.Screen());
+            }
+        }
+    
+        [Fact]
+        public void DiamondFoodFillsEveryCustomersPatienceAndOneMoreCanBeBoughtMidLevel()
+        {
+            using (var run = Play(new GameRun(SaveAt(102, 20)).ToIsland(), 3))
+            {
+                Until(run, "(OrderFrame(.|\\n)*){2}");
+                run.Do("touch diamond_counter(Clone)");
+                string full = Until(run, "happy_effect");
+                Assert.Matches("main_number\\(Clone\\)\\n\\s+Text text=\"1\"", full);
+                Assert.Matches("Patience slider=1\\n\\s+Happy", full);
+                run.Do("touch diamond_counter(Clone)", "wait 5", "touch diamond_counter(Clone)");
+                string buy = Until(run, "store/Prefabs/Buy_buff", 10);
+                Assert.Matches("Buy \\[button\\]\\n\\s+Diamond\\n\\s+Price text=\"5\"", buy);
+                string time = Regex.Match(buy, "Time slider=[\\d.]+").Value;
+                run.Do("wait 3");
+                Assert.Contains(time, run.Screen());
+                run.Do("touch Buy", "wait 1", "touch Button0", "wait 1");
+                Assert.Matches("main_number\\(Clone\\)\\n\\s+Text text=\"1\"", run.Screen());
+                run.Do("wait 2");
+                Assert.DoesNotContain(time, run.Screen());
+            }
+        }
+
+        [Fact]
+        public void AnUnhappyCustomerFailsTheAllHappyTargetWhichIsShownBeforeTheFailWindow()
+        {
+            using (var run = Play(new GameRun(SaveAt(102, 0)).ToIsland(), 3))
+            {
+                Assert.Matches("Target\\n\\s+Text text=\"Keep every customer happy\"", run.Screen());
+                string mask = Until(run, "TargetMask", 60);
+                Assert.Matches("TargetMask\\(Clone\\)\\n\\s+Text text=\"[^\"]+\"", mask);
+                string fail = Until(run, "level_fail", 30);
+                Assert.Matches("Target\\n\\s+Text text=\"Keep every customer happy\"", fail);
+            }
+        }
+
+        [Fact]
+        public void ATimeLevelEndsWhenItsClockRunsOutRedInTheLastSeconds()
+        {
+            using (var run = Play(new GameRun(SaveAt(101, 0)).ToIsland(), 2))
+            {
+                Assert.Matches("Time slider=[\\d.]+\\n\\s+Text text=\"00:5\\d\"", run.Screen());
+                Until(run, "RedText text=\"00:0\\d\"", 60);
+                string end = Until(run, "level_fail", 40);
+                Assert.Contains("Title text=\"Level 1-2\"", end);
+            }
+        }
+    }
+}

@@ -1,0 +1,291 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Step 5: Facebook (bind, invite, share), the gift box, and the phone's services (GDPR, notifications, Adjust).
+    public class SocialTests
+    {
+        static readonly HttpClient s_Http = new HttpClient();
+
+        // The game-server stand-in on a free port; the settings play online against it as the Facebook user given.
+        sealed class Online : IDisposable
+        {
+            readonly string m_Data = Directory.CreateTempSubdirectory("server-").FullName;
+            readonly GameServer.Server m_Server;
+            public Online() { m_Server = GameServer.Server.Start(0, m_Data, Path.Combine(m_Data, "cdn")); }
+            string Url { get { return "http://127.0.0.1:" + m_Server.Port; } }
+            public Dictionary<string, string> As(string user, string friends = "")
+            {
+                return new Dictionary<string, string> { { "GAME_NETWORK", "wifi" }, { "GAME_SERVER", Url }, { "GAME_FB_USER", user }, { "GAME_FB_FRIENDS", friends } };
+            }
+            public void Gift(string json) { s_Http.PostAsync(Url + "/admin/gift", new StringContent(json)).Result.EnsureSuccessStatusCode(); }
+            public JObject Store { get { return JObject.Parse(s_Http.GetStringAsync(Url + "/admin/store").Result); } }
+            public void Dispose() { m_Server.Stop(); }
+        }
+
+        // A first start that connects Facebook from the login screen, then the save changed by edit (intro guide seen,
+        // the bind reward taken).
+        static string Connected(Dictionary<string, string> settings, Action<JObject> edit = null)
+        {
+            string folder;
+            using (var run = new GameRun(settings: settings))
+            {
+                run.Do("wait 5", "touch Facebook", "wait 8");
+                folder = run.Persistent;
+            }
+            return Edit(folder, s => { s["guide"]["_steps"] = new JArray(90, 92); s["fbbind"]["_reward"] = 1; edit?.Invoke(s); });
+        }
+
+        static string Edit(string folder, Action<JObject> edit)
+        {
+            string path = Path.Combine(folder, "storage.json");
+            JObject save = JObject.Parse(File.ReadAllText(path));
+            edit(save);
+            File.WriteAllText(path, save.ToString());
+            return folder;
+        }
+
+        static JObject Stored(GameRun run, string file = "storage.json") { return JObject.Parse(File.ReadAllText(Path.Combine(run.Persistent, file))); }
+
+        static object Field(GameRun run, string assembly, string type, string field)
+        {
+            var context = (AssemblyLoadContext)typeof(GameRun).GetField("m_Context", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run);
+            return context.Assemblies.First(a => a.GetName().Name == assembly).GetType(type).GetField(field).GetValue(null);
+        }
+
+        // Settings read by the OS stand-in, for the runs inside.
+        static void WithPhone(string region, string gdpr, Action body)
+        {
+            Environment.SetEnvironmentVariable("GAME_REGION", region);
+            Environment.SetEnvironmentVariable("GAME_GDPR", gdpr);
+            try { body(); }
+            finally { Environment.SetEnvironmentVariable("GAME_REGION", null); Environment.SetEnvironmentVariable("GAME_GDPR", null); }
+        }
+
+        // An energy gift from Bob and a help request from Carol, both to Alice.
+        static void Gifts(Online server)
+        {
+            server.Gift("{\"from\":\"fb2\",\"to\":\"fb1\",\"type\":0,\"status\":0,\"name\":\"Bob\"}");
+            server.Gift("{\"from\":\"fb3\",\"to\":\"fb1\",\"type\":0,\"status\":2,\"ask\":true,\"name\":\"Carol\"}");
+        }
+
+        static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
+
+        [Fact]
+        public void FacebookConnectsFromTheLoginScreenAndFromTheSettingsThroughTheServersBindAndTheFriendButtonInvites()
+        {
+            using (var server = new Online())
+            {
+                using (var run = new GameRun(settings: server.As("fb1:Alice")))
+                {
+                    run.Do("wait 5", "touch Facebook", "wait 8");
+                    Assert.Contains("Social Bind: success, begin login.", run.Log);
+                    Assert.Contains("top_ui(Clone)", run.Screen());
+                    Assert.Equal(("fb1", "Alice"), ((string)Stored(run)["basic"]["_fbId"], (string)Stored(run)["basic"]["_fbName"]));
+                    run.Do("touch Friend", "wait 1");
+                    Assert.Matches("Facebook/Prefabs/invite_friends\\n\\s+Close \\[button\\]", run.Screen());
+                    run.Do("touch invite_friends/Close", "wait 1");
+                    Assert.DoesNotContain("invite_friends", run.Screen());
+                }
+                using (var run = new GameRun(settings: server.As("fb2:Bob")))
+                {
+                    run.ToIsland().Do("touch Setting", "wait 1");
+                    Assert.Matches("ContactUs \\[button\\]\\n\\s+Facebook \\[button\\]", run.Screen());
+                    run.Do("touch Native/Facebook", "wait 10");
+                    Assert.Contains("Social Bind: success, begin login.", run.Log);
+                    Assert.Equal("fb2", (string)Stored(run)["basic"]["_fbId"]);
+                    run.Do("touch Setting", "wait 1");
+                    Assert.Matches("ContactUs \\[button\\]\\n\\s+Connected", run.Screen());
+                }
+                Assert.Equal(new[] { "fb1", "fb2" }, server.Store["players"].Children<JProperty>().Select(p => (string)p.Value["fbId"]));
+            }
+        }
+
+        [Fact]
+        public void AfterAChefLevelUpTheTickedShareBoxPostsToFacebook()
+        {
+            using (var server = new Online())
+            {
+                var online = server.As("fb1:Alice");
+                string folder = Connected(online, s =>
+                {
+                    s["currency"]["_exp"] = 45;
+                    s["task"]["_taskId"] = new JArray(1, 3, 5);
+                    s["task"]["_taskProgress"] = new JArray(500, 0, 0);
+                    s["mapProxy"]["_maps"][0]["_levs"] = new JArray(new[] { 101, 102, 103 }.Select(id => new JObject { ["_id"] = id, ["_star"] = 3, ["_times"] = 1, ["_gift"] = 1 }));
+                });
+                using (var run = new GameRun(folder, settings: online))
+                {
+                    run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
+                    Assert.Matches("level_up\\n\\s+Level text=\"2\"(\\n.*)+\\n\\s+Share \\[button\\]\\n\\s+Check", run.Screen());
+                    run.Do("touch Ok", "wait 2");
+                    Assert.Matches("Facebook: POST /me/feed message=[^\\n]+ link=https://\\S+/share0[1-5].html", run.Log);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheGiftBoxListsFriendsGiftsAndHelpRequestsAcceptsThemAndSendsEnergyBackOnClose()
+        {
+            using (var server = new Online())
+            {
+                var online = server.As("fb1:Alice", "fb2:Bob,fb3:Carol");
+                string folder = Connected(online, s => { s["currency"]["_energies"] = 3; s["currency"]["_energyTime"] = Now; });
+                Gifts(server);
+                using (var run = new GameRun(folder, settings: online))
+                {
+                    run.ToIsland().Do("touch MailBox", "wait 2");
+                    Assert.Matches("items\\(Clone\\)\\n\\s+Head\\n\\s+Name text=\"Bob\"\\n\\s+Lv text=\"\"\\n\\s+Desc text=\"A friend sent you energy.\"\\n\\s+Energy\\n\\s+Reward text=\"1\"\\n\\s+Accept \\[button\\]\\n\\s+Label text=\"Accept and send\"\\n"
+                        + "\\s+items\\(Clone\\)\\n\\s+Head\\n\\s+Name text=\"Carol\"\\n\\s+Lv text=\"\"\\n\\s+Desc text=\"A friend needs your help.\"\\n\\s+Accept \\[button\\]\\n\\s+Label text=\"Help\"", run.Screen());
+                    run.Do("touch Accept", "wait 2");
+                    Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"4\"", run.Screen());
+                    run.Do("touch Accept", "wait 2", "touch inbox/Close", "wait 3");
+                    Assert.DoesNotContain("inbox", run.Screen());
+                    Assert.Contains("SendMessageToFriends ----> finish, error:, errorcode:0, result:{\"request\":\"request-1\",\"to\":\"fb2\"}", run.Log);
+                    Assert.Equal(1, (int)Stored(run)["gift"]["_recC"]);
+                }
+                var gifts = server.Store["gifts"].Select(g => ((string)g["from"], (string)g["to"], (int)g["status"], (bool)g["ask"]));
+                Assert.Equal(new[] { ("fb2", "fb1", 1, false), ("fb3", "fb1", 1, true), ("fb1", "fb3", 0, true), ("fb1", "fb2", 0, false) }, gifts);
+            }
+        }
+
+        [Fact]
+        public void ThePrivacyDialogShowsAtTheLoginScreenWhereTheRegionAsksOnceAgreedAndTheEnergyNoticeIsSetOnPauseAndClearedOnReturn()
+        {
+            WithPhone("DE", "agree", () =>
+            {
+                string folder;
+                using (var run = new GameRun())
+                {
+                    run.Do("wait 5");
+                    Assert.Contains("[OS] GDPR dialog: Privacy: We use your data to run the game and show ads. Please read our privacy policy. [Privacy policy: https://www.example.com/privacy] [Agree]", run.Log);
+                    Assert.Equal(1, (int)Stored(run, "PlayerPrefs.json")["uidUID_key_gdpr"]);
+                    var tracked = ((IEnumerable)Field(run, "Plugins", "com.adjust.sdk.Adjust", "TrackedEvents")).Cast<object>().ToList();
+                    var social = tracked.Single(e => (string)e.GetType().GetField("eventToken").GetValue(e) == "adjust-social-login");
+                    Assert.Equal("DE", ((Dictionary<string, string>)social.GetType().GetField("callbackParameters").GetValue(social))["Region"]);
+                    run.Do("pause");
+                    var notices = (List<JObject>)Field(run, "UnityEngine", "UnityEngine.AndroidJavaObject", "Notifications");
+                    Assert.Equal(("Your energy is full! Come back and cook!", 300), ((string)notices.Single()["text"], (int)notices.Single()["timeFromNowInSeconds"]));
+                    run.Do("resume");
+                    Assert.Empty(notices);
+                    folder = run.Persistent;
+                }
+                using (var run = new GameRun(folder))
+                {
+                    run.Do("wait 5");
+                    Assert.DoesNotContain("GDPR dialog", run.Log);
+                }
+            });
+        }
+
+        [Fact]
+        public void AFacebookAccountWithItsOwnProgressIsUsedOnlyWhenChosenAndACancelLeavesTheSaveUnbound()
+        {
+            using (var server = new Online())
+            {
+                Connected(server.As("fb1:Alice"));
+                using (var run = new GameRun(settings: server.As("fb1:Alice")))
+                {
+                    run.Do("wait 5", "touch Facebook", "wait 3");
+                    Assert.Contains("Content text=\"This Facebook account already has progress. Use the Facebook progress?\"", run.Screen());
+                    run.Do("touch Button1", "wait 1");
+                    Assert.Contains("Content text=\"Facebook connection was cancelled.\"", run.Screen());
+                    Assert.Equal(JTokenType.Null, Stored(run)["basic"]["_fbId"].Type);
+                    run.Do("touch Button0", "touch Facebook", "wait 3", "touch Button0", "wait 8");
+                    Assert.Contains("top_ui(Clone)", run.Screen());
+                    Assert.Equal("fb1", (string)Stored(run)["basic"]["_fbId"]);
+                    Assert.EndsWith("Login: id=100001", Regex.Matches(run.Log, "Login: id=\\d+").Last().Value);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheShareBoxWaitsForItsOpeningLevelAndUntickedPostsNothingAndStaysUnticked()
+        {
+            using (var server = new Online())
+            {
+                var online = server.As("fb1:Alice");
+                Action<JObject, int> levelUpAfter = (s, passed) =>
+                {
+                    s["currency"]["_exp"] = 45;
+                    s["currency"]["_lv"] = 1;
+                    s["task"]["_taskId"] = new JArray(1, 3, 5);
+                    s["task"]["_taskProgress"] = new JArray(500, 0, 0);
+                    s["task"]["_tastReceived"] = new JArray(0, 0, 0);
+                    s["mapProxy"]["_maps"][0]["_levs"] = new JArray(Enumerable.Range(101, passed).Select(id => new JObject { ["_id"] = id, ["_star"] = 3, ["_times"] = 1, ["_gift"] = 1 }));
+                };
+                string folder = Connected(online, s => levelUpAfter(s, 2));
+                using (var run = new GameRun(folder, settings: online))
+                {
+                    run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
+                    Assert.Matches("level_up\\n\\s+Level text=\"2\"(\\n.*)+\\n\\s+Ok \\[button\\]\\n\\s+Guide", run.Screen());
+                }
+                using (var run = new GameRun(Edit(folder, s => levelUpAfter(s, 3)), settings: online))
+                {
+                    run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
+                    Assert.Matches("Share \\[button\\]\\n\\s+Check", run.Screen());
+                    run.Do("touch level_up/Share", "touch Ok", "wait 2");
+                    Assert.DoesNotContain("me/feed", run.Log);
+                    Assert.Equal("0", (string)Stored(run, "PlayerPrefs.json")["shareKey"]);
+                }
+                using (var run = new GameRun(Edit(folder, s => levelUpAfter(s, 3)), settings: online))
+                {
+                    run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
+                    Assert.Matches("Share \\[button\\]\\n\\s+Guide", run.Screen());
+                }
+            }
+        }
+
+        [Fact]
+        public void AFriendsEnergyIsRefusedWhenEnergyIsFullOrTheDaysLimitIsReachedAndTakenAgainTheNextDay()
+        {
+            using (var server = new Online())
+            {
+                var online = server.As("fb1:Alice", "fb2:Bob,fb3:Carol");
+                string folder = Connected(online);
+                Gifts(server);
+                long today = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                foreach (var (energies, received, at, message) in new[] { (5, 0, today, "Your energy is full."), (3, 5, today, "You can get 5 energy from friends a day."), (3, 5, today - 86400000L, null) })
+                    using (var run = new GameRun(Edit(folder, s => { s["currency"]["_energies"] = energies; s["currency"]["_energyTime"] = Now; s["gift"]["_recC"] = received; s["gift"]["_recDt"] = at; }), settings: online))
+                    {
+                        run.ToIsland().Do("touch MailBox", "wait 2", "touch Accept", "wait 2");
+                        string screen = run.Screen();
+                        Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"" + (message == null ? energies + 1 : energies) + "\"", screen);
+                        if (message != null) Assert.Contains("Content text=\"" + message + "\"", screen);
+                        Assert.Equal(message == null ? 1 : received, (int)Stored(run)["gift"]["_recC"]);
+                    }
+            }
+        }
+
+        [Fact]
+        public void ThePrivacyDialogIsNotAskedOutsideEuropeAndAskedAgainWhenClosedUnanswered()
+        {
+            using (var run = new GameRun())
+            {
+                run.Do("wait 5");
+                Assert.DoesNotContain("GDPR dialog", run.Log);
+            }
+            WithPhone("FR", "close", () =>
+            {
+                string folder;
+                using (var run = new GameRun()) { run.Do("wait 5"); folder = run.Persistent; }
+                using (var run = new GameRun(folder))
+                {
+                    run.Do("wait 5");
+                    Assert.Contains("[OS] GDPR dialog", run.Log);
+                    Assert.Null(Stored(run, "PlayerPrefs.json")["uidUID_key_gdpr"]);
+                }
+            });
+        }
+    }
+}
