@@ -13,53 +13,6 @@ namespace Game.Tests
     // Step 4: online against the game-server stand-in: login, save sync, hot update, reward letters, fan-page key.
     public class ServerTests
     {
-        // The server stand-in in-process on a free port, with its own data and CDN folders.
-        sealed class TestServer : IDisposable
-        {
-            static readonly HttpClient s_Http = new HttpClient();
-            public readonly string Data = Directory.CreateTempSubdirectory("server-").FullName;
-            public readonly GameServer.Server Server;
-            public string Url { get { return "http://127.0.0.1:" + Server.Port; } }
-            public string Cdn { get { return Path.Combine(Data, "cdn", "android", "1.0.0"); } }
-            public TestServer() { Server = GameServer.Server.Start(0, Data, Path.Combine(Data, "cdn")); }
-
-            public Dictionary<string, string> Settings { get { return new Dictionary<string, string> { { "GAME_NETWORK", "wifi" }, { "GAME_SERVER", Url } }; } }
-            public void Admin(string path, string json) { s_Http.PostAsync(Url + "/admin/" + path, new StringContent(json)).Result.EnsureSuccessStatusCode(); }
-            public JsonNode Store { get { return JsonNode.Parse(s_Http.GetStringAsync(Url + "/admin/store").Result); } }
-            public JsonNode Player { get { return Store["players"].AsObject().First().Value; } }
-            public string Log { get { string f = Path.Combine(Data, "log.jsonl"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
-
-            // Puts the installed bundle of a group (changed by edit) on the CDN as version ver, listed with its
-            // hash and size (or the hash given); the CDN's version list names ver and the groups put there.
-            public void Publish(string ver, string group, Action<string> edit = null, string hash = null)
-            {
-                string dir = Path.Combine(Cdn, ver, group, group + ".bdl");
-                CopyDir(Path.Combine(Root, "Assets", "StreamingAssets", group, group + ".bdl"), dir);
-                edit?.Invoke(dir);
-                byte[] zip = s_Http.GetByteArrayAsync(Url + "/cdn/android/1.0.0/" + ver + "/" + group + "/" + group + ".bdl").Result;
-                Directory.CreateDirectory(Path.Combine(Cdn, ver, "ver"));
-                File.WriteAllText(Path.Combine(Cdn, ver, "ver", group + ".ver.txt"),
-                    "Ver:" + ver + "|FileCount:1\n" + group + ".bdl|" + (hash ?? Convert.ToBase64String(SHA1.HashData(zip))) + "|" + zip.Length + "|0\n");
-                string all = Path.Combine(Cdn, "ver", "all.ver.txt");
-                Directory.CreateDirectory(Path.GetDirectoryName(all));
-                List<string> groups = File.Exists(all) ? File.ReadAllLines(all).Skip(1).ToList() : new List<string>();
-                File.WriteAllLines(all, new[] { "Ver:" + ver }.Concat(groups.Contains(group) ? groups : groups.Append(group)));
-            }
-
-            public void Dispose() { Server.Stop(); }
-        }
-
-        static readonly string Root = FindRoot(AppContext.BaseDirectory);
-        static string FindRoot(string dir) { return Directory.Exists(Path.Combine(dir, "Assets", "StreamingAssets")) ? dir : FindRoot(Path.GetDirectoryName(dir)); }
-        static void CopyDir(string from, string to)
-        {
-            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(to, Path.GetRelativePath(from, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(f, target, true);
-            }
-        }
         static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
         static string Save(GameRun run) { return File.ReadAllText(Path.Combine(run.Persistent, "storage.json")); }
         static void EditSave(string folder, params (string pattern, string value)[] edits)
@@ -76,7 +29,7 @@ namespace Game.Tests
             using (var server = new TestServer())
             {
                 string folder;
-                using (var run = new GameRun(settings: server.Settings))
+                using (var run = new GameRun(settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     Assert.Contains("create new storage", run.Log);
@@ -91,7 +44,7 @@ namespace Game.Tests
 
                 // The same device without its save: the server's profile comes back.
                 File.Delete(Path.Combine(folder, "storage.json"));
-                using (var run = new GameRun(folder, settings: server.Settings))
+                using (var run = new GameRun(folder, settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     Assert.DoesNotContain("create new storage", run.Log);
@@ -108,13 +61,13 @@ namespace Game.Tests
             using (var server = new TestServer())
             {
                 string folder;
-                using (var run = new GameRun(settings: server.Settings))
+                using (var run = new GameRun(settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     folder = run.Persistent;
                 }
                 EditSave(folder, ("\"_coins\":\\d+", "\"_coins\":1234"), ("\"_updatingPath\":\\[[^\\]]*\\]", "\"_updatingPath\":[5]"));
-                using (var run = new GameRun(folder, settings: server.Settings))
+                using (var run = new GameRun(folder, settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     string screen = run.Screen();
@@ -129,7 +82,7 @@ namespace Game.Tests
 
                 // Apart again: this time the server's is chosen, and the device takes it.
                 EditSave(folder, ("\"_coins\":\\d+", "\"_coins\":99"), ("\"_updatingPath\":\\[[^\\]]*\\]", "\"_updatingPath\":[7]"));
-                using (var run = new GameRun(folder, settings: server.Settings))
+                using (var run = new GameRun(folder, settings: server.Settings()))
                 {
                     run.Do("wait 5", "touch Server", "wait 3");
                     Assert.Contains("\"_coins\":1234", Save(run));
@@ -141,7 +94,7 @@ namespace Game.Tests
         public void TheSaveGoesUpWholeThenItsChangedPartsOnThePeriodAndOnReturnFromTheBackgroundAndTheHeartbeatRuns()
         {
             using (var server = new TestServer())
-            using (var run = new GameRun(settings: server.Settings))
+            using (var run = new GameRun(settings: server.Settings()))
             {
                 run.ToIsland();
                 Assert.Contains("POST /game/profile/update 200", run.Log);
@@ -165,7 +118,7 @@ namespace Game.Tests
         public void AnExpiredTokenLogsInAgainAndLosingTheServerTurnsTheGameOfflineOnTheWifiIcon()
         {
             using (var server = new TestServer())
-            using (var run = new GameRun(settings: server.Settings))
+            using (var run = new GameRun(settings: server.Settings()))
             {
                 run.ToIsland();
                 Assert.Matches("Wifi\\n\\s+On\\n", run.Screen());
@@ -198,7 +151,7 @@ namespace Game.Tests
             {
                 server.Publish("1.0.1", "ui_login", dir => File.AppendAllText(Path.Combine(dir, "login", "Prefabs", "login.prefab"), "  HotUpdated\n"));
                 server.Publish("1.0.1", "map1");
-                using (var run = new GameRun(settings: server.Settings))
+                using (var run = new GameRun(settings: server.Settings()))
                 {
                     var bar = new List<string>();
                     for (int i = 0; i < 150 && !run.Screen().Contains("login(Clone)"); i++)
@@ -230,7 +183,7 @@ namespace Game.Tests
                 server.Admin("reward", "{\"playerId\":100001,\"content\":{\"coin\":50},\"info\":{\"title\":\"Sorry\",\"message\":\"For the outage\"}}");
                 server.Admin("reward", "{\"playerId\":100001,\"content\":{\"diamond\":7}}");
                 server.Admin("reward", "{\"playerId\":100001,\"content\":{\"energy\":-3600}}");
-                using (var run = new GameRun(settings: server.Settings))
+                using (var run = new GameRun(settings: server.Settings()))
                 {
                     run.ToIsland();
                     string letter = run.Screen();
@@ -259,7 +212,7 @@ namespace Game.Tests
                 try
                 {
                     string folder;
-                    using (var run = new GameRun(settings: server.Settings))
+                    using (var run = new GameRun(settings: server.Settings()))
                     {
                         run.ToIsland();
                         Assert.Matches("thanks_letter\\n\\s+Title text=\"Fan page\"\\n( {6}.*\\n)*? {8}Diamond\\n\\s+Count text=\"9\"", run.Screen());
@@ -267,15 +220,14 @@ namespace Game.Tests
                         Assert.Matches("Diamond \\[button\\]\\n\\s+Count text=\"9\"", run.Screen());
                         folder = run.Persistent;
                     }
-                    using (var run = new GameRun(folder, settings: server.Settings))
+                    using (var run = new GameRun(folder, settings: server.Settings()))
                     {
                         run.ToIsland();
                         Assert.DoesNotContain("thanks_letter", run.Screen());
                         Assert.Matches("Diamond \\[button\\]\\n\\s+Count text=\"9\"", run.Screen());
                     }
                     // The code shows nothing for it; the server's answer goes to the log server as an error record.
-                    JsonNode error = server.Log.Split('\n', StringSplitOptions.RemoveEmptyEntries).SelectMany(l => JsonNode.Parse(l)["content"]["actions"].AsArray())
-                        .Select(a => a["value"]).Single(v => (string)v["protocol"] == "/rewardkey/claim");
+                    JsonNode error = server.Records.Select(r => r.value).Single(v => (string)v["protocol"] == "/rewardkey/claim");
                     Assert.Equal(22, (int)error["errno"]);
                     Assert.Equal("key already claimed", (string)error["errmsg"]);
                 }
@@ -289,7 +241,7 @@ namespace Game.Tests
             using (var server = new TestServer())
             {
                 string folder;
-                using (var run = new GameRun(settings: server.Settings))
+                using (var run = new GameRun(settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     folder = run.Persistent;
@@ -297,7 +249,7 @@ namespace Game.Tests
                 using (var run = new GameRun(folder))
                     run.Do("wait 5");
                 EditSave(folder, ("\"_coins\":\\d+", "\"_coins\":500"));
-                using (var run = new GameRun(folder, settings: server.Settings))
+                using (var run = new GameRun(folder, settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     Assert.DoesNotContain("Select_the_progress", run.Screen());
@@ -312,7 +264,7 @@ namespace Game.Tests
             using (var server = new TestServer())
             {
                 server.Publish("1.0.1", "ui_login", dir => File.AppendAllText(Path.Combine(dir, "login", "Prefabs", "login.prefab"), "  HotUpdated\n"), "AAAA");
-                using (var run = new GameRun(settings: server.Settings))
+                using (var run = new GameRun(settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     Assert.Contains("hash mismatch", run.Log);
@@ -331,14 +283,14 @@ namespace Game.Tests
                 Action<string> mark(string name) => dir => File.AppendAllText(Path.Combine(dir, "login", "Prefabs", "login.prefab"), "  " + name + "\n");
                 server.Publish("1.0.1", "ui_login", mark("HotUpdated"));
                 string folder;
-                using (var run = new GameRun(settings: server.Settings))
+                using (var run = new GameRun(settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     Assert.Contains("HotUpdated", run.Screen());
                     folder = run.Persistent;
                 }
                 server.Publish("1.0.2", "ui_login", mark("UpdatedAgain"));
-                using (var run = new GameRun(folder, settings: server.Settings))
+                using (var run = new GameRun(folder, settings: server.Settings()))
                 {
                     run.Do("wait 5");
                     Assert.Contains("UpdatedAgain", run.Screen());
@@ -351,7 +303,7 @@ namespace Game.Tests
         {
             var server = new TestServer();
             server.Dispose();
-            using (var run = new GameRun(settings: server.Settings))
+            using (var run = new GameRun(settings: server.Settings()))
             {
                 run.ToIsland();
                 Assert.Contains("Login end offline", run.Log);

@@ -13,34 +13,6 @@ namespace Game.Tests
     // prompt; the analytics records on the log server.
     public class ServiceTests
     {
-        // The server stand-in in-process on a free port, with its own data folder.
-        sealed class TestServer : IDisposable
-        {
-            static readonly HttpClient s_Http = new HttpClient();
-            public readonly string Data = Directory.CreateTempSubdirectory("server-").FullName;
-            public readonly GameServer.Server Server;
-            public TestServer() { Server = GameServer.Server.Start(0, Data, Path.Combine(Data, "cdn")); }
-            string Url { get { return "http://127.0.0.1:" + Server.Port; } }
-            public Dictionary<string, string> Settings(string platform = null)
-            {
-                return new Dictionary<string, string> { { "GAME_NETWORK", "wifi" }, { "GAME_SERVER", Url }, { "GAME_PLATFORM", platform } };
-            }
-            public void Admin(string path, string json) { s_Http.PostAsync(Url + "/admin/" + path, new StringContent(json)).Result.EnsureSuccessStatusCode(); }
-            public JsonNode Store { get { return JsonNode.Parse(s_Http.GetStringAsync(Url + "/admin/store").Result); } }
-            public JsonNode Player { get { return Store["players"].AsObject().First().Value; } }
-            // The log server's records, in the order sent: (type, value).
-            public List<(string type, JsonNode value)> Records
-            {
-                get
-                {
-                    string f = Path.Combine(Data, "log.jsonl");
-                    return (File.Exists(f) ? File.ReadAllLines(f) : new string[0]).SelectMany(l => JsonNode.Parse(l)["content"]["actions"].AsArray())
-                        .Select(a => ((string)a["type"], a["value"])).ToList();
-                }
-            }
-            public void Dispose() { Server.Stop(); }
-        }
-
         // A player's save from a first start offline, past the guides, with the burger shop's first levels played.
         static string Veteran(int levels, string platform = null)
         {
