@@ -116,8 +116,16 @@ public class LevelResultController : UIPopWindow
         Singleton<LogMan>.Instance.LevelInfoRecord(info);
     }
 
+    /// 餐厅最后一关首次通关时, 先打开餐厅完成窗口(MapFinishController), 由它回到岛上
     protected override void OnBtnClose()
     {
+        if (m_CalculatedResult != null && m_CalculatedResult.IsFirstSuccess && m_CalculatedResult.NextLevelId == 0)
+        {
+            LevelManager.Instance.MarkExited();
+            SingletonPersistent<JALDATIX.Robot.RobotManager>.Instance.Clean();
+            Singleton<UIManager>.Instance.OpenPopWindow("popup/Prefabs/map_finish");
+            return;
+        }
         LevelManager.Instance.ExitGame();
     }
 }

@@ -125,12 +125,7 @@ namespace Game.Tests
         public void TheSavedMapLoadsBackAndPlaysInALevel()
         {
             string root = Directory.CreateTempSubdirectory("game-root-").FullName;
-            foreach (string f in Directory.GetFiles(Path.Combine(Root(), "Assets"), "*", SearchOption.AllDirectories))
-            {
-                string to = Path.Combine(root, Path.GetRelativePath(Root(), f));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to);
-            }
+            TestServer.CopyDir(Path.Combine(Root(), "Assets"), Path.Combine(root, "Assets"));
             Environment.SetEnvironmentVariable("GAME_ROOT", root);
             try
             {

@@ -10,7 +10,7 @@ namespace Game.Tests
     public class LevelTests
     {
         // Runs half seconds until the screen matches, as a player watches it; fails with the screen after the limit.
-        static string Until(GameRun run, string pattern, double seconds = 30)
+        internal static string Until(GameRun run, string pattern, double seconds = 30)
         {
             for (double t = 0; ; t += 0.5)
             {
@@ -22,7 +22,7 @@ namespace Game.Tests
         }
 
         // From the island to level N of the burger shop through its begin window, until the goal has gone.
-        static GameRun Play(GameRun run, int level)
+        internal static GameRun Play(GameRun run, int level)
         {
             run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item" + level, "wait 2", "touch Start");
             Until(run, "goal\\(Clone\\)");
@@ -37,7 +37,7 @@ namespace Game.Tests
         const string WaiterEmpty = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right";
 
         // A burger from the grill through the board into the waiter's hands, then to the customer.
-        static void Serve(GameRun run, string customer)
+        internal static void Serve(GameRun run, string customer)
         {
             run.Do("touch grill(Clone)");
             Until(run, BurgerOnBoard);

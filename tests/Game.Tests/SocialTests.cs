@@ -135,6 +135,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WinningARestaurantsLastLevelOpensTheFinishWindowWhoseTickedShareBoxPostsOnTheWayToTheIsland()
+        {
+            // A copy of the data whose burger shop has one level, sharing open from it.
+            string root = Directory.CreateTempSubdirectory("game-root-").FullName;
+            TestServer.CopyDir(Path.Combine(TestServer.Root, "Assets"), Path.Combine(root, "Assets"));
+            string levels = Path.Combine(root, "Assets", "StreamingAssets", "data_map1", "data_map1.bdl", "level.json");
+            File.WriteAllText(levels, new JArray(JArray.Parse(File.ReadAllText(levels)).First()).ToString());
+            string globals = Path.Combine(root, "Assets", "StreamingAssets", "data_common", "data_common.bdl", "globals.json");
+            File.WriteAllText(globals, File.ReadAllText(globals).Replace("\"shareOpenLevel\":103", "\"shareOpenLevel\":101"));
+            Environment.SetEnvironmentVariable("GAME_ROOT", root);
+            try
+            {
+                using (var server = new Online())
+                {
+                    var online = server.As("fb1:Alice");
+                    string folder = Connected(online, s => { s["guide"]["_steps"] = new JArray(90, 91, 92, 93, 94, 95, 96); s["mapProxy"]["_maps"][0]["_levs"] = new JArray(); });
+                    using (var run = LevelTests.Play(new GameRun(folder, settings: online).ToIsland(), 1))
+                    {
+                        foreach (string c in new[] { "boy", "girl", "grandpa" }) LevelTests.Serve(run, c);
+                        if (LevelTests.Until(run, "more_quest|level_successful", 40).Contains("more_quest")) run.Do("touch Close");
+                        LevelTests.Until(run, "level_successful", 20);
+                        run.Do("touch Close", "wait 1");
+                        Assert.Matches("map_finish\\n(.*\\n)*\\s+Share \\[button\\]\\n\\s+Check", run.Screen());
+                        run.Do("touch Ok", "wait 10");
+                        Assert.Matches("Facebook: POST /me/feed message=[^\\n]+ link=https://\\S+/share0[1-5].html", run.Log);
+                        Assert.Contains("island_scene(Clone)", run.Screen());
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_ROOT", null);
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void TheGiftBoxListsFriendsGiftsAndHelpRequestsAcceptsThemAndSendsEnergyBackOnClose()
         {
             using (var server = new Online())

@@ -55,9 +55,9 @@ namespace Game.Tests
 
         public void Dispose() { Server.Stop(); }
 
-        static readonly string Root = FindRoot(AppContext.BaseDirectory);
+        internal static readonly string Root = FindRoot(AppContext.BaseDirectory);
         static string FindRoot(string dir) { return Directory.Exists(Path.Combine(dir, "Assets", "StreamingAssets")) ? dir : FindRoot(Path.GetDirectoryName(dir)); }
-        static void CopyDir(string from, string to)
+        internal static void CopyDir(string from, string to)
         {
             foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
             {
