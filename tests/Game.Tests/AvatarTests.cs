@@ -164,12 +164,10 @@ namespace Game.Tests
         [Fact]
         public void OnlineWithFacebookTheDressUpPhotoIsSharedThroughIt()
         {
-            string data = Directory.CreateTempSubdirectory("server-").FullName;
-            GameServer.Server server = GameServer.Server.Start(0, data, Path.Combine(data, "cdn"));
-            try
+            using (var server = new TestServer())
             {
-                var settings = new System.Collections.Generic.Dictionary<string, string> { { "GAME_NETWORK", "wifi" },
-                    { "GAME_SERVER", "http://127.0.0.1:" + server.Port }, { "GAME_FB_USER", "1001:Ann" } };
+                var settings = server.Settings();
+                settings["GAME_FB_USER"] = "1001:Ann";
                 using (var run = new GameRun(Save(103), settings: settings))
                 {
                     run.Do("wait 5", "touch Facebook", "wait 8", "touch Avatar", "wait 1", "touch Share", "wait 1");
@@ -179,14 +177,6 @@ namespace Game.Tests
                     Assert.DoesNotContain("dress_up_share", run.Screen());
                 }
             }
-            finally { server.Stop(); }
-        }
-
-        // Runs half seconds until the screen matches (at most the seconds given) and returns it.
-        static string Until(GameRun run, string pattern, double seconds)
-        {
-            for (double t = 0; !Regex.IsMatch(run.Screen(), pattern) && t < seconds; t += 0.5) run.Do("wait 0.5");
-            return run.Screen();
         }
 
         // Level 1 of the burger shop, its three customers served: the grill's patty to the board, the burger to each.
@@ -196,21 +186,11 @@ namespace Game.Tests
             using (var run = new GameRun(Save(0, dressed: true)))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
-                Until(run, "OrderFrame", 30);
+                run.Until("OrderFrame", 30);
                 Assert.Contains("waitress(Clone) atlas=clothes_2 slots=hair_back:hair_2_back,hair_side:hair_2_side,hair_front:hair_2_front,"
                     + "hat_back:adorn_1_back,hat_side:adorn_1_side,hat_front:adorn_1_front", run.Screen());
                 Assert.Contains("waiter's speed = 4.2", run.Log);
-                foreach (string customer in new[] { "boy", "girl", "grandpa" })
-                {
-                    run.Do("touch grill(Clone)");
-                    Until(run, "burger_board\\(Clone\\)\\n\\s+level1\\n\\s+food1\\n\\s+food_4", 15);
-                    run.Do("touch burger_board(Clone)", "wait 3");
-                    for (int i = 0; i < 10 && !run.Screen().Contains(customer + "(Clone)\n"); i++) run.Do("wait 1");
-                    for (int i = 0; i < 10 && !Regex.IsMatch(run.Screen(), "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right"); i++)
-                        run.Do("touch " + customer + "(Clone)", "wait 3");
-                }
-                string end = Until(run, "more_quest|level_successful", 40);
-                if (end.Contains("more_quest")) { run.Do("touch Close"); end = Until(run, "level_successful", 20); }
+                string end = LevelTests.Win(run);
                 var m = Regex.Match(end, "Score text=\"(\\d+)\"(.|\\n)*Coins text=\"(\\d+)\"");
                 int stars = Regex.Matches(Regex.Match(end, "Stars(\\n\\s{8,}Star\\d)*").Value, "Star\\d").Count;
                 Assert.Equal(System.Math.Round(int.Parse(m.Groups[1].Value) * 1.08) + new[] { 20, 60, 120 }[stars - 1], int.Parse(m.Groups[3].Value));

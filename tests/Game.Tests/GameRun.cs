@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -50,6 +51,18 @@ namespace Game.Tests
             return output;
         }
         public string Screen() { return Do("screen"); }
+
+        // Runs half seconds until the screen matches, as a player watches it; fails with the screen after the limit.
+        public string Until(string pattern, double seconds = 30)
+        {
+            for (double t = 0; ; t += 0.5)
+            {
+                string screen = Screen();
+                if (Regex.IsMatch(screen, pattern)) return screen;
+                if (t >= seconds) throw new Xunit.Sdk.XunitException("no " + pattern + " after " + seconds + " s:\n" + screen + "\nLog:\n" + Log.Substring(Math.Max(0, Log.Length - 3000)));
+                Do("wait 0.5");
+            }
+        }
         public bool Quit { get { return (bool)m_Host.GetType().GetProperty("Quit").GetValue(m_Host); } }
 
         // Boots offline to the login screen and plays on to the island.

@@ -11,17 +11,6 @@ namespace Game.Tests
     // their skip and abort, the failed-target spotlight and the floating hint.
     public class GuideTests
     {
-        static string Until(GameRun run, string pattern, double seconds = 30)
-        {
-            for (double t = 0; ; t += 0.5)
-            {
-                string screen = run.Screen();
-                if (Regex.IsMatch(screen, pattern)) return screen;
-                if (t >= seconds) throw new Xunit.Sdk.XunitException("no " + pattern + " after " + seconds + " s:\n" + screen);
-                run.Do("wait 0.5");
-            }
-        }
-
         // A first start's save with the burger shop's levels up to the one given passed and these guides done.
         static string Save(int passed, params int[] guides)
         {
@@ -49,10 +38,10 @@ namespace Game.Tests
             using (var run = new GameRun(Save(100, 90)))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
-                Assert.Contains("Story/Prefabs/GuideMask", Until(run, "goal\\(Clone\\)"));
+                Assert.Contains("Story/Prefabs/GuideMask", run.Until("goal\\(Clone\\)"));
                 run.Do("touch grill(Clone)", "wait 1");
                 Assert.DoesNotContain("main_slider", run.Screen());
-                Assert.Matches("OrderFrame[^\\n]*\\n\\s+Food1\\n\\s+food_4", Until(run, Dialog("He wants a burger.") + "\\n\\s+Next"));
+                Assert.Matches("OrderFrame[^\\n]*\\n\\s+Food1\\n\\s+food_4", run.Until(Dialog("He wants a burger.") + "\\n\\s+Next"));
                 Assert.Matches("Customers\\n\\s+Text text=\"3\"", run.Screen());
                 run.Do("touch beginner_frame");
                 Assert.Matches(Dialog("Tap the grill to cook a patty.") + "\\n\\s+Story/Prefabs/arrow", run.Screen());
@@ -60,13 +49,13 @@ namespace Game.Tests
                 Assert.Contains("Tap the grill", run.Screen());
                 run.Do("touch grill(Clone)", "wait 1");
                 Assert.Matches(Dialog("The patty goes on to the board and becomes a burger."), run.Screen());
-                Until(run, Dialog("Tap the burger to pick it up."));
+                run.Until(Dialog("Tap the burger to pick it up."));
                 run.Do("touch burger_board(Clone)");
-                Until(run, Dialog("Tap the customer to serve it."));
+                run.Until(Dialog("Tap the customer to serve it."));
                 Assert.Matches(WaiterHolds, run.Screen());
                 run.Do("touch boy(Clone)");
-                Until(run, Dialog("He pays when he has eaten."));
-                Until(run, Dialog("Tap the bill to collect your coins."));
+                run.Until(Dialog("He pays when he has eaten."));
+                run.Until(Dialog("Tap the bill to collect your coins."));
                 run.Do("touch PayFrame(Clone)(Clone)", "wait 1");
                 Assert.Matches(Dialog("Serve every customer before they lose patience!") + "\\n\\s+Next", run.Screen());
                 Assert.Matches("Score slider=[\\d.]+\\n(\\s+\\w+\\n)+?\\s+Text text=\"[1-9]\\d*\"", run.Screen());
@@ -74,9 +63,9 @@ namespace Game.Tests
                 run.Do("touch beginner_frame", "wait 1");
                 Assert.DoesNotContain("beginner_frame", run.Screen());
                 Assert.Equal("[90,91]", Guides(run));
-                Until(run, "Customers\\n\\s+Text text=\"2\"");
+                run.Until("Customers\\n\\s+Text text=\"2\"");
                 run.Do("touch Pause", "wait 1", "touch Restart", "wait 2", "touch Start");
-                Until(run, "OrderFrame");
+                run.Until("OrderFrame");
                 Assert.DoesNotContain("beginner_frame", run.Screen());
             }
         }
@@ -87,15 +76,15 @@ namespace Game.Tests
             using (var run = new GameRun(Save(100, 90, 91)))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
-                Until(run, "OrderFrame");
+                run.Until("OrderFrame");
                 run.Do("touch grill(Clone)");
-                Until(run, Dialog("Oh no, the food burnt! Tap it to take it off.") + "\\n\\s+Story/Prefabs/arrow");
+                run.Until(Dialog("Oh no, the food burnt! Tap it to take it off.") + "\\n\\s+Story/Prefabs/arrow");
                 run.Do("touch bin(Clone)", "wait 2");
                 Assert.Matches(WaiterEmpty, run.Screen());
                 run.Do("touch burger_board(Clone)");
-                Assert.Matches(WaiterHolds, Until(run, Dialog("Throw it into the bin.")));
+                Assert.Matches(WaiterHolds, run.Until(Dialog("Throw it into the bin.")));
                 run.Do("touch bin(Clone)");
-                Until(run, WaiterEmpty);
+                run.Until(WaiterEmpty);
                 Assert.DoesNotContain("beginner_frame", run.Screen());
                 Assert.Equal("[90,91,96]", Guides(run));
             }
@@ -108,7 +97,7 @@ namespace Game.Tests
             using (var run = new GameRun(folder))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
-                Until(run, Dialog("He wants a burger."));
+                run.Until(Dialog("He wants a burger."));
                 run.Do("key Escape", "wait 1", "touch Button0", "wait 10");
                 Assert.Contains("island_scene(Clone)", run.Screen());
                 Assert.Equal("[90]", Guides(run));
@@ -116,12 +105,12 @@ namespace Game.Tests
             using (var run = new GameRun(folder))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
-                Until(run, Dialog("Here comes your first customer!"));
+                run.Until(Dialog("Here comes your first customer!"));
                 run.Do("touch Story/Prefabs/skip", "wait 1");
                 Assert.DoesNotContain("beginner_frame", run.Screen());
                 Assert.DoesNotContain("Story/Prefabs/GuideMask", run.Screen());
                 Assert.Equal("[90,91]", Guides(run));
-                Until(run, "Customers\\n\\s+Text text=\"2\"");
+                run.Until("Customers\\n\\s+Text text=\"2\"");
             }
         }
 
@@ -132,15 +121,15 @@ namespace Game.Tests
             using (var run = new GameRun(Save(102, 90, 91, 92, 93, 94, 95)))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item3", "wait 2", "touch Start");
-                Until(run, "OrderFrame");
+                run.Until("OrderFrame");
                 run.Do("touch grill(Clone)");
-                Until(run, Dialog("Oh no, the food burnt! Tap it to take it off."));
-                string mask = Until(run, "TargetMask", 90);
+                run.Until(Dialog("Oh no, the food burnt! Tap it to take it off."));
+                string mask = run.Until("TargetMask", 90);
                 Assert.Matches("TargetMask\\(Clone\\)\\n\\s+Text text=\"Do not let any customer leave angry!\"", mask);
                 Assert.DoesNotContain("beginner_frame", mask);
                 run.Do("wait 2");
                 Assert.Contains("TargetMask", run.Screen());
-                Until(run, "level_fail", 10);
+                run.Until("level_fail", 10);
                 Assert.DoesNotContain("TargetMask", run.Screen());
                 Assert.Equal("[90,91,92,93,94,95]", Guides(run));
             }
@@ -166,7 +155,7 @@ namespace Game.Tests
                 run.Do("wait 1", "touch Start", "frames 2");
                 Assert.Contains("MapUpdatingScene", run.Screen());
                 Assert.Equal("[90]", Guides(run));
-                Until(run, Dialog("Here comes your first customer!"));
+                run.Until(Dialog("Here comes your first customer!"));
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Text.Json.Nodes;
@@ -14,22 +13,15 @@ namespace Game.Tests
     // Step 6, jobs 9-10: the popups chained after the island's top bar shows, the daily bonus and the VIP customer.
     public class IslandPopupTests
     {
-        static readonly HttpClient s_Http = new HttpClient();
 
         static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
-        // The game-server stand-in on a free port; online holds the settings that play against it (with ads to show).
-        static GameServer.Server Server(out Dictionary<string, string> online)
+        // The settings that play online against the server stand-in, with ads to show.
+        static Dictionary<string, string> Online(TestServer server)
         {
-            string data = Directory.CreateTempSubdirectory("server-").FullName;
-            GameServer.Server server = GameServer.Server.Start(0, data, Path.Combine(data, "cdn"));
-            online = new Dictionary<string, string> { { "GAME_NETWORK", "wifi" }, { "GAME_SERVER", "http://127.0.0.1:" + server.Port }, { "GAME_ADS_FILL", "1" } };
-            return server;
-        }
-
-        static void Admin(Dictionary<string, string> online, string path, string json)
-        {
-            s_Http.PostAsync(online["GAME_SERVER"] + "/admin/" + path, new StringContent(json)).Result.EnsureSuccessStatusCode();
+            Dictionary<string, string> online = server.Settings();
+            online["GAME_ADS_FILL"] = "1";
+            return online;
         }
 
         // A save from a first start (online with these settings, else offline) whose intro story is done, changed by
@@ -59,18 +51,6 @@ namespace Game.Tests
 
         static JsonNode Saved(GameRun run) { return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json"))); }
 
-        // Runs half seconds until the screen matches; fails with the screen after the limit.
-        static string Until(GameRun run, string pattern, double seconds = 20)
-        {
-            for (double t = 0; ; t += 0.5)
-            {
-                string screen = run.Screen();
-                if (Regex.IsMatch(screen, pattern)) return screen;
-                if (t >= seconds) throw new Xunit.Sdk.XunitException("no " + pattern + " after " + seconds + " s:\n" + screen);
-                run.Do("wait 0.5");
-            }
-        }
-
         // A level's play is the level's own part (step 8): this stands in for a player who has served the VIP customer
         // and earned the first star, as the customers' bills record them in the level's result.
         static void VipServedAndFirstStar(GameRun run)
@@ -86,13 +66,14 @@ namespace Game.Tests
         [Fact]
         public void AfterTheTopBarShowsItsPopupsOpenOneAfterAnotherInTheCodesOrder()
         {
-            GameServer.Server server = Server(out var online);
+            var server = new TestServer();
+            var online = Online(server);
             Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", "slots3://open?rk=FAN1");
             try
             {
                 string folder = Save(save => save["mapProxy"]["_maps"] = new JsonArray(Map(1, 4)), online);
-                Admin(online, "reward", "{\"playerId\":100001,\"content\":{\"diamond\":7},\"info\":{\"title\":\"Sorry\",\"message\":\"For the outage\"}}");
-                Admin(online, "rewardkey", "{\"key\":\"FAN1\",\"coin\":30}");
+                server.Admin("reward", "{\"playerId\":100001,\"content\":{\"diamond\":7},\"info\":{\"title\":\"Sorry\",\"message\":\"For the outage\"}}");
+                server.Admin("rewardkey", "{\"key\":\"FAN1\",\"coin\":30}");
                 using (var run = new GameRun(folder, settings: online))
                 {
                     run.ToIsland();
@@ -117,7 +98,7 @@ namespace Game.Tests
                     Assert.Contains("DealUnfinishedSession", run.Log);
                 }
             }
-            finally { Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", null); server.Stop(); }
+            finally { Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", null); server.Dispose(); }
         }
 
         [Fact]
@@ -166,10 +147,10 @@ namespace Game.Tests
         [Fact]
         public void TheVipCustomerFromTheLoginConfigIsServedForItsRewardInTheLevelGoalOnceADay()
         {
-            GameServer.Server server = Server(out var online);
-            try
+            using (var server = new TestServer())
             {
-                Admin(online, "config", "{\"vipCustomer\":1}");
+                var online = Online(server);
+                server.Admin("config", "{\"vipCustomer\":1}");
                 // Burger-shop levels passed up to the VIP's unlock (1-3) and their guides seen, and the first of the sushi bar,
                 // the newest.
                 string folder = Save(save => { save["mapProxy"]["_maps"] = new JsonArray(Map(1, 3), Map(2, 1, 1)); save["guide"]["_steps"] = new JsonArray(90, 92, 93, 94, 95); }, online);
@@ -182,11 +163,11 @@ namespace Game.Tests
                     string item = Regex.Match(run.Screen(), "(Item\\d) \\[button\\]\\n(\\s+\\w+\\n)*?\\s+m_VipNode").Groups[1].Value;
                     Assert.Contains(item, new[] { "Item1", "Item2" });
                     run.Do("touch " + item, "wait 2", "touch Start");
-                    Until(run, "OrderFrame", 30);
+                    run.Until("OrderFrame", 30);
                     Assert.Contains("QA-DEBUG: VIP index", run.Log);
                     VipServedAndFirstStar(run);
-                    if (Until(run, "goal\\(Clone\\)|more_quest", 100).Contains("more_quest")) run.Do("touch Close");
-                    string goal = Until(run, "goal\\(Clone\\)", 5);
+                    if (run.Until("goal\\(Clone\\)|more_quest", 100).Contains("more_quest")) run.Do("touch Close");
+                    string goal = run.Until("goal\\(Clone\\)", 5);
                     // The VIP pack: coins, and the diamond food of the level's restaurant.
                     Match coins = Regex.Match(goal, "Complete\\n\\s+Reward1\\n\\s+Count text=\"X(\\d+)\"\\n\\s+m_Image sprite=icon_coin\\n\\s+Reward2\\n\\s+Count text=\"X1\"\\n\\s+m_Image sprite=props_diamond_food_2");
                     Assert.True(coins.Success, goal);
@@ -194,12 +175,11 @@ namespace Game.Tests
                     Assert.Equal(1, (int)saved["vipc"]["_num"]);
                     Assert.InRange((int)saved["currency"]["_coins"], int.Parse(coins.Groups[1].Value), 100000);
                     Assert.Contains("\"itemChangeReason\":\"vip_customer\"", run.Log);
-                    Until(run, "level_successful", 20);
+                    run.Until("level_successful", 20);
                     run.Do("touch Close", "wait 10");
                     Assert.Matches("Restaurant2\\(Clone\\) \\[button\\]\\n\\s+Normal\\n\\s+m_VipExcludeObject", run.Screen());
                 }
             }
-            finally { server.Stop(); }
         }
     }
 }

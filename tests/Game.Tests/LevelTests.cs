@@ -9,24 +9,12 @@ namespace Game.Tests
     // Step 8: a level played from the island: customers, cooking, serving, the end, the pause window.
     public class LevelTests
     {
-        // Runs half seconds until the screen matches, as a player watches it; fails with the screen after the limit.
-        internal static string Until(GameRun run, string pattern, double seconds = 30)
-        {
-            for (double t = 0; ; t += 0.5)
-            {
-                string screen = run.Screen();
-                if (Regex.IsMatch(screen, pattern)) return screen;
-                if (t >= seconds) throw new Xunit.Sdk.XunitException("no " + pattern + " after " + seconds + " s:\n" + screen + "\nLog:\n" + run.Log.Substring(Math.Max(0, run.Log.Length - 3000)));
-                run.Do("wait 0.5");
-            }
-        }
-
         // From the island to level N of the burger shop through its begin window, until the goal has gone.
         internal static GameRun Play(GameRun run, int level)
         {
             run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item" + level, "wait 2", "touch Start");
-            Until(run, "goal\\(Clone\\)");
-            Until(run, "OrderFrame", 20);
+            run.Until("goal\\(Clone\\)");
+            run.Until("OrderFrame", 20);
             return run;
         }
 
@@ -37,20 +25,28 @@ namespace Game.Tests
         const string WaiterEmpty = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right";
 
         // A burger from the grill through the board into the waiter's hands, then to the customer.
-        internal static void Serve(GameRun run, string customer)
+        static void Serve(GameRun run, string customer)
         {
             run.Do("touch grill(Clone)");
-            Until(run, BurgerOnBoard);
+            run.Until(BurgerOnBoard);
             Deliver(run, customer);
+        }
+
+        // Level 1's three customers served, until the success window (past the offer of more customers).
+        internal static string Win(GameRun run)
+        {
+            foreach (string c in new[] { "boy", "girl", "grandpa" }) Serve(run, c);
+            if (run.Until("more_quest|level_successful", 40).Contains("more_quest")) run.Do("touch Close");
+            return run.Until("level_successful", 20);
         }
 
         // The burger on the board taken by the waiter to the customer (once it sits).
         static void Deliver(GameRun run, string customer)
         {
             run.Do("touch burger_board(Clone)");
-            Until(run, WaiterHolds);
+            run.Until(WaiterHolds);
             for (int i = 0; i < 10 && !Regex.IsMatch(run.Screen(), WaiterEmpty); i++) run.Do("touch " + customer + "(Clone)", "wait 3");
-            Until(run, WaiterEmpty, 1);
+            run.Until(WaiterEmpty, 1);
         }
 
         // A save that has passed the burger shop's levels up to the one given (and seen their guides), with the diamonds given.
@@ -78,13 +74,13 @@ namespace Game.Tests
             using (var run = new GameRun(SaveAt(100, 0)))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
-                string goal = Until(run, "goal\\(Clone\\)");
+                string goal = run.Until("goal\\(Clone\\)");
                 Assert.Matches("Customers\\n\\s+Value text=\"3\"\\n\\s+Coins\\n\\s+Value text=\"Earn 37 coins\"", goal);
                 Assert.Matches("CookPanel\\n\\s+grill\\(Clone\\)\\n\\s+level1", goal);
                 Assert.Matches("cola_machine\\(Clone\\)\\n\\s+locked", goal);
                 Assert.Matches("diamond_counter\\(Clone\\)\\n\\s+locked", goal);
                 Assert.Contains("waitress(Clone)", goal);
-                string play = Until(run, "OrderFrame");
+                string play = run.Until("OrderFrame");
                 Assert.Contains(run.Log.Split('\n'), l => l.Contains("\"itemChangeReason\":\"play_level\"") && l.Contains("\"delta\":-1") && l.Contains("\"item\":\"Energy\""));
                 Assert.DoesNotContain("goal(Clone)", play);
                 Assert.Matches("main_left\\(Clone\\)\\(Clone\\)\\n\\s+Customers\\n\\s+Text text=\"[0-2]\"", play);
@@ -98,18 +94,18 @@ namespace Game.Tests
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item5", "wait 2",
                     "touch Boosters/SuperCooker", "touch Boosters/MagicShoes", "touch Boosters/Tip", "touch Start");
-                string effects = Until(run, "buff_move_effect");
+                string effects = run.Until("buff_move_effect");
                 Assert.Contains("buff_notburn_effect(Clone)", effects);
                 Assert.Equal(4, Regex.Matches(effects, "buff_tip_effect\\(Clone\\)").Count);
                 Assert.Contains("waiter's speed = 5.2", run.Log);
-                Until(run, "OrderFrame");
+                run.Until("OrderFrame");
                 Assert.DoesNotContain("buff_", run.Screen());
                 run.Do("touch grill(Clone)");
-                Until(run, BurgerOnBoard);
+                run.Until(BurgerOnBoard);
                 run.Do("wait 12");
                 Assert.DoesNotContain("main_slider", run.Screen());
                 Deliver(run, "grandpa");
-                Until(run, "PayFrame", 20);
+                run.Until("PayFrame", 20);
                 Assert.Contains("props:0.2]", run.Log);
                 Assert.DoesNotContain("TargetMask", run.Screen());
             }
@@ -120,12 +116,12 @@ namespace Game.Tests
         {
             using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
             {
-                string first = Until(run, "OrderFrame[^\\n]*\\n\\s+Food1\\n\\s+food_4\\n\\s+burger_order");
+                string first = run.Until("OrderFrame[^\\n]*\\n\\s+Food1\\n\\s+food_4\\n\\s+burger_order");
                 double before = double.Parse(Regex.Match(first, "Patience slider=([\\d.]+)").Groups[1].Value);
-                string all = Until(run, "(OrderFrame(.|\\n)*){3}");
+                string all = run.Until("(OrderFrame(.|\\n)*){3}");
                 Assert.Contains("Customers\n        Text text=\"0\"", all);
                 foreach (string c in new[] { "boy", "girl", "grandpa" }) Assert.Contains(c + "(Clone)", all);
-                string later = Until(run, "Patience slider=[\\d.]+\\n\\s+Upset");
+                string later = run.Until("Patience slider=[\\d.]+\\n\\s+Upset");
                 Assert.True(double.Parse(Regex.Match(later, "Patience slider=([\\d.]+)").Groups[1].Value) < before);
             }
         }
@@ -136,19 +132,19 @@ namespace Game.Tests
             using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
             {
                 run.Do("touch grill(Clone)");
-                Assert.Matches("main_slider\\(Clone\\) slider=0\\.\\d+", Until(run, "main_slider"));
-                string done = Until(run, BurgerOnBoard);
+                Assert.Matches("main_slider\\(Clone\\) slider=0\\.\\d+", run.Until("main_slider"));
+                string done = run.Until(BurgerOnBoard);
                 Assert.Matches("grill\\(Clone\\)\\n\\s+level1\\n\\s+food1\\n\\s+progress", done);
                 run.Do("wait 9");
                 Assert.Contains("snd_CookBurnt", run.Screen());
                 run.Do("touch burger_board(Clone)");
-                Until(run, WaiterHolds);
+                run.Until(WaiterHolds);
                 run.Do("touch boy(Clone)", "wait 6");
                 string refused = run.Screen();
                 Assert.Matches(WaiterHolds, refused);
                 Assert.Matches("OrderFrame[^\\n]*\\n\\s+Food1\\n\\s+food_4", refused);
                 run.Do("touch bin(Clone)");
-                Until(run, WaiterEmpty, 10);
+                run.Until(WaiterEmpty, 10);
             }
         }
 
@@ -159,9 +155,9 @@ namespace Game.Tests
             {
                 Serve(run, "boy");
                 Assert.Matches("boy\\(Clone\\)\\n\\s+left\\n\\s+right\\n\\s+food_4", run.Screen());
-                string bill = Until(run, "PayFrame");
+                string bill = run.Until("PayFrame");
                 Assert.Matches("PayFrame\\(Clone\\)\\(Clone\\) \\[button\\]\\n\\s+Little\\n\\s+Tip", bill);
-                Until(run, "guest_disappear_succesfull");
+                run.Until("guest_disappear_succesfull");
                 run.Do("wait 4");
                 int first = Score(run);
                 Assert.InRange(first, 21, 40);
@@ -174,9 +170,7 @@ namespace Game.Tests
         {
             using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
             {
-                foreach (string c in new[] { "boy", "girl", "grandpa" }) Serve(run, c);
-                string end = Until(run, "more_quest|level_successful", 40);
-                if (end.Contains("more_quest")) { run.Do("touch Close"); end = Until(run, "level_successful", 20); }
+                string end = Win(run);
                 int stars = Regex.Matches(Regex.Match(end, "Stars(\\n\\s{8,}Star\\d)*").Value, "Star\\d").Count;
                 Assert.InRange(stars, 1, 3);
                 int score = int.Parse(Regex.Match(end, "Score text=\"(\\d+)\"").Groups[1].Value);
@@ -200,13 +194,13 @@ namespace Game.Tests
         {
             using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
             {
-                Until(run, "guest_disappear_fail", 60);
-                string fail = Until(run, "level_fail", 60);
+                run.Until("guest_disappear_fail", 60);
+                string fail = run.Until("level_fail", 60);
                 Assert.Contains("Title text=\"Level 1-1\"", fail);
                 Assert.Matches("Score text=\"0\"\\n\\s+Target\\n\\s+Text text=\"Earn 37 coins\"", fail);
                 run.Do("touch Retry");
-                Until(run, "goal\\(Clone\\)");
-                Until(run, "OrderFrame", 20);
+                run.Until("goal\\(Clone\\)");
+                run.Until("OrderFrame", 20);
             }
         }
 
@@ -225,13 +219,13 @@ namespace Game.Tests
                 Assert.DoesNotContain("PausedFrame_stop", run.Screen());
                 Assert.DoesNotContain(patience, run.Screen());
                 run.Do("touch grill(Clone)");
-                Until(run, BurgerOnBoard);
+                run.Until(BurgerOnBoard);
                 run.Do("touch Pause", "wait 1", "touch Restart", "wait 2", "touch Start");
-                string again = Until(run, "goal\\(Clone\\)");
+                string again = run.Until("goal\\(Clone\\)");
                 Assert.Matches("Customers\\n\\s+Text text=\"3\"", again);
                 Assert.DoesNotMatch(BurgerOnBoard, again);
                 Assert.DoesNotContain("OrderFrame", again);
-                Until(run, "OrderFrame", 20);
+                run.Until("OrderFrame", 20);
                 run.Do("touch Pause", "wait 1", "touch Leave", "wait 1", "touch Button0", "wait 10");
                 Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"3\"", run.Screen());
                 Assert.Contains("island_scene(Clone)", run.Screen());
@@ -243,13 +237,13 @@ namespace Game.Tests
             using (var run = Play(new GameRun(SaveAt(100, 20)).ToIsland(), 1))
             {
                 Serve(run, "boy");
-                string extra = Until(run, "more_quest", 90);
+                string extra = run.Until("more_quest", 90);
                 Assert.Matches("Tip text=\"\\+ 3 customers\"", extra);
                 Assert.Matches("Buy \\[button\\]\\n\\s+Cost text=\"8\"", extra);
                 run.Do("touch Buy");
-                string more = Until(run, "Customers\\n\\s+Text text=\"[0-2]\"", 20);
+                string more = run.Until("Customers\\n\\s+Text text=\"[0-2]\"", 20);
                 Assert.DoesNotContain("more_quest", more);
-                Until(run, "OrderFrame", 20);
+                run.Until("OrderFrame", 20);
                 run.Do("touch Pause", "wait 1", "touch Leave", "wait 1", "touch Button0", "wait 10");
                 Assert.Matches("Diamond \\[button\\]\\n\\s+Count text=\"12\"", run.Screen());
             }
@@ -260,13 +254,13 @@ namespace Game.Tests
         {
             using (var run = Play(new GameRun(SaveAt(102, 20)).ToIsland(), 3))
             {
-                Until(run, "(OrderFrame(.|\\n)*){2}");
+                run.Until("(OrderFrame(.|\\n)*){2}");
                 run.Do("touch diamond_counter(Clone)");
-                string full = Until(run, "happy_effect");
+                string full = run.Until("happy_effect");
                 Assert.Matches("main_number\\(Clone\\)\\n\\s+Text text=\"1\"", full);
                 Assert.Matches("Patience slider=1\\n\\s+Happy", full);
                 run.Do("touch diamond_counter(Clone)", "wait 5", "touch diamond_counter(Clone)");
-                string buy = Until(run, "store/Prefabs/Buy_buff", 10);
+                string buy = run.Until("store/Prefabs/Buy_buff", 10);
                 Assert.Matches("Buy \\[button\\]\\n\\s+Diamond\\n\\s+Price text=\"5\"", buy);
                 string time = Regex.Match(buy, "Time slider=[\\d.]+").Value;
                 run.Do("wait 3");
@@ -284,9 +278,9 @@ namespace Game.Tests
             using (var run = Play(new GameRun(SaveAt(102, 0)).ToIsland(), 3))
             {
                 Assert.Matches("Target\\n\\s+Text text=\"Keep every customer happy\"", run.Screen());
-                string mask = Until(run, "TargetMask", 60);
+                string mask = run.Until("TargetMask", 60);
                 Assert.Matches("TargetMask\\(Clone\\)\\n\\s+Text text=\"[^\"]+\"", mask);
-                string fail = Until(run, "level_fail", 30);
+                string fail = run.Until("level_fail", 30);
                 Assert.Matches("Target\\n\\s+Text text=\"Keep every customer happy\"", fail);
             }
         }
@@ -297,8 +291,8 @@ namespace Game.Tests
             using (var run = Play(new GameRun(SaveAt(101, 0)).ToIsland(), 2))
             {
                 Assert.Matches("Time slider=[\\d.]+\\n\\s+Text text=\"00:5\\d\"", run.Screen());
-                Until(run, "RedText text=\"00:0\\d\"", 60);
-                string end = Until(run, "level_fail", 40);
+                run.Until("RedText text=\"00:0\\d\"", 60);
+                string end = run.Until("level_fail", 40);
                 Assert.Contains("Title text=\"Level 1-2\"", end);
             }
         }

@@ -14,15 +14,6 @@ namespace Game.Tests
     {
         static readonly Dictionary<string, string> AdsFill = new Dictionary<string, string> { { "GAME_ADS_FILL", "1" } };
 
-        // The game-server stand-in on a free port, and the settings that play online against it.
-        static GameServer.Server Server(out Dictionary<string, string> online)
-        {
-            string data = Directory.CreateTempSubdirectory("server-").FullName;
-            GameServer.Server server = GameServer.Server.Start(0, data, Path.Combine(data, "cdn"));
-            online = new Dictionary<string, string> { { "GAME_NETWORK", "wifi" }, { "GAME_SERVER", "http://127.0.0.1:" + server.Port } };
-            return server;
-        }
-
         // The billing stand-in never takes a payment: a paid purchase the store has not yet consumed is put there by a test.
         static void PaidAndUnconsumed(GameRun run, string paymentId, string productId)
         {
@@ -42,7 +33,7 @@ namespace Game.Tests
             return Edit(folder, edit);
         }
 
-        static string Edit(string folder, Action<JObject> edit)
+        internal static string Edit(string folder, Action<JObject> edit)
         {
             string path = Path.Combine(folder, "storage.json");
             JObject save = JObject.Parse(File.ReadAllText(path));
@@ -126,9 +117,9 @@ namespace Game.Tests
         [Fact]
         public void BuyingAPackOnlineReachesTheBillingWhichAnswersUnpaidAndNothingIsGranted()
         {
-            GameServer.Server server = Server(out var online);
-            try
+            using (var server = new TestServer())
             {
+                var online = server.Settings();
                 using (var run = new GameRun(settings: online))
                 {
                     run.ToIsland().Do("touch Diamond", "wait 1", "touch Content/Item(Clone)", "wait 2");
@@ -144,15 +135,14 @@ namespace Game.Tests
                     Assert.Equal(0, (int)currency["_purchase"]);
                 }
             }
-            finally { server.Stop(); }
         }
 
         [Fact]
         public void PaidPurchasesLeftUnfinishedAreVerifiedByTheServerAndGrantedWhenTheIslandOrTheStoreOpens()
         {
-            GameServer.Server server = Server(out var online);
-            try
+            using (var server = new TestServer())
             {
+                var online = server.Settings();
                 using (var run = new GameRun(settings: online))
                 {
                     PaidAndUnconsumed(run, "GPA.1", "com.restaurant.cooking.diamond1");
@@ -173,7 +163,6 @@ namespace Game.Tests
                     Assert.Empty((List<JObject>)Assembly(run, "UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null));
                 }
             }
-            finally { server.Stop(); }
         }
 
         [Fact]

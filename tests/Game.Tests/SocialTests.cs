@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Text.RegularExpressions;
@@ -15,22 +14,13 @@ namespace Game.Tests
     // Step 5: Facebook (bind, invite, share), the gift box, and the phone's services (GDPR, notifications, Adjust).
     public class SocialTests
     {
-        static readonly HttpClient s_Http = new HttpClient();
-
-        // The game-server stand-in on a free port; the settings play online against it as the Facebook user given.
-        sealed class Online : IDisposable
+        // The settings that play online against the server stand-in as the Facebook user given.
+        static Dictionary<string, string> As(TestServer server, string user, string friends = "")
         {
-            readonly string m_Data = Directory.CreateTempSubdirectory("server-").FullName;
-            readonly GameServer.Server m_Server;
-            public Online() { m_Server = GameServer.Server.Start(0, m_Data, Path.Combine(m_Data, "cdn")); }
-            string Url { get { return "http://127.0.0.1:" + m_Server.Port; } }
-            public Dictionary<string, string> As(string user, string friends = "")
-            {
-                return new Dictionary<string, string> { { "GAME_NETWORK", "wifi" }, { "GAME_SERVER", Url }, { "GAME_FB_USER", user }, { "GAME_FB_FRIENDS", friends } };
-            }
-            public void Gift(string json) { s_Http.PostAsync(Url + "/admin/gift", new StringContent(json)).Result.EnsureSuccessStatusCode(); }
-            public JObject Store { get { return JObject.Parse(s_Http.GetStringAsync(Url + "/admin/store").Result); } }
-            public void Dispose() { m_Server.Stop(); }
+            Dictionary<string, string> settings = server.Settings();
+            settings["GAME_FB_USER"] = user;
+            settings["GAME_FB_FRIENDS"] = friends;
+            return settings;
         }
 
         // A first start that connects Facebook from the login screen, then the save changed by edit (intro guide seen,
@@ -43,16 +33,7 @@ namespace Game.Tests
                 run.Do("wait 5", "touch Facebook", "wait 8");
                 folder = run.Persistent;
             }
-            return Edit(folder, s => { s["guide"]["_steps"] = new JArray(90, 92); s["fbbind"]["_reward"] = 1; edit?.Invoke(s); });
-        }
-
-        static string Edit(string folder, Action<JObject> edit)
-        {
-            string path = Path.Combine(folder, "storage.json");
-            JObject save = JObject.Parse(File.ReadAllText(path));
-            edit(save);
-            File.WriteAllText(path, save.ToString());
-            return folder;
+            return PluginTests.Edit(folder, s => { s["guide"]["_steps"] = new JArray(90, 92); s["fbbind"]["_reward"] = 1; edit?.Invoke(s); });
         }
 
         static JObject Stored(GameRun run, string file = "storage.json") { return JObject.Parse(File.ReadAllText(Path.Combine(run.Persistent, file))); }
@@ -73,10 +54,10 @@ namespace Game.Tests
         }
 
         // An energy gift from Bob and a help request from Carol, both to Alice.
-        static void Gifts(Online server)
+        static void Gifts(TestServer server)
         {
-            server.Gift("{\"from\":\"fb2\",\"to\":\"fb1\",\"type\":0,\"status\":0,\"name\":\"Bob\"}");
-            server.Gift("{\"from\":\"fb3\",\"to\":\"fb1\",\"type\":0,\"status\":2,\"ask\":true,\"name\":\"Carol\"}");
+            server.Admin("gift", "{\"from\":\"fb2\",\"to\":\"fb1\",\"type\":0,\"status\":0,\"name\":\"Bob\"}");
+            server.Admin("gift", "{\"from\":\"fb3\",\"to\":\"fb1\",\"type\":0,\"status\":2,\"ask\":true,\"name\":\"Carol\"}");
         }
 
         static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
@@ -84,9 +65,9 @@ namespace Game.Tests
         [Fact]
         public void FacebookConnectsFromTheLoginScreenAndFromTheSettingsThroughTheServersBindAndTheFriendButtonInvites()
         {
-            using (var server = new Online())
+            using (var server = new TestServer())
             {
-                using (var run = new GameRun(settings: server.As("fb1:Alice")))
+                using (var run = new GameRun(settings: As(server, "fb1:Alice")))
                 {
                     run.Do("wait 5", "touch Facebook", "wait 8");
                     Assert.Contains("Social Bind: success, begin login.", run.Log);
@@ -97,7 +78,7 @@ namespace Game.Tests
                     run.Do("touch invite_friends/Close", "wait 1");
                     Assert.DoesNotContain("invite_friends", run.Screen());
                 }
-                using (var run = new GameRun(settings: server.As("fb2:Bob")))
+                using (var run = new GameRun(settings: As(server, "fb2:Bob")))
                 {
                     run.ToIsland().Do("touch Setting", "wait 1");
                     Assert.Matches("ContactUs \\[button\\]\\n\\s+Facebook \\[button\\]", run.Screen());
@@ -107,16 +88,16 @@ namespace Game.Tests
                     run.Do("touch Setting", "wait 1");
                     Assert.Matches("ContactUs \\[button\\]\\n\\s+Connected", run.Screen());
                 }
-                Assert.Equal(new[] { "fb1", "fb2" }, server.Store["players"].Children<JProperty>().Select(p => (string)p.Value["fbId"]));
+                Assert.Equal(new[] { "fb1", "fb2" }, server.Store["players"].AsObject().Select(p => (string)p.Value["fbId"]));
             }
         }
 
         [Fact]
         public void AfterAChefLevelUpTheTickedShareBoxPostsToFacebook()
         {
-            using (var server = new Online())
+            using (var server = new TestServer())
             {
-                var online = server.As("fb1:Alice");
+                var online = As(server, "fb1:Alice");
                 string folder = Connected(online, s =>
                 {
                     s["currency"]["_exp"] = 45;
@@ -147,15 +128,13 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_ROOT", root);
             try
             {
-                using (var server = new Online())
+                using (var server = new TestServer())
                 {
-                    var online = server.As("fb1:Alice");
+                    var online = As(server, "fb1:Alice");
                     string folder = Connected(online, s => { s["guide"]["_steps"] = new JArray(90, 91, 92, 93, 94, 95, 96); s["mapProxy"]["_maps"][0]["_levs"] = new JArray(); });
                     using (var run = LevelTests.Play(new GameRun(folder, settings: online).ToIsland(), 1))
                     {
-                        foreach (string c in new[] { "boy", "girl", "grandpa" }) LevelTests.Serve(run, c);
-                        if (LevelTests.Until(run, "more_quest|level_successful", 40).Contains("more_quest")) run.Do("touch Close");
-                        LevelTests.Until(run, "level_successful", 20);
+                        LevelTests.Win(run);
                         run.Do("touch Close", "wait 1");
                         Assert.Matches("map_finish\\n(.*\\n)*\\s+Share \\[button\\]\\n\\s+Check", run.Screen());
                         run.Do("touch Ok", "wait 10");
@@ -174,9 +153,9 @@ namespace Game.Tests
         [Fact]
         public void TheGiftBoxListsFriendsGiftsAndHelpRequestsAcceptsThemAndSendsEnergyBackOnClose()
         {
-            using (var server = new Online())
+            using (var server = new TestServer())
             {
-                var online = server.As("fb1:Alice", "fb2:Bob,fb3:Carol");
+                var online = As(server, "fb1:Alice", "fb2:Bob,fb3:Carol");
                 string folder = Connected(online, s => { s["currency"]["_energies"] = 3; s["currency"]["_energyTime"] = Now; });
                 Gifts(server);
                 using (var run = new GameRun(folder, settings: online))
@@ -191,7 +170,7 @@ namespace Game.Tests
                     Assert.Contains("SendMessageToFriends ----> finish, error:, errorcode:0, result:{\"request\":\"request-1\",\"to\":\"fb2\"}", run.Log);
                     Assert.Equal(1, (int)Stored(run)["gift"]["_recC"]);
                 }
-                var gifts = server.Store["gifts"].Select(g => ((string)g["from"], (string)g["to"], (int)g["status"], (bool)g["ask"]));
+                var gifts = server.Store["gifts"].AsArray().Select(g => ((string)g["from"], (string)g["to"], (int)g["status"], (bool)g["ask"]));
                 Assert.Equal(new[] { ("fb2", "fb1", 1, false), ("fb3", "fb1", 1, true), ("fb1", "fb3", 0, true), ("fb1", "fb2", 0, false) }, gifts);
             }
         }
@@ -228,10 +207,10 @@ namespace Game.Tests
         [Fact]
         public void AFacebookAccountWithItsOwnProgressIsUsedOnlyWhenChosenAndACancelLeavesTheSaveUnbound()
         {
-            using (var server = new Online())
+            using (var server = new TestServer())
             {
-                Connected(server.As("fb1:Alice"));
-                using (var run = new GameRun(settings: server.As("fb1:Alice")))
+                Connected(As(server, "fb1:Alice"));
+                using (var run = new GameRun(settings: As(server, "fb1:Alice")))
                 {
                     run.Do("wait 5", "touch Facebook", "wait 3");
                     Assert.Contains("Content text=\"This Facebook account already has progress. Use the Facebook progress?\"", run.Screen());
@@ -249,9 +228,9 @@ namespace Game.Tests
         [Fact]
         public void TheShareBoxWaitsForItsOpeningLevelAndUntickedPostsNothingAndStaysUnticked()
         {
-            using (var server = new Online())
+            using (var server = new TestServer())
             {
-                var online = server.As("fb1:Alice");
+                var online = As(server, "fb1:Alice");
                 Action<JObject, int> levelUpAfter = (s, passed) =>
                 {
                     s["currency"]["_exp"] = 45;
@@ -267,7 +246,7 @@ namespace Game.Tests
                     run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("level_up\\n\\s+Level text=\"2\"(\\n.*)+\\n\\s+Ok \\[button\\]\\n\\s+Guide", run.Screen());
                 }
-                using (var run = new GameRun(Edit(folder, s => levelUpAfter(s, 3)), settings: online))
+                using (var run = new GameRun(PluginTests.Edit(folder, s => levelUpAfter(s, 3)), settings: online))
                 {
                     run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("Share \\[button\\]\\n\\s+Check", run.Screen());
@@ -275,7 +254,7 @@ namespace Game.Tests
                     Assert.DoesNotContain("me/feed", run.Log);
                     Assert.Equal("0", (string)Stored(run, "PlayerPrefs.json")["shareKey"]);
                 }
-                using (var run = new GameRun(Edit(folder, s => levelUpAfter(s, 3)), settings: online))
+                using (var run = new GameRun(PluginTests.Edit(folder, s => levelUpAfter(s, 3)), settings: online))
                 {
                     run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("Share \\[button\\]\\n\\s+Guide", run.Screen());
@@ -286,14 +265,14 @@ namespace Game.Tests
         [Fact]
         public void AFriendsEnergyIsRefusedWhenEnergyIsFullOrTheDaysLimitIsReachedAndTakenAgainTheNextDay()
         {
-            using (var server = new Online())
+            using (var server = new TestServer())
             {
-                var online = server.As("fb1:Alice", "fb2:Bob,fb3:Carol");
+                var online = As(server, "fb1:Alice", "fb2:Bob,fb3:Carol");
                 string folder = Connected(online);
                 Gifts(server);
                 long today = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                 foreach (var (energies, received, at, message) in new[] { (5, 0, today, "Your energy is full."), (3, 5, today, "You can get 5 energy from friends a day."), (3, 5, today - 86400000L, null) })
-                    using (var run = new GameRun(Edit(folder, s => { s["currency"]["_energies"] = energies; s["currency"]["_energyTime"] = Now; s["gift"]["_recC"] = received; s["gift"]["_recDt"] = at; }), settings: online))
+                    using (var run = new GameRun(PluginTests.Edit(folder, s => { s["currency"]["_energies"] = energies; s["currency"]["_energyTime"] = Now; s["gift"]["_recC"] = received; s["gift"]["_recDt"] = at; }), settings: online))
                     {
                         run.ToIsland().Do("touch MailBox", "wait 2", "touch Accept", "wait 2");
                         string screen = run.Screen();
