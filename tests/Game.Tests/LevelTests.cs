@@ -40,11 +40,12 @@ namespace Game.Tests
             return run.Until("level_successful", 20);
         }
 
-        // The burger on the board taken by the waiter to the customer (once it sits).
+        // The burger on the board taken by the waiter (touched again, as a player would, when she came too early) to the
+        // customer (once it sits).
         static void Deliver(GameRun run, string customer)
         {
-            run.Do("touch burger_board(Clone)");
-            run.Until(WaiterHolds);
+            for (int i = 0; i < 10 && !Regex.IsMatch(run.Screen(), WaiterHolds); i++) run.Do("touch burger_board(Clone)", "wait 3");
+            run.Until(WaiterHolds, 1);
             for (int i = 0; i < 10 && !Regex.IsMatch(run.Screen(), WaiterEmpty); i++) run.Do("touch " + customer + "(Clone)", "wait 3");
             run.Until(WaiterEmpty, 1);
         }
