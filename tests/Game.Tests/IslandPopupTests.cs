@@ -13,7 +13,6 @@ namespace Game.Tests
     // Step 6, jobs 9-10: the popups chained after the island's top bar shows, the daily bonus and the VIP customer.
     public class IslandPopupTests
     {
-
         static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
         // The settings that play online against the server stand-in, with ads to show.
