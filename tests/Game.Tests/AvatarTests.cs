@@ -21,21 +21,20 @@ namespace Game.Tests
         {
             string folder = Directory.CreateTempSubdirectory("game-").FullName;
             foreach (string file in Directory.GetFiles(s_Start.Value)) File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-            string path = Path.Combine(folder, "storage.json");
-            JsonNode save = JsonNode.Parse(File.ReadAllText(path));
-            JsonNode currency = save["currency"];
-            currency["_lv"] = lv;
-            currency["_coins"] = coins;
-            currency["_diamonds"] = diamonds;
-            save["guide"]["_steps"] = new JsonArray(91, 96);
-            var levels = new JsonArray();
-            for (int id = 101; id <= lastLevel; id++) levels.Add(new JsonObject { ["_id"] = id, ["_times"] = 1, ["_star"] = 1 });
-            save["mapProxy"]["_maps"][0]["_levs"] = levels;
-            if (dressed)
-                foreach (string key in new[] { "_clothes", "_hair", "_adorns", "_csowned", "_hsowned", "_asowned" })
-                    save["avatar"][key] = key == "_clothes" || key == "_hair" ? 2 : new JsonArray(key == "_csowned" || key == "_hsowned" ? 2 : 1);
-            File.WriteAllText(path, save.ToJsonString());
-            return folder;
+            return GameRun.Edit(folder, save =>
+            {
+                JsonNode currency = save["currency"];
+                currency["_lv"] = lv;
+                currency["_coins"] = coins;
+                currency["_diamonds"] = diamonds;
+                save["guide"]["_steps"] = new JsonArray(91, 96);
+                var levels = new JsonArray();
+                for (int id = 101; id <= lastLevel; id++) levels.Add(new JsonObject { ["_id"] = id, ["_times"] = 1, ["_star"] = 1 });
+                save["mapProxy"]["_maps"][0]["_levs"] = levels;
+                if (dressed)
+                    foreach (string key in new[] { "_clothes", "_hair", "_adorns", "_csowned", "_hsowned", "_asowned" })
+                        save["avatar"][key] = key == "_clothes" || key == "_hair" ? 2 : new JsonArray(key == "_csowned" || key == "_hsowned" ? 2 : 1);
+            });
         }
 
         static GameRun DressUp(string folder)
@@ -47,7 +46,7 @@ namespace Game.Tests
 
         static JsonNode Avatar(GameRun run)
         {
-            return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json")))["avatar"];
+            return run.Saved()["avatar"];
         }
 
         static string Ids(JsonNode list) { return string.Join(",", list.AsArray().Select(n => (int)n)); }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -51,6 +52,19 @@ namespace Game.Tests
             return output;
         }
         public string Screen() { return Do("screen"); }
+
+        // Changes a file of a persistent folder (the save, unless another is named) as JSON; returns the folder.
+        public static string Edit(string folder, Action<JsonNode> edit, string file = "storage.json")
+        {
+            string path = Path.Combine(folder, file);
+            JsonNode json = JsonNode.Parse(File.ReadAllText(path));
+            edit(json);
+            File.WriteAllText(path, json.ToJsonString());
+            return folder;
+        }
+
+        // The save as the run has written it.
+        public JsonNode Saved() { return JsonNode.Parse(File.ReadAllText(Path.Combine(Persistent, "storage.json"))); }
 
         // Runs half seconds until the screen matches, as a player watches it; fails with the screen after the limit.
         public string Until(string pattern, double seconds = 30)

@@ -16,16 +16,15 @@ namespace Game.Tests
         {
             string folder;
             using (var run = new GameRun()) { run.Do("wait 5", "quit"); folder = run.Persistent; }
-            string path = Path.Combine(folder, "storage.json");
-            JsonNode save = JsonNode.Parse(File.ReadAllText(path));
-            save["guide"]["_steps"] = new JsonArray(guides.Select(g => (JsonNode)g).ToArray());
-            save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_mapId"] = 1, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(), ["_contents"] = new JsonArray(),
-                ["_levs"] = new JsonArray(Enumerable.Range(101, Math.Max(0, passed - 100)).Select(id => (JsonNode)new JsonObject { ["_id"] = id, ["_star"] = 3, ["_gift"] = 1, ["_times"] = 1, ["_scores"] = 300 }).ToArray()) });
-            File.WriteAllText(path, save.ToJsonString());
-            return folder;
+            return GameRun.Edit(folder, save =>
+            {
+                save["guide"]["_steps"] = new JsonArray(guides.Select(g => (JsonNode)g).ToArray());
+                save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_mapId"] = 1, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(), ["_contents"] = new JsonArray(),
+                    ["_levs"] = new JsonArray(Enumerable.Range(101, Math.Max(0, passed - 100)).Select(id => (JsonNode)new JsonObject { ["_id"] = id, ["_star"] = 3, ["_gift"] = 1, ["_times"] = 1, ["_scores"] = 300 }).ToArray()) });
+            });
         }
 
-        static string Guides(GameRun run) { return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json")))["guide"]["_steps"].ToJsonString(); }
+        static string Guides(GameRun run) { return run.Saved()["guide"]["_steps"].ToJsonString(); }
 
         static string Dialog(string text) { return "beginner_frame\\n\\s+Text text=\"" + Regex.Escape(text) + "\""; }
 

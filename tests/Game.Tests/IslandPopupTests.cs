@@ -29,7 +29,7 @@ namespace Game.Tests
         {
             string folder;
             using (var run = new GameRun(settings: settings)) { run.Do("wait 5", "quit"); folder = run.Persistent; }
-            Edit(folder, save => { save["guide"]["_steps"] = new JsonArray(90, 92); edit?.Invoke(save); });
+            GameRun.Edit(folder, save => { save["guide"]["_steps"] = new JsonArray(90, 92); edit?.Invoke(save); });
             return folder;
         }
 
@@ -39,16 +39,6 @@ namespace Game.Tests
             return new JsonObject { ["_mapId"] = id, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(), ["_contents"] = new JsonArray(),
                 ["_levs"] = new JsonArray(Enumerable.Range(id * 100 + 1, passed).Select(l => (JsonNode)new JsonObject { ["_id"] = l, ["_star"] = stars, ["_gift"] = 1, ["_scores"] = 100, ["_times"] = 1 }).ToArray()) };
         }
-
-        static void Edit(string folder, Action<JsonNode> edit)
-        {
-            string path = Path.Combine(folder, "storage.json");
-            JsonNode save = JsonNode.Parse(File.ReadAllText(path));
-            edit(save);
-            File.WriteAllText(path, save.ToJsonString());
-        }
-
-        static JsonNode Saved(GameRun run) { return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json"))); }
 
         // A level's play is the level's own part (step 8): this stands in for a player who has served the VIP customer
         // and earned the first star, as the customers' bills record them in the level's result.
@@ -79,7 +69,7 @@ namespace Game.Tests
                     // The enter-game interstitial, asked for as the bar has shown, once the ads have started.
                     Assert.Contains("show interstitial ads at enter game", run.Log);
                     Assert.Contains("IronSource.Agent.InterstitialAdShowSucceededEvent", run.Log);
-                    Assert.Equal(1, (int)Saved(run)["ad"]["_adCount"].AsArray().Single(c => (int)c["_id"] == 1)["_time"]);
+                    Assert.Equal(1, (int)run.Saved()["ad"]["_adCount"].AsArray().Single(c => (int)c["_id"] == 1)["_time"]);
                     string first = run.Screen();
                     Assert.Matches("thanks_letter\\n\\s+Title text=\"Sorry\"", first);
                     Assert.DoesNotContain("daily_bonus", first);
@@ -108,7 +98,7 @@ namespace Game.Tests
                 string story = run.ToIsland().Screen();
                 Assert.Contains("StoryFrame", story);
                 Assert.DoesNotContain("daily_bonus", story);
-                Assert.Equal(0, (long)Saved(run)["bouns"]["_time"]);
+                Assert.Equal(0, (long)run.Saved()["bouns"]["_time"]);
             }
             string folder = Save();
             using (var run = new GameRun(folder))
@@ -116,7 +106,7 @@ namespace Game.Tests
                 Assert.Contains("daily_bonus/Prefabs/daily_bonus", run.ToIsland().Screen());
                 run.Do("touch Close", "wait 1");
                 Assert.DoesNotContain("daily_bonus", run.Screen());
-                JsonNode bonus = Saved(run)["bouns"];
+                JsonNode bonus = run.Saved()["bouns"];
                 Assert.InRange((long)bonus["_time"], Now() - 60, Now());
                 Assert.Equal(1, (int)bonus["_day"]);
             }
@@ -131,11 +121,11 @@ namespace Game.Tests
             string folder = Save();
             foreach (var (daysAgo, day, then, max) in new[] { (1, 1, 2, 2), (2, 2, 1, 2), (1, 3, 1, 3) })
             {
-                Edit(folder, save => { save["bouns"]["_time"] = Now() - daysAgo * 86400; save["bouns"]["_day"] = day; save["bouns"]["_maxDay"] = day; });
+                GameRun.Edit(folder, save => { save["bouns"]["_time"] = Now() - daysAgo * 86400; save["bouns"]["_day"] = day; save["bouns"]["_maxDay"] = day; });
                 using (var run = new GameRun(folder))
                 {
                     Assert.Contains("daily_bonus/Prefabs/daily_bonus", run.ToIsland().Screen());
-                    Assert.Equal((then, max), ((int)Saved(run)["bouns"]["_day"], (int)Saved(run)["bouns"]["_maxDay"]));
+                    Assert.Equal((then, max), ((int)run.Saved()["bouns"]["_day"], (int)run.Saved()["bouns"]["_maxDay"]));
                 }
             }
         }
@@ -170,7 +160,7 @@ namespace Game.Tests
                     // The VIP pack: coins, and the diamond food of the level's restaurant.
                     Match coins = Regex.Match(goal, "Complete\\n\\s+Reward1\\n\\s+Count text=\"X(\\d+)\"\\n\\s+m_Image sprite=icon_coin\\n\\s+Reward2\\n\\s+Count text=\"X1\"\\n\\s+m_Image sprite=props_diamond_food_2");
                     Assert.True(coins.Success, goal);
-                    JsonNode saved = Saved(run);
+                    JsonNode saved = run.Saved();
                     Assert.Equal(1, (int)saved["vipc"]["_num"]);
                     Assert.InRange((int)saved["currency"]["_coins"], int.Parse(coins.Groups[1].Value), 100000);
                     Assert.Contains("\"itemChangeReason\":\"vip_customer\"", run.Log);

@@ -19,16 +19,8 @@ namespace Game.Tests
         {
             string folder;
             using (var run = new GameRun()) { run.Do("wait 5", "quit"); folder = run.Persistent; }
-            Edit(folder, save => { save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96); edit(save); });
+            GameRun.Edit(folder, save => { save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96); edit(save); });
             return folder;
-        }
-
-        static void Edit(string folder, Action<JsonNode> edit)
-        {
-            string path = Path.Combine(folder, "storage.json");
-            JsonNode save = JsonNode.Parse(File.ReadAllText(path));
-            edit(save);
-            File.WriteAllText(path, save.ToJsonString());
         }
 
         // The restaurant's save with its levels passed with these stars (gifts not yet opened).
@@ -39,8 +31,6 @@ namespace Game.Tests
         }
 
         static Action<JsonNode> Stars(params int[] stars) { return save => save["mapProxy"]["_maps"] = new JsonArray(Map(1, stars)); }
-
-        static JsonNode Saved(GameRun run) { return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json"))); }
 
         [Fact]
         public void RestaurantsShowTheirStateAndTheUnlockWindowFindsMoreStarsOrOpens()
@@ -59,7 +49,7 @@ namespace Game.Tests
             {
                 run.ToIsland().Do("touch Restaurant2(Clone)", "wait 1", "touch Find", "wait 1");
                 Assert.Matches("Restaurant2\\(Clone\\) \\[button\\]\\n\\s+Normal\\n.*\\n\\s+m_StarText text=\"0/\\d+\"", run.Screen());
-                Assert.Equal(1, (int)Saved(run)["mapProxy"]["_maps"].AsArray().First(m => (int)m["_mapId"] == 2)["_owned"]);
+                Assert.Equal(1, (int)run.Saved()["mapProxy"]["_maps"].AsArray().First(m => (int)m["_mapId"] == 2)["_owned"]);
             }
         }
 
@@ -81,8 +71,8 @@ namespace Game.Tests
                 Assert.Matches("Title text=\"Level 1-2\"\\n\\s+Stars\\n\\s+Star1\\n\\s+Star2\\n\\s+Target\\n\\s+Text text=\"Earn 80 coins\"", begin);
                 Assert.Matches("SuperCooker \\[button disabled\\]\\n\\s+Lock \\[button\\]", begin);
                 Assert.Matches("Tip \\[button\\]\\n\\s+Count text=\"1\"", begin);
-                Assert.Equal(4, (int)Saved(run)["currency"]["_diamonds"]);
-                Assert.True(Saved(run)["mapProxy"]["_maps"][0]["_levs"].AsArray().All(l => (int)l["_gift"] == 1));
+                Assert.Equal(4, (int)run.Saved()["currency"]["_diamonds"]);
+                Assert.True(run.Saved()["mapProxy"]["_maps"][0]["_levs"].AsArray().All(l => (int)l["_gift"] == 1));
                 run.Do("touch Start", "frames 2");
                 Assert.Contains("MapUpdatingScene", run.Screen());
             }
@@ -100,7 +90,7 @@ namespace Game.Tests
                 run.Do("touch Item(Clone)/Normal", "wait 1", "touch Buy", "wait 1");
                 Assert.Matches("m_TitleText text=\"Burger\"\\n(.*\\n)*\\s+m_BuyCoinsText text=\"250\"", run.Screen());
                 Assert.Contains("Content text=\"Not enough coins.\"", run.Screen());
-                JsonNode saved = Saved(run);
+                JsonNode saved = run.Saved();
                 Assert.Equal(50, (int)saved["currency"]["_coins"]);
                 JsonNode grill = saved["mapProxy"]["_maps"][0]["_contents"].AsArray().Single();
                 Assert.Equal((1, 2), ((int)grill["_id"], (int)grill["_lv"]));
@@ -122,7 +112,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("level_up", island);
                 Assert.Matches("ChefLevel \\[button\\]\\n\\s+Level text=\"2\"", island);
                 Assert.Matches("Coin\\n\\s+Count text=\"200\"", island);
-                JsonNode currency = Saved(run)["currency"];
+                JsonNode currency = run.Saved()["currency"];
                 Assert.Equal(new[] { 2, 5, 200, 0, 1, 0 }, new[] { "_lv", "_exp", "_coins", "_preCoins", "_diamonds", "_preDiamonds" }.Select(k => (int)currency[k]));
             }
         }
@@ -133,7 +123,7 @@ namespace Game.Tests
             using (var run = new GameRun(Save(save => { save["currency"]["_energies"] = 2; save["currency"]["_energyTime"] = Now() - 65 * 60; })))
             {
                 Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"4\"\\n\\s+Time text=\"2[45]:\\d\\d\"", run.ToIsland().Screen());
-                Assert.Equal(4, (int)Saved(run)["currency"]["_energies"]);
+                Assert.Equal(4, (int)run.Saved()["currency"]["_energies"]);
             }
             using (var run = new GameRun(Save(save => { save["currency"]["_energies"] = 3; save["currency"]["_energyTime"] = Now() - 10 * 3600; })))
                 Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"5\"\\n\\s+Time text=\"Full\"", run.ToIsland().Screen());
@@ -146,7 +136,7 @@ namespace Game.Tests
             using (var run = new GameRun(Save(save => { })))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 1", "touch Start", "wait 10");
-                Assert.Equal(4, (int)Saved(run)["currency"]["_energies"]);
+                Assert.Equal(4, (int)run.Saved()["currency"]["_energies"]);
             }
         }
 
@@ -157,27 +147,27 @@ namespace Game.Tests
             using (var run = new GameRun(folder))
             {
                 run.ToIsland().Do("touch Task", "wait 1");
-                JsonNode task = Saved(run)["task"];
+                JsonNode task = run.Saved()["task"];
                 int[] ids = task["_taskId"].AsArray().Select(n => (int)n).ToArray();
                 Assert.Equal(new[] { 1, 2, 3 }, ids.Select(id => (id + 1) / 2).OrderBy(g => g));
                 Assert.Equal("[0,0,0]", task["_taskProgress"].ToJsonString());
                 Assert.InRange((long)task["_taskLastRefresh"], Now() - 60, Now());
                 Assert.Matches("Time text=\"2[34]:\\d\\d:\\d\\d\"", run.Screen());
                 run.Do("touch Renew", "wait 1");
-                task = Saved(run)["task"];
+                task = run.Saved()["task"];
                 int renewed = (int)task["_taskId"][2];
                 Assert.DoesNotContain(renewed, ids);
-                Assert.Equal(0, (int)Saved(run)["currency"]["_diamonds"]);
+                Assert.Equal(0, (int)run.Saved()["currency"]["_diamonds"]);
             }
-            Edit(folder, save => { save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(0, 2, 0); });
+            GameRun.Edit(folder, save => { save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(0, 2, 0); });
             using (var run = new GameRun(folder))
             {
                 run.ToIsland().Do("touch Task", "wait 1");
                 Assert.Matches("Name text=\"Ad watcher\"\\n\\s+Progress text=\"2/2\"\\n\\s+Reward text=\"2\"\\n\\s+Collect \\[button\\]", run.Screen());
                 run.Do("touch Collect", "wait 1");
                 Assert.Matches("Name text=\"Ad watcher\"\\n\\s+Progress text=\"2/2\"\\n\\s+Reward text=\"2\"\\n\\s+Done", run.Screen());
-                Assert.Equal(2, (int)Saved(run)["currency"]["_diamonds"]);
-                Assert.Equal("[0,1,0]", Saved(run)["task"]["_tastReceived"].ToJsonString());
+                Assert.Equal(2, (int)run.Saved()["currency"]["_diamonds"]);
+                Assert.Equal("[0,1,0]", run.Saved()["task"]["_tastReceived"].ToJsonString());
             }
         }
 
@@ -192,7 +182,7 @@ namespace Game.Tests
                 Assert.Matches("Name text=\"Generous guests\"\\n\\s+Progress text=\"200/200\"(.*\\n)+?\\s+Collect \\[button\\]\\n\\s+Coin\\n\\s+m_RewardText text=\"100\"", list);
                 run.Do("touch Collect", "wait 1");
                 Assert.Matches("Name text=\"Generous guests\"\\n\\s+Progress text=\"250/2000\"(.*\\n)+?\\s+Coin\\n\\s+m_RewardText text=\"500\"", run.Screen());
-                JsonNode saved = Saved(run);
+                JsonNode saved = run.Saved();
                 Assert.Equal(100, (int)saved["currency"]["_coins"]);
                 Assert.Equal(1, (int)saved["achieve"]["_steps"][0]["_step"]);
             }
@@ -210,7 +200,7 @@ namespace Game.Tests
                 run.Do("touch Skip", "wait 1");
                 Assert.DoesNotContain("StoryFrame", run.Screen());
                 run.Do("touch Skip(Clone)", "wait 1");
-                Assert.Equal("[90]", Saved(run)["guide"]["_steps"].ToJsonString());
+                Assert.Equal("[90]", run.Saved()["guide"]["_steps"].ToJsonString());
                 folder = run.Persistent;
             }
             using (var run = new GameRun(folder))
@@ -225,7 +215,7 @@ namespace Game.Tests
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Close", "wait 1", "touch Restaurant2(Clone)", "wait 2", "touch Close", "wait 1",
                     "touch Restaurant1(Clone)", "wait 2");
-                Assert.Equal(5, (int)Saved(run)["currency"]["_diamonds"]);
+                Assert.Equal(5, (int)run.Saved()["currency"]["_diamonds"]);
             }
         }
 
@@ -240,7 +230,7 @@ namespace Game.Tests
                 Assert.Matches("Upgrade \\[button\\]\\n\\s+Close", run.Screen());
                 run.Do("touch Upgrade", "wait 1");
             }
-            Edit(folder, Stars(1));
+            GameRun.Edit(folder, Stars(1));
             using (var run = new GameRun(folder))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2");

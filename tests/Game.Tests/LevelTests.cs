@@ -55,19 +55,16 @@ namespace Game.Tests
         {
             string folder;
             using (var run = new GameRun()) { run.ToIsland(); folder = run.Persistent; }
-            string path = Path.Combine(folder, "storage.json");
-            JsonNode save = JsonNode.Parse(File.ReadAllText(path));
-            var levels = new JsonArray();
-            for (int id = 101; id <= passed; id++) levels.Add(new JsonObject { ["_star"] = 3, ["_gift"] = 0, ["_times"] = 1, ["_scores"] = 300, ["_id"] = id });
-            save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_newId"] = new JsonArray(), ["_owned"] = 1, ["_foods"] = new JsonArray(),
-                ["_contents"] = new JsonArray(), ["_levs"] = levels, ["_mapId"] = 1 });
-            save["currency"]["_diamonds"] = diamonds;
-            save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96);
-            File.WriteAllText(path, save.ToJsonString());
-            return folder;
+            return GameRun.Edit(folder, save =>
+            {
+                var levels = new JsonArray();
+                for (int id = 101; id <= passed; id++) levels.Add(new JsonObject { ["_star"] = 3, ["_gift"] = 0, ["_times"] = 1, ["_scores"] = 300, ["_id"] = id });
+                save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_newId"] = new JsonArray(), ["_owned"] = 1, ["_foods"] = new JsonArray(),
+                    ["_contents"] = new JsonArray(), ["_levs"] = levels, ["_mapId"] = 1 });
+                save["currency"]["_diamonds"] = diamonds;
+                save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96);
+            });
         }
-
-        static JsonNode Saved(GameRun run) { return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json"))); }
 
         [Fact]
         public void EnteringALevelSpendsEnergyLaysOutTheKitchenShowsTheGoalThenCustomersCome()
@@ -183,7 +180,7 @@ namespace Game.Tests
                 string list = run.Screen();
                 Assert.Matches("Item1 \\[button\\]\\n\\s+Complete\\n(\\s+Star\\d\\n){" + stars + "}", list);
                 Assert.Matches("Item2 \\[button\\]\\n\\s+Unlock", list);
-                JsonNode save = Saved(run);
+                JsonNode save = run.Saved();
                 Assert.Equal(stars, (int)save["mapProxy"]["_maps"][0]["_levs"][0]["_star"]);
                 Assert.Equal(coins, (int)save["currency"]["_coins"]);
                 Assert.True((int)save["currency"]["_exp"] > 0);

@@ -19,7 +19,7 @@ namespace Game.Tests
             string folder;
             var settings = new Dictionary<string, string> { { "GAME_PLATFORM", platform } };
             using (var run = new GameRun(settings: settings)) { run.Do("wait 5", "quit"); folder = run.Persistent; }
-            Edit(folder, "storage.json", save =>
+            GameRun.Edit(folder, save =>
             {
                 save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96);
                 save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_mapId"] = 1, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(),
@@ -28,15 +28,6 @@ namespace Game.Tests
             return folder;
         }
 
-        static void Edit(string folder, string file, Action<JsonNode> edit)
-        {
-            string path = Path.Combine(folder, file);
-            JsonNode json = JsonNode.Parse(File.ReadAllText(path));
-            edit(json);
-            File.WriteAllText(path, json.ToJsonString());
-        }
-
-        static JsonNode Saved(GameRun run) { return JsonNode.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json"))); }
         static string Pop(GameRun run) { return Regex.Match(run.Screen(), "\\n  Pop\\n[\\s\\S]*?\\n  Effect\\n").Value; }
 
         [Fact]
@@ -105,7 +96,7 @@ namespace Game.Tests
                     Assert.DoesNotContain("facebook_login", Pop(run));
                 }
                 // The next day: rate us again; four stars go to the store and offer Contact us.
-                Edit(folder, "PlayerPrefs.json", prefs => prefs["RateUsDt"] = (int)prefs["RateUsDt"] - 86400);
+                GameRun.Edit(folder, prefs => prefs["RateUsDt"] = (int)prefs["RateUsDt"] - 86400, "PlayerPrefs.json");
                 using (var run = new GameRun(folder, settings: server.Settings()))
                 {
                     run.ToIsland();
@@ -116,7 +107,7 @@ namespace Game.Tests
                     Assert.Contains("Content text=\"Sorry to hear that. Would you tell us what we could do better?\"", Pop(run));
                     run.Do("touch Button0", "wait 2");
                     Assert.Contains("Contact_us/Prefabs/contact_us", Pop(run));
-                    Assert.Equal(2, (int)Saved(run)["rate"]["_liked"]);
+                    Assert.Equal(2, (int)run.Saved()["rate"]["_liked"]);
                 }
             }
         }
@@ -135,8 +126,8 @@ namespace Game.Tests
                 Assert.Matches("thanks_letter\\n\\s+Title text=\"Reward\"\\n\\s+Message text=\"Thanks for your support! Here is your reward.\"\\n\\s+Reward\\n\\s+Energy\\n\\s+Unlimited\\n\\s+Count text=\"01:00:00\"", Pop(run));
                 run.Do("touch Collect", "wait 2");
                 Assert.DoesNotContain("thanks_letter", Pop(run));
-                Assert.Equal(1, (int)Saved(run)["like"]["_liked"]);
-                Assert.True((long)Saved(run)["currency"]["_energyUnlimitTime"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3500);
+                Assert.Equal(1, (int)run.Saved()["like"]["_liked"]);
+                Assert.True((long)run.Saved()["currency"]["_energyUnlimitTime"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3500);
                 Assert.Equal(1, (int)server.Store["rewards"][0]["status"]);
             }
         }
