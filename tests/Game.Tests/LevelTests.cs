@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -234,7 +235,15 @@ namespace Game.Tests
         {
             using (var run = Play(new GameRun(SaveAt(100, 20)).ToIsland(), 1))
             {
-                Serve(run, "boy");
+                // One burger, held until the patient grandpa (the last to order, the most patient) is down to 0.8, so that his bill comes
+                // to just under the first star wherever he sits.
+                run.Do("touch grill(Clone)");
+                run.Until(BurgerOnBoard);
+                run.Do("touch burger_board(Clone)");
+                run.Until(WaiterHolds);
+                run.Until("(OrderFrame(.|\\n)*){3}");
+                while (Regex.Matches(run.Screen(), "Patience slider=([\\d.]+)").Max(m => double.Parse(m.Groups[1].Value)) > 0.8) run.Do("wait 0.5");
+                Deliver(run, "grandpa");
                 string extra = run.Until("more_quest", 90);
                 Assert.Matches("Tip text=\"\\+ 3 customers\"", extra);
                 Assert.Matches("Buy \\[button\\]\\n\\s+Cost text=\"8\"", extra);
