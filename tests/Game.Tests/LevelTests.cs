@@ -294,5 +294,18 @@ namespace Game.Tests
                 Assert.Contains("Title text=\"Level 1-2\"", end);
             }
         }
+
+        // A grill upgraded to level 3 in the save is drawn as its level 3, whose done animation still hands the patty on.
+        [Fact]
+        public void AnUpgradedGrillIsDrawnAtItsLevelAndCooksThere()
+        {
+            string folder = GameRun.Edit(SaveAt(100, 0), save => save["mapProxy"]["_maps"][0]["_contents"] = new JsonArray(new JsonObject { ["_id"] = 1, ["_lv"] = 3 }));
+            using (var run = Play(new GameRun(folder).ToIsland(), 1))
+            {
+                Assert.Matches("grill\\(Clone\\)\\n\\s+level3\\n", run.Screen());
+                run.Do("touch grill(Clone)");
+                run.Until(BurgerOnBoard);
+            }
+        }
     }
 }
