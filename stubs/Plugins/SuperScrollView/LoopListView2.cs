@@ -1,6 +1,6 @@
 // Stands in for SuperScrollView's LoopListView2 and LoopListViewItem2: a vertical list that asks the item-getter
 // callback for each shown index and builds items from templates with Object.Instantiate, recycling them by prefab name.
-// A template is found in mItemPrefabDataList, else as a descendant of the list with that name.
+// A template is found as a descendant of the list with that name.
 // The shown window is the list's height over the first template's height (RectTransform.sizeDelta.y), plus one.
 using System;
 using System.Collections.Generic;
@@ -9,12 +9,6 @@ using UnityEngine.UI;
 
 namespace SuperScrollView
 {
-    [Serializable]
-    public class ItemPrefabConfData
-    {
-        public GameObject mItemPrefab;
-    }
-
     public class LoopListViewItem2 : MonoBehaviour
     {
         public bool IsInitHandlerCalled { get; set; }
@@ -24,8 +18,6 @@ namespace SuperScrollView
 
     public class LoopListView2 : MonoBehaviour
     {
-        public List<ItemPrefabConfData> mItemPrefabDataList = new List<ItemPrefabConfData>();
-
         [NonSerialized] Func<LoopListView2, int, LoopListViewItem2> onGetItemByIndex;
         [NonSerialized] int itemTotalCount, firstIndex;
         [NonSerialized] readonly List<LoopListViewItem2> shown = new List<LoopListViewItem2>();
@@ -92,9 +84,8 @@ namespace SuperScrollView
         {
             GameObject t;
             if (templates.TryGetValue(name, out t) && t != null) return t;
-            var conf = mItemPrefabDataList.Find(c => c != null && c.mItemPrefab != null && c.mItemPrefab.name == name);
-            t = conf != null ? conf.mItemPrefab : FindDescendant(transform, name);
-            if (t != null && conf == null) t.SetActive(false);
+            t = FindDescendant(transform, name);
+            if (t != null) t.SetActive(false);
             templates[name] = t;
             return t;
         }
