@@ -13,6 +13,7 @@ public class CoinManager : Singleton<CoinManager>
         {
             currency.coins += delta;
         }
+        EventManager.Instance.Trigger<TaskEvent>().Data(EnumTaskType.earnCoins, delta).Trigger();
         //LogInfo
         if (!string.IsNullOrEmpty(reason))
         {

@@ -77,6 +77,7 @@ public class LevelResultController : UIPopWindow
                 storageLevel.scores = result.TotalPoint;
             }
             storageMap.IsDirty = true;
+            Singleton<TaskManager>.Instance.SetLevelCompleteDuringHour();
 
             // coins: 分数(形象金币加成) + 每颗星的奖励
             TableGlobals globals = Singleton<Globals>.Instance.V;

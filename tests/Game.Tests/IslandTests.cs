@@ -253,5 +253,21 @@ namespace Game.Tests
                 Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"5\"\\n\\s+Time text=\"Full\"\\n", run.Screen());
             }
         }
+
+        // The coins earned in a won level count for the coin quest and achievement, and the win for the level quest.
+        [Fact]
+        public void CoinsEarnedAndALevelWonCountForTheirQuestsAndTheCoinAchievement()
+        {
+            using (var run = LevelTests.Play(new GameRun(Save(save => { save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(0, 0, 0); })).ToIsland(), 1))
+            {
+                LevelTests.Win(run);
+                run.Do("touch Close", "wait 10", "touch Task", "wait 1");
+                int coins = (int)run.Saved()["currency"]["_coins"];
+                Assert.Matches("Name text=\"Coin earner\"\\n\\s+Progress text=\"" + coins + "/500\"", run.Screen());
+                Assert.Matches("Name text=\"Busy day\"\\n\\s+Progress text=\"1/3\"", run.Screen());
+                run.Do("touch AchievementTab", "wait 1");
+                Assert.Matches("Name text=\"Rich chef\"\\n\\s+Progress text=\"" + coins + "/1000\"", run.Screen());
+            }
+        }
     }
 }
