@@ -649,7 +649,7 @@ public class Content:MonoBehaviour
                         var storage = SingletonPersistent<StorageManager>.Instance.GetStorage();
                         StorageMap storageMap = storage.mapProxy.GetStorageMap(LevelManager.m_MapId);
                         int storageLevel = storageMap.GetNewestLevel();
-                        if(methodLevel <= storageLevel) {
+                        if(!IsLocked && methodLevel <= storageLevel) {
                             MethodsList.Add(CreateMethods((MethodsType)data.type, data));
                         }
                     }

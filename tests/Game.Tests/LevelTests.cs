@@ -294,5 +294,17 @@ namespace Game.Tests
                 Assert.Contains("Title text=\"Level 1-2\"", end);
             }
         }
+
+        // Level 1-1 replayed once 1-2 is the newest: the cola machine of 1-2 stays locked and idle, and the level is won.
+        [Fact]
+        public void APassedLevelReplayedOnceTheNextIsOpenLogsNoExceptionAndIsWon()
+        {
+            using (var run = Play(new GameRun(SaveAt(101, 0)).ToIsland(), 1))
+            {
+                Assert.Matches("cola_machine\\(Clone\\)\\n\\s+locked", run.Screen());
+                Win(run);
+                Assert.DoesNotContain("\nException: ", run.Log);
+            }
+        }
     }
 }
