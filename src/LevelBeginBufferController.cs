@@ -80,6 +80,7 @@ public class LevelBeginBufferController : MonoBehaviour
         {
             PropsStoreController.PropsStorePara para = new PropsStoreController.PropsStorePara();
             para.m_propId = m_Id;
+            para.m_CallBack = Refresh;
             Singleton<UIManager>.Instance.OpenPopWindow("store/Prefabs/Buy_buff", args: para);
         }
         else

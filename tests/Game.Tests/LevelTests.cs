@@ -306,5 +306,20 @@ namespace Game.Tests
                 Assert.DoesNotContain("\nException: ", run.Log);
             }
         }
+
+        // A booster bought in the begin window for diamonds shows its count there, and a touch then chooses it.
+        [Fact]
+        public void ABoosterBoughtInTheBeginWindowShowsItsCountAndIsChosenWithATouch()
+        {
+            string folder = GameRun.Edit(SaveAt(103, 10), save => save["currency"]["_props"] = new JsonArray(new JsonObject { ["_k"] = 1, ["_v"] = 0 }));
+            using (var run = new GameRun(folder).ToIsland())
+            {
+                run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item4", "wait 2", "touch Boosters/SuperCooker", "wait 1", "touch Buy", "wait 1", "touch Button0", "wait 1");
+                Assert.Matches("SuperCooker \\[button\\]\\n\\s+Count text=\"1\"", run.Screen());
+                run.Do("touch Boosters/SuperCooker", "wait 1");
+                Assert.Matches("SuperCooker \\[button\\]\\n\\s+m_CommonNode\\n\\s+m_ChooseNode", run.Screen());
+                Assert.DoesNotContain("Buy_buff", run.Screen());
+            }
+        }
     }
 }
