@@ -316,5 +316,32 @@ namespace Game.Tests
                 run.Until(BurgerOnBoard);
             }
         }
+
+        // Level 1-1 replayed once 1-2 is the newest: the cola machine of 1-2 stays locked and idle, and the level is won.
+        [Fact]
+        public void APassedLevelReplayedOnceTheNextIsOpenLogsNoExceptionAndIsWon()
+        {
+            using (var run = Play(new GameRun(SaveAt(101, 0)).ToIsland(), 1))
+            {
+                Assert.Matches("cola_machine\\(Clone\\)\\n\\s+locked", run.Screen());
+                Win(run);
+                Assert.DoesNotContain("\nException: ", run.Log);
+            }
+        }
+
+        // A booster bought in the begin window for diamonds shows its count there, and a touch then chooses it.
+        [Fact]
+        public void ABoosterBoughtInTheBeginWindowShowsItsCountAndIsChosenWithATouch()
+        {
+            string folder = GameRun.Edit(SaveAt(103, 10), save => save["currency"]["_props"] = new JsonArray(new JsonObject { ["_k"] = 1, ["_v"] = 0 }));
+            using (var run = new GameRun(folder).ToIsland())
+            {
+                run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item4", "wait 2", "touch Boosters/SuperCooker", "wait 1", "touch Buy", "wait 1", "touch Button0", "wait 1");
+                Assert.Matches("SuperCooker \\[button\\]\\n\\s+Count text=\"1\"", run.Screen());
+                run.Do("touch Boosters/SuperCooker", "wait 1");
+                Assert.Matches("SuperCooker \\[button\\]\\n\\s+m_CommonNode\\n\\s+m_ChooseNode", run.Screen());
+                Assert.DoesNotContain("Buy_buff", run.Screen());
+            }
+        }
     }
 }
