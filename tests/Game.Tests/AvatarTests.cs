@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -6,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 7: the dress-up window, opened from the island's Avatar button.
+    // The dress-up window, opened from the island's Avatar button.
     public class AvatarTests
     {
         static readonly System.Lazy<string> s_Start = new System.Lazy<string>(() =>
@@ -28,9 +29,7 @@ namespace Game.Tests
                 currency["_coins"] = coins;
                 currency["_diamonds"] = diamonds;
                 save["guide"]["_steps"] = new JsonArray(91, 96);
-                var levels = new JsonArray();
-                for (int id = 101; id <= lastLevel; id++) levels.Add(new JsonObject { ["_id"] = id, ["_times"] = 1, ["_star"] = 1 });
-                save["mapProxy"]["_maps"][0]["_levs"] = levels;
+                save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, Math.Max(0, lastLevel - 100), 1, 0));
                 if (dressed)
                     foreach (string key in new[] { "_clothes", "_hair", "_adorns", "_csowned", "_hsowned", "_asowned" })
                         save["avatar"][key] = key == "_clothes" || key == "_hair" ? 2 : new JsonArray(key == "_csowned" || key == "_hsowned" ? 2 : 1);

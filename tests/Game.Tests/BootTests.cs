@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 3: boot to the island, offline.
+    // The start offline: version lists, tables, the loading and login screens, on to the island.
     public class BootTests
     {
         [Fact]

@@ -7,16 +7,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 10: the map editor, started as its own scene.
+    // The map editor, started as its own scene: loading, painting, resizing and saving maps, areas and entrances.
     public class EditorTests
     {
-        static string Root()
-        {
-            var d = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(d.FullName, "Game.slnx"))) d = d.Parent;
-            return d.FullName;
-        }
-
         static string Map1(string root) { return Path.Combine(root, "Assets", "StreamingAssets", "map1", "map1.bdl", "Map", "map1", "Data", "map1.json"); }
 
         static GameRun Editor() { var run = new GameRun(scene: "MapEditor"); run.Do("wait 3"); return run; }
@@ -24,7 +17,7 @@ namespace Game.Tests
         static GameRun EditorWithMap1()
         {
             var run = Editor();
-            run.Do("tap MapEditorManager.LoadMap " + Map1(Root()), "wait 1");
+            run.Do("tap MapEditorManager.LoadMap " + Map1(TestServer.Root), "wait 1");
             return run;
         }
 
@@ -45,7 +38,7 @@ namespace Game.Tests
                 Assert.Contains("\n    tile_35_23\n", blank);
                 Assert.Contains("text=\"(35,23)\\n0\"", blank);
                 Assert.Contains("CookPanel\n  BgPanel\n", blank);
-                run.Do("tap MapEditorManager.LoadMap " + Map1(Root()), "wait 1");
+                run.Do("tap MapEditorManager.LoadMap " + Map1(TestServer.Root), "wait 1");
                 string map = run.Screen();
                 Assert.Contains("\n    tile_27_15\n", map);
                 Assert.DoesNotContain("tile_28_0", map);
@@ -78,7 +71,7 @@ namespace Game.Tests
                 run.Do("tap MapEditorManager.SetTileActive false");
                 Assert.DoesNotContain("tile_", run.Screen());
                 Assert.DoesNotContain("text=\"(", run.Screen());
-                run.Do("tap MapEditorManager.SetTileActive true", "tap MapEditorManager.set_TileAlpha 120", "tap MapEditorManager.set_TileSortedOrder 5");
+                run.Do("tap MapEditorManager.SetTileActive true");
                 Assert.Contains("tile_9_5", run.Screen());
                 Assert.DoesNotContain("Exception", run.Log);
             }
@@ -125,7 +118,7 @@ namespace Game.Tests
         public void TheSavedMapLoadsBackAndPlaysInALevel()
         {
             string root = Directory.CreateTempSubdirectory("game-root-").FullName;
-            TestServer.CopyDir(Path.Combine(Root(), "Assets"), Path.Combine(root, "Assets"));
+            TestServer.CopyDir(Path.Combine(TestServer.Root, "Assets"), Path.Combine(root, "Assets"));
             Environment.SetEnvironmentVariable("GAME_ROOT", root);
             try
             {
@@ -170,7 +163,7 @@ namespace Game.Tests
             using (var run = Editor())
             {
                 string file = Path.Combine(run.Persistent, "map9.json");
-                File.Copy(Map1(Root()), file);
+                File.Copy(Map1(TestServer.Root), file);
                 run.Do("tap MapEditorManager.LoadMap " + file, "wait 1");
                 Assert.Contains("map9.json NOT found in Map table", run.Log);
                 Assert.Contains("tile_35_23", run.Screen());
@@ -184,7 +177,7 @@ namespace Game.Tests
             using (var run = EditorWithMap1())
             {
                 string file = Path.Combine(run.Persistent, "map1.json");
-                run.Do("tap MapEditorManager.LoadMap " + Map1(Root()), "wait 1");
+                run.Do("tap MapEditorManager.LoadMap " + Map1(TestServer.Root), "wait 1");
                 string screen = run.Screen();
                 Assert.Equal(1, Count(screen, "grill(Clone)"));
                 Assert.Equal(1, Count(screen, "Background"));

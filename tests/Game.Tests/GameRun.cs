@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Text.Json.Nodes;
@@ -63,8 +64,19 @@ namespace Game.Tests
             return folder;
         }
 
-        // The save as the run has written it.
-        public JsonNode Saved() { return JsonNode.Parse(File.ReadAllText(Path.Combine(Persistent, "storage.json"))); }
+        // The save (or another file of the persistent folder) as the run has written it.
+        public JsonNode Saved(string file = "storage.json") { return JsonNode.Parse(File.ReadAllText(Path.Combine(Persistent, file))); }
+
+        // A restaurant's save whose first levels are passed with the stars given, their star gifts taken unless gift is 0.
+        public static JsonObject Map(int id, int[] stars, int gift = 1)
+        {
+            return new JsonObject { ["_mapId"] = id, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(), ["_contents"] = new JsonArray(),
+                ["_levs"] = new JsonArray(stars.Select((s, i) => (JsonNode)new JsonObject { ["_id"] = id * 100 + 1 + i, ["_star"] = s, ["_gift"] = gift, ["_scores"] = 100 * s, ["_times"] = 1 }).ToArray()) };
+        }
+        public static JsonObject Map(int id, int passed, int stars = 3, int gift = 1) { return Map(id, Enumerable.Repeat(stars, passed).ToArray(), gift); }
+
+        // An assembly of the run's own load context ("Game", "UnityEngine", ...), for what only code can reach.
+        public Assembly Assembly(string name) { return m_Context.Assemblies.First(a => a.GetName().Name == name); }
 
         // Runs half seconds until the screen matches, as a player watches it; fails with the screen after the limit.
         public string Until(string pattern, double seconds = 30)

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 9: the tutorials (the first level's, the burnt food's, the menu's, the boosters' and the dress-up's),
+    // The tutorials (the first level's, the burnt food's, the menu's, the boosters' and the dress-up's),
     // their skip and abort, the failed-target spotlight and the floating hint.
     public class GuideTests
     {
@@ -19,17 +19,13 @@ namespace Game.Tests
             return GameRun.Edit(folder, save =>
             {
                 save["guide"]["_steps"] = new JsonArray(guides.Select(g => (JsonNode)g).ToArray());
-                save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_mapId"] = 1, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(), ["_contents"] = new JsonArray(),
-                    ["_levs"] = new JsonArray(Enumerable.Range(101, Math.Max(0, passed - 100)).Select(id => (JsonNode)new JsonObject { ["_id"] = id, ["_star"] = 3, ["_gift"] = 1, ["_times"] = 1, ["_scores"] = 300 }).ToArray()) });
+                save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, Math.Max(0, passed - 100)));
             });
         }
 
         static string Guides(GameRun run) { return run.Saved()["guide"]["_steps"].ToJsonString(); }
 
         static string Dialog(string text) { return "beginner_frame\\n\\s+Text text=\"" + Regex.Escape(text) + "\""; }
-
-        const string WaiterHolds = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+food_";
-        const string WaiterEmpty = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right";
 
         [Fact]
         public void TheFirstLevelsTutorialHoldsInputThenLeadsStepByStepOnTouchesInItsCircleAndIsSavedOnce()
@@ -51,7 +47,7 @@ namespace Game.Tests
                 run.Until(Dialog("Tap the burger to pick it up."));
                 run.Do("touch burger_board(Clone)");
                 run.Until(Dialog("Tap the customer to serve it."));
-                Assert.Matches(WaiterHolds, run.Screen());
+                Assert.Matches(LevelTests.WaiterHolds, run.Screen());
                 run.Do("touch boy(Clone)");
                 run.Until(Dialog("He pays when he has eaten."));
                 run.Until(Dialog("Tap the bill to collect your coins."));
@@ -79,11 +75,11 @@ namespace Game.Tests
                 run.Do("touch grill(Clone)");
                 run.Until(Dialog("Oh no, the food burnt! Tap it to take it off.") + "\\n\\s+Story/Prefabs/arrow");
                 run.Do("touch bin(Clone)", "wait 2");
-                Assert.Matches(WaiterEmpty, run.Screen());
+                Assert.Matches(LevelTests.WaiterEmpty, run.Screen());
                 run.Do("touch burger_board(Clone)");
-                Assert.Matches(WaiterHolds, run.Until(Dialog("Throw it into the bin.")));
+                Assert.Matches(LevelTests.WaiterHolds, run.Until(Dialog("Throw it into the bin.")));
                 run.Do("touch bin(Clone)");
-                run.Until(WaiterEmpty);
+                run.Until(LevelTests.WaiterEmpty);
                 Assert.DoesNotContain("beginner_frame", run.Screen());
                 Assert.Equal("[90,91,96]", Guides(run));
             }
@@ -128,7 +124,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("beginner_frame", mask);
                 run.Do("wait 2");
                 Assert.Contains("TargetMask", run.Screen());
-                run.Until("level_fail", 10);
+                Assert.Matches("Target\\n\\s+Text text=\"Keep every customer happy\"", run.Until("level_fail", 10));
                 Assert.DoesNotContain("TargetMask", run.Screen());
                 Assert.Equal("[90,91,92,93,94,95]", Guides(run));
             }

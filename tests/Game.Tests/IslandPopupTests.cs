@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 6, jobs 9-10: the popups chained after the island's top bar shows, the daily bonus and the VIP customer.
+    // The popups chained after the island's top bar shows, the daily bonus and the VIP customer.
     public class IslandPopupTests
     {
         static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
@@ -33,13 +33,6 @@ namespace Game.Tests
             return folder;
         }
 
-        // A restaurant's save with its first levels passed.
-        static JsonObject Map(int id, int passed, int stars = 3)
-        {
-            return new JsonObject { ["_mapId"] = id, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(), ["_contents"] = new JsonArray(),
-                ["_levs"] = new JsonArray(Enumerable.Range(id * 100 + 1, passed).Select(l => (JsonNode)new JsonObject { ["_id"] = l, ["_star"] = stars, ["_gift"] = 1, ["_scores"] = 100, ["_times"] = 1 }).ToArray()) };
-        }
-
         // A level's play is the level's own part (step 8): this stands in for a player who has served the VIP customer
         // and earned the first star, as the customers' bills record them in the level's result.
         static void VipServedAndFirstStar(GameRun run)
@@ -60,7 +53,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", "slots3://open?rk=FAN1");
             try
             {
-                string folder = Save(save => save["mapProxy"]["_maps"] = new JsonArray(Map(1, 4)), online);
+                string folder = Save(save => save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, 4)), online);
                 server.Admin("reward", "{\"playerId\":100001,\"content\":{\"diamond\":7},\"info\":{\"title\":\"Sorry\",\"message\":\"For the outage\"}}");
                 server.Admin("rewardkey", "{\"key\":\"FAN1\",\"coin\":30}");
                 using (var run = new GameRun(folder, settings: online))
@@ -142,7 +135,7 @@ namespace Game.Tests
                 server.Admin("config", "{\"vipCustomer\":1}");
                 // Burger-shop levels passed up to the VIP's unlock (1-3) and their guides seen, and the first of the sushi bar,
                 // the newest.
-                string folder = Save(save => { save["mapProxy"]["_maps"] = new JsonArray(Map(1, 3), Map(2, 1, 1)); save["guide"]["_steps"] = new JsonArray(90, 92, 93, 94, 95); }, online);
+                string folder = Save(save => { save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, 3), GameRun.Map(2, 1, 1)); save["guide"]["_steps"] = new JsonArray(90, 92, 93, 94, 95); }, online);
                 using (var run = new GameRun(folder, settings: online))
                 {
                     run.ToIsland().Do("touch Close", "wait 1");

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 6: the island and progression: restaurants, the level list, upgrades, chef level, energy, quests,
+    // The island and progression: restaurants, the level list, upgrades, chef level, energy, quests,
     // achievements and the intro story.
     public class IslandTests
     {
@@ -23,14 +23,8 @@ namespace Game.Tests
             return folder;
         }
 
-        // The restaurant's save with its levels passed with these stars (gifts not yet opened).
-        static JsonObject Map(int id, params int[] stars)
-        {
-            return new JsonObject { ["_mapId"] = id, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(), ["_contents"] = new JsonArray(),
-                ["_levs"] = new JsonArray(stars.Select((s, i) => (JsonNode)new JsonObject { ["_id"] = id * 100 + 1 + i, ["_star"] = s, ["_gift"] = 0, ["_scores"] = 0, ["_times"] = 1 }).ToArray()) };
-        }
-
-        static Action<JsonNode> Stars(params int[] stars) { return save => save["mapProxy"]["_maps"] = new JsonArray(Map(1, stars)); }
+        // The burger shop's levels passed with these stars (gifts not yet opened).
+        static Action<JsonNode> Stars(params int[] stars) { return save => save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, stars, 0)); }
 
         [Fact]
         public void RestaurantsShowTheirStateAndTheUnlockWindowFindsMoreStarsOrOpens()
@@ -211,7 +205,7 @@ namespace Game.Tests
         [Fact]
         public void AGiftInTheSecondRestaurantOpenedOnTheSameVisitIsGivenOnce()
         {
-            using (var run = new GameRun(Save(save => save["mapProxy"]["_maps"] = new JsonArray(Map(1, 3), Map(2, 1)))))
+            using (var run = new GameRun(Save(save => save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, 1, 3, 0), GameRun.Map(2, 1, 1, 0)))))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Close", "wait 1", "touch Restaurant2(Clone)", "wait 2", "touch Close", "wait 1",
                     "touch Restaurant1(Clone)", "wait 2");

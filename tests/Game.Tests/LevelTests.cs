@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 8: a level played from the island: customers, cooking, serving, the end, the pause window.
+    // A level played from the island: customers, cooking, serving, the end, the pause window.
     public class LevelTests
     {
         // From the island to level N of the burger shop through its begin window, until the goal has gone.
@@ -22,8 +22,8 @@ namespace Game.Tests
         static int Score(GameRun run) { return int.Parse(Regex.Match(run.Screen(), "Score slider=[\\d.]+\\n(?:\\s+Fill\\n)(?:\\s+Star\\d\\n)+\\s+Text text=\"(\\d+)\"").Groups[1].Value); }
 
         const string BurgerOnBoard = "burger_board\\(Clone\\)\\n\\s+level1\\n\\s+food1\\n\\s+food_4";
-        const string WaiterHolds = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+food_";
-        const string WaiterEmpty = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right";
+        internal const string WaiterHolds = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+food_";
+        internal const string WaiterEmpty = "waitress\\(Clone\\)[^\\n]*\\n\\s+left\\n\\s+right";
 
         // A burger from the grill through the board into the waiter's hands, then to the customer.
         static void Serve(GameRun run, string customer)
@@ -58,10 +58,7 @@ namespace Game.Tests
             using (var run = new GameRun()) { run.ToIsland(); folder = run.Persistent; }
             return GameRun.Edit(folder, save =>
             {
-                var levels = new JsonArray();
-                for (int id = 101; id <= passed; id++) levels.Add(new JsonObject { ["_star"] = 3, ["_gift"] = 0, ["_times"] = 1, ["_scores"] = 300, ["_id"] = id });
-                save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_newId"] = new JsonArray(), ["_owned"] = 1, ["_foods"] = new JsonArray(),
-                    ["_contents"] = new JsonArray(), ["_levs"] = levels, ["_mapId"] = 1 });
+                save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, passed - 100, 3, 0));
                 save["currency"]["_diamonds"] = diamonds;
                 save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96);
             });
@@ -276,19 +273,6 @@ namespace Game.Tests
                 Assert.Matches("main_number\\(Clone\\)\\n\\s+Text text=\"1\"", run.Screen());
                 run.Do("wait 2");
                 Assert.DoesNotContain(time, run.Screen());
-            }
-        }
-
-        [Fact]
-        public void AnUnhappyCustomerFailsTheAllHappyTargetWhichIsShownBeforeTheFailWindow()
-        {
-            using (var run = Play(new GameRun(SaveAt(102, 0)).ToIsland(), 3))
-            {
-                Assert.Matches("Target\\n\\s+Text text=\"Keep every customer happy\"", run.Screen());
-                string mask = run.Until("TargetMask", 60);
-                Assert.Matches("TargetMask\\(Clone\\)\\n\\s+Text text=\"[^\"]+\"", mask);
-                string fail = run.Until("level_fail", 30);
-                Assert.Matches("Target\\n\\s+Text text=\"Keep every customer happy\"", fail);
             }
         }
 

@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
+using System.Text.Json.Nodes;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
 {
-    // Step 5: the plug-in layer (Drarevex), the stores, purchases and ads.
+    // The plug-in layer (Drarevex), the stores, purchases and ads.
     public class PluginTests
     {
         static readonly Dictionary<string, string> AdsFill = new Dictionary<string, string> { { "GAME_ADS_FILL", "1" } };
@@ -17,12 +16,12 @@ namespace Game.Tests
         // The billing stand-in never takes a payment: a paid purchase the store has not yet consumed is put there by a test.
         static void PaidAndUnconsumed(GameRun run, string paymentId, string productId)
         {
-            var unconsumed = (List<JObject>)Assembly(run, "UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null);
+            var unconsumed = (List<JObject>)run.Assembly("UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null);
             unconsumed.Add(new JObject { ["paymentId"] = paymentId, ["productId"] = productId, ["purchaseReceipt"] = "receipt-" + paymentId, ["purchaseSignature"] = "signature-" + paymentId });
         }
 
         // A player's save, made by a first run to the island and then changed by edit.
-        static string Save(Action<JObject> edit)
+        static string Save(Action<JsonNode> edit)
         {
             string folder;
             using (var run = new GameRun())
@@ -30,53 +29,14 @@ namespace Game.Tests
                 run.ToIsland();
                 folder = run.Persistent;
             }
-            return Edit(folder, edit);
-        }
-
-        internal static string Edit(string folder, Action<JObject> edit)
-        {
-            string path = Path.Combine(folder, "storage.json");
-            JObject save = JObject.Parse(File.ReadAllText(path));
-            edit(save);
-            File.WriteAllText(path, save.ToString());
-            return folder;
+            return GameRun.Edit(folder, edit);
         }
 
         // Levels 101-104 played (gifts taken) and their guides done, so that the ads the adconfig table keeps from new players may show.
-        static void Veteran(JObject save)
+        static void Veteran(JsonNode save)
         {
-            save["guide"]["_steps"] = new JArray(90, 91, 92, 93, 94, 95, 96);
-            save["mapProxy"]["_maps"][0]["_levs"] = new JArray(new[] { 101, 102, 103, 104 }.Select(id => new JObject { ["_id"] = id, ["_star"] = 3, ["_times"] = 1, ["_gift"] = 1 }));
-        }
-
-        static JObject Stored(GameRun run)
-        {
-            return JObject.Parse(File.ReadAllText(Path.Combine(run.Persistent, "storage.json")));
-        }
-
-        static Assembly Assembly(GameRun run, string name)
-        {
-            var context = (AssemblyLoadContext)typeof(GameRun).GetField("m_Context", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run);
-            return context.Assemblies.First(a => a.GetName().Name == name);
-        }
-
-        static object Instance(GameRun run, string singleton, string type)
-        {
-            Assembly game = Assembly(run, "Game");
-            return game.GetType(singleton + "`1").MakeGenericType(game.GetType(type)).GetProperty("Instance").GetValue(null);
-        }
-
-        // What the end of a won level does (LevelResultController, then LevelManager): the flag, and back to the island.
-        static void BackFromAWonLevel(GameRun run)
-        {
-            object background = Instance(run, "Singleton", "BackgroundDataManager");
-            background.GetType().GetField("IsLevelSuccessBack").SetValue(background, true);
-            Type loader = Assembly(run, "Game").GetType("IslandLoader");
-            object sceneMan = Instance(run, "SingletonPersistent", "SceneMan");
-            Type scene = sceneMan.GetType().GetNestedType("Scene");
-            sceneMan.GetType().GetMethod("ChangeNextScene").Invoke(sceneMan, new object[] { Enum.Parse(scene, "Island"), null, null,
-                loader.GetMethod("PreLoad").CreateDelegate<Func<int, int>>(), loader.GetMethod("OnPreLoadFinished").CreateDelegate<Action>(), true });
-            run.Do("wait 8");
+            save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96);
+            save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, 4));
         }
 
         [Fact]
@@ -110,7 +70,7 @@ namespace Game.Tests
                 run.Do("touch Content/Item(Clone)", "wait 1");
                 Assert.Contains("Content text=\"You are offline. Progress is saved on this device.\"", run.Screen());
                 Assert.DoesNotContain("IAPCenter.Purchase", run.Log);
-                Assert.Equal(0, (int)Stored(run)["currency"]["_diamonds"]);
+                Assert.Equal(0, (int)run.Saved()["currency"]["_diamonds"]);
             }
         }
 
@@ -130,7 +90,7 @@ namespace Game.Tests
                     string screen = run.Screen();
                     Assert.Contains("store/Prefabs/store", screen);
                     Assert.Matches("Diamond \\[button\\]\\n\\s+Count text=\"0\"", screen);
-                    JObject currency = (JObject)Stored(run)["currency"];
+                    JsonNode currency = run.Saved()["currency"];
                     Assert.Equal(0, (int)currency["_diamonds"]);
                     Assert.Equal(0, (int)currency["_purchase"]);
                 }
@@ -156,11 +116,11 @@ namespace Game.Tests
                     run.Do("touch Diamond", "wait 2");
                     Assert.Contains("Content text=\"Purchase complete! You get 330.\"", run.Screen());
                     run.Do("touch Button0", "wait 1");
-                    JObject currency = (JObject)Stored(run)["currency"];
+                    JsonNode currency = run.Saved()["currency"];
                     Assert.Equal(390, (int)currency["_diamonds"]);
                     Assert.Equal(2, (int)currency["_purchase"]);
                     Assert.Equal(5.98, (double)currency["_totalPaymentUS"], 2);
-                    Assert.Empty((List<JObject>)Assembly(run, "UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null));
+                    Assert.Empty((List<JObject>)run.Assembly("UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null));
                 }
             }
         }
@@ -178,15 +138,15 @@ namespace Game.Tests
                 string island = run.Screen();
                 Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"5\"", island);
                 Assert.DoesNotContain("Buy_life", island);
-                Assert.Equal(5, (int)Stored(run)["currency"]["_diamonds"]);
+                Assert.Equal(5, (int)run.Saved()["currency"]["_diamonds"]);
             }
-            using (var run = new GameRun(Edit(folder, s => s["currency"]["_energies"] = 1)))
+            using (var run = new GameRun(GameRun.Edit(folder, s => s["currency"]["_energies"] = 1)))
             {
                 run.ToIsland().Do("touch Energy", "wait 1", "touch Buy/Diamond", "wait 1");
                 string screen = run.Screen();
                 Assert.Contains("Title text=\"Diamonds\"", screen);
                 Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"1\"", screen);
-                Assert.Equal(5, (int)Stored(run)["currency"]["_diamonds"]);
+                Assert.Equal(5, (int)run.Saved()["currency"]["_diamonds"]);
             }
         }
 
@@ -201,14 +161,14 @@ namespace Game.Tests
                 run.Do("touch Buy/Video", "wait 2");
                 Assert.Contains("IronSource.Agent.RewardedVideoAdRewardedEvent", run.Log);
                 Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"3\"", run.Screen());
-                Assert.Equal(1, (int)Stored(run)["ad"]["_rewardCount"].Single(c => (int)c["_id"] == 1)["_time"]);
+                Assert.Equal(1, (int)run.Saved()["ad"]["_rewardCount"].AsArray().Single(c => (int)c["_id"] == 1)["_time"]);
             }
         }
 
         [Fact]
         public void TheBoostersStoreOfTheLevelStartSellsAPackAndShortOfCoinsOrDiamondsSaysSo()
         {
-            JArray none = new JArray(new[] { 1, 2, 12 }.Select(id => new JObject { ["_k"] = id, ["_v"] = 0 }));
+            JsonArray none = new JsonArray(new[] { 1, 2, 12 }.Select(id => (JsonNode)new JsonObject { ["_k"] = id, ["_v"] = 0 }).ToArray());
             using (var run = new GameRun(Save(s => { Veteran(s); s["currency"]["_props"] = none; s["currency"]["_coins"] = 150; s["currency"]["_diamonds"] = 15; })))
             {
                 run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Boosters/Tip", "wait 1");
@@ -217,13 +177,13 @@ namespace Game.Tests
                 Assert.Contains("Content text=\"Not enough coins.\"", run.Screen());
                 run.Do("touch Button0", "touch Buy_buff/Close", "wait 1", "touch Boosters/SuperCooker", "wait 1", "touch Buy_buff/Buy", "wait 1");
                 Assert.Matches("Get_common\\(Clone\\)\\n\\s+Title text=\"Notice\"\\n\\s+Content text=\"Super cooker: food cooks at once.\"\\n\\s+Image sprite=props_super_cooker\\n\\s+Num text=\"X1\"", run.Screen());
-                JObject currency = (JObject)Stored(run)["currency"];
+                JsonNode currency = run.Saved()["currency"];
                 Assert.Equal(5, (int)currency["_diamonds"]);
                 Assert.Equal(150, (int)currency["_coins"]);
-                Assert.Equal(1, (int)currency["_props"].Single(p => (int)p["_k"] == 1)["_v"]);
+                Assert.Equal(1, (int)currency["_props"].AsArray().Single(p => (int)p["_k"] == 1)["_v"]);
                 run.Do("touch Button0", "wait 1", "touch Boosters/MagicShoes", "wait 1", "touch Buy_buff/Buy", "wait 1");
                 Assert.Contains("Title text=\"Diamonds\"", run.Screen());
-                Assert.Equal(0, (int)Stored(run)["currency"]["_props"].Single(p => (int)p["_k"] == 2)["_v"]);
+                Assert.Equal(0, (int)run.Saved()["currency"]["_props"].AsArray().Single(p => (int)p["_k"] == 2)["_v"]);
             }
         }
 
@@ -232,17 +192,17 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(Veteran), settings: AdsFill))
             {
-                run.ToIsland();
-                BackFromAWonLevel(run);
+                LevelTests.Win(LevelTests.Play(run.ToIsland(), 1));
+                run.Do("touch Close", "wait 10");
                 Assert.Matches("popup/Prefabs/Reward_video\\n\\s+Close \\[button\\]\\n\\s+Watch \\[button\\]", run.Screen());
                 run.Do("touch Watch", "wait 2");
                 string screen = run.Screen();
                 Assert.DoesNotContain("Reward_video", screen);
                 var reward = System.Text.RegularExpressions.Regex.Match(screen, "Image sprite=icon_diamond\\n\\s+Num text=\"X([123])\"");
                 Assert.True(reward.Success, screen);
-                JObject save = Stored(run);
+                JsonNode save = run.Saved();
                 Assert.Equal(int.Parse(reward.Groups[1].Value), (int)save["currency"]["_diamonds"]);
-                Assert.Equal(1, (int)save["ad"]["_rewardCount"].Single(c => (int)c["_id"] == 0)["_time"]);
+                Assert.Equal(1, (int)save["ad"]["_rewardCount"].AsArray().Single(c => (int)c["_id"] == 0)["_time"]);
             }
         }
 
@@ -251,14 +211,14 @@ namespace Game.Tests
         {
             // The enter-game interstitial is used up for today, so that the island's entry shows none.
             long tomorrow = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600;
-            using (var run = new GameRun(Save(s => { Veteran(s); s["ad"]["_adCount"] = new JArray(new JObject { ["_id"] = 1, ["_time"] = 2 }); s["ad"]["_adResetTime"] = tomorrow; }), settings: AdsFill))
+            using (var run = new GameRun(Save(s => { Veteran(s); s["ad"]["_adCount"] = new JsonArray(new JsonObject { ["_id"] = 1, ["_time"] = 2 }); s["ad"]["_adResetTime"] = tomorrow; }), settings: AdsFill))
             {
                 run.ToIsland().Do("pause", "resume", "wait 1");
                 Assert.Contains("IronSource.Agent.InterstitialAdShowSucceededEvent", run.Log);
-                Assert.Equal(1, (int)Stored(run)["ad"]["_adCount"].Single(c => (int)c["_id"] == 0)["_time"]);
+                Assert.Equal(1, (int)run.Saved()["ad"]["_adCount"].AsArray().Single(c => (int)c["_id"] == 0)["_time"]);
                 run.Do("wait 20", "pause", "resume", "wait 1");
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Log, "InterstitialAdShowSucceededEvent"));
-                Assert.Equal(1, (int)Stored(run)["ad"]["_adCount"].Single(c => (int)c["_id"] == 0)["_time"]);
+                Assert.Equal(1, (int)run.Saved()["ad"]["_adCount"].AsArray().Single(c => (int)c["_id"] == 0)["_time"]);
             }
         }
 
@@ -266,19 +226,19 @@ namespace Game.Tests
         public void TheDaysInterstitialsStopAtThePlacesLimitAndCountAgainTheNextDay()
         {
             long tomorrow = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600;
-            string folder = Save(s => { Veteran(s); s["ad"]["_adCount"] = new JArray(new JObject { ["_id"] = 0, ["_time"] = 3 }, new JObject { ["_id"] = 1, ["_time"] = 2 }); s["ad"]["_adResetTime"] = tomorrow; });
+            string folder = Save(s => { Veteran(s); s["ad"]["_adCount"] = new JsonArray(new JsonObject { ["_id"] = 0, ["_time"] = 3 }, new JsonObject { ["_id"] = 1, ["_time"] = 2 }); s["ad"]["_adResetTime"] = tomorrow; });
             using (var run = new GameRun(folder, settings: AdsFill))
             {
                 run.ToIsland().Do("pause", "resume", "wait 1");
                 Assert.DoesNotContain("InterstitialAdShowSucceededEvent", run.Log);
-                Assert.Equal(3, (int)Stored(run)["ad"]["_adCount"][0]["_time"]);
+                Assert.Equal(3, (int)run.Saved()["ad"]["_adCount"][0]["_time"]);
             }
-            using (var run = new GameRun(Edit(folder, s => s["ad"]["_adResetTime"] = tomorrow - 86400), settings: AdsFill))
+            using (var run = new GameRun(GameRun.Edit(folder, s => s["ad"]["_adResetTime"] = tomorrow - 86400), settings: AdsFill))
             {
                 run.ToIsland().Do("pause", "resume", "wait 1");
                 Assert.Contains("InterstitialAdShowSucceededEvent", run.Log);
-                JObject ad = (JObject)Stored(run)["ad"];
-                Assert.Equal(1, (int)ad["_adCount"].Single()["_time"]);
+                JsonNode ad = run.Saved()["ad"];
+                Assert.Equal(1, (int)ad["_adCount"].AsArray().Single()["_time"]);
                 Assert.True((long)ad["_adResetTime"] > tomorrow - 86400);
             }
         }
@@ -292,7 +252,7 @@ namespace Game.Tests
                     run.ToIsland().Do("pause", "resume", "wait 1");
                     Assert.Contains("from background_back to show interstitial ads", run.Log);
                     Assert.DoesNotContain("InterstitialAdShowSucceededEvent", run.Log);
-                    Assert.Empty(Stored(run)["ad"]["_adCount"]);
+                    Assert.Empty(run.Saved()["ad"]["_adCount"].AsArray());
                 }
         }
     }

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 4: online against the game-server stand-in: login, save sync, hot update, reward letters, fan-page key.
+    // Online against the game-server stand-in: login, save sync, hot update, reward letters, fan-page key.
     public class ServerTests
     {
         static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Step 4, jobs 6-8, online against the game-server stand-in: contact us; rate us, like us and the Facebook-bind
+    // Online against the game-server stand-in: contact us; rate us, like us and the Facebook-bind
     // prompt; the analytics records on the log server.
     public class ServiceTests
     {
@@ -22,8 +22,7 @@ namespace Game.Tests
             GameRun.Edit(folder, save =>
             {
                 save["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96);
-                save["mapProxy"]["_maps"] = new JsonArray(new JsonObject { ["_mapId"] = 1, ["_owned"] = 1, ["_newId"] = new JsonArray(), ["_foods"] = new JsonArray(),
-                    ["_contents"] = new JsonArray(), ["_levs"] = new JsonArray(Enumerable.Range(101, levels).Select(id => (JsonNode)new JsonObject { ["_id"] = id, ["_star"] = 3, ["_gift"] = 1, ["_scores"] = 300, ["_times"] = 1 }).ToArray()) });
+                save["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, levels));
             });
             return folder;
         }

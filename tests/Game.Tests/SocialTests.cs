@@ -3,15 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
 {
-    // Step 5: Facebook (bind, invite, share), the gift box, and the phone's services (GDPR, notifications, Adjust).
+    // Facebook (bind, invite, share), the gift box, and the phone's services (GDPR, notifications, Adjust).
     public class SocialTests
     {
         // The settings that play online against the server stand-in as the Facebook user given.
@@ -25,7 +24,7 @@ namespace Game.Tests
 
         // A first start that connects Facebook from the login screen, then the save changed by edit (intro guide seen,
         // the bind reward taken).
-        static string Connected(Dictionary<string, string> settings, Action<JObject> edit = null)
+        static string Connected(Dictionary<string, string> settings, Action<JsonNode> edit = null)
         {
             string folder;
             using (var run = new GameRun(settings: settings))
@@ -33,15 +32,12 @@ namespace Game.Tests
                 run.Do("wait 5", "touch Facebook", "wait 8");
                 folder = run.Persistent;
             }
-            return PluginTests.Edit(folder, s => { s["guide"]["_steps"] = new JArray(90, 92); s["fbbind"]["_reward"] = 1; edit?.Invoke(s); });
+            return GameRun.Edit(folder, s => { s["guide"]["_steps"] = new JsonArray(90, 92); s["fbbind"]["_reward"] = 1; edit?.Invoke(s); });
         }
-
-        static JObject Stored(GameRun run, string file = "storage.json") { return JObject.Parse(File.ReadAllText(Path.Combine(run.Persistent, file))); }
 
         static object Field(GameRun run, string assembly, string type, string field)
         {
-            var context = (AssemblyLoadContext)typeof(GameRun).GetField("m_Context", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run);
-            return context.Assemblies.First(a => a.GetName().Name == assembly).GetType(type).GetField(field).GetValue(null);
+            return run.Assembly(assembly).GetType(type).GetField(field).GetValue(null);
         }
 
         // Settings read by the OS stand-in, for the runs inside.
@@ -72,7 +68,7 @@ namespace Game.Tests
                     run.Do("wait 5", "touch Facebook", "wait 8");
                     Assert.Contains("Social Bind: success, begin login.", run.Log);
                     Assert.Contains("top_ui(Clone)", run.Screen());
-                    Assert.Equal(("fb1", "Alice"), ((string)Stored(run)["basic"]["_fbId"], (string)Stored(run)["basic"]["_fbName"]));
+                    Assert.Equal(("fb1", "Alice"), ((string)run.Saved()["basic"]["_fbId"], (string)run.Saved()["basic"]["_fbName"]));
                     run.Do("touch Friend", "wait 1");
                     Assert.Matches("Facebook/Prefabs/invite_friends\\n\\s+Close \\[button\\]", run.Screen());
                     run.Do("touch invite_friends/Close", "wait 1");
@@ -84,7 +80,7 @@ namespace Game.Tests
                     Assert.Matches("ContactUs \\[button\\]\\n\\s+Facebook \\[button\\]", run.Screen());
                     run.Do("touch Native/Facebook", "wait 10");
                     Assert.Contains("Social Bind: success, begin login.", run.Log);
-                    Assert.Equal("fb2", (string)Stored(run)["basic"]["_fbId"]);
+                    Assert.Equal("fb2", (string)run.Saved()["basic"]["_fbId"]);
                     run.Do("touch Setting", "wait 1");
                     Assert.Matches("ContactUs \\[button\\]\\n\\s+Connected", run.Screen());
                 }
@@ -101,9 +97,9 @@ namespace Game.Tests
                 string folder = Connected(online, s =>
                 {
                     s["currency"]["_exp"] = 45;
-                    s["task"]["_taskId"] = new JArray(1, 3, 5);
-                    s["task"]["_taskProgress"] = new JArray(500, 0, 0);
-                    s["mapProxy"]["_maps"][0]["_levs"] = new JArray(new[] { 101, 102, 103 }.Select(id => new JObject { ["_id"] = id, ["_star"] = 3, ["_times"] = 1, ["_gift"] = 1 }));
+                    s["task"]["_taskId"] = new JsonArray(1, 3, 5);
+                    s["task"]["_taskProgress"] = new JsonArray(500, 0, 0);
+                    s["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, 3));
                 });
                 using (var run = new GameRun(folder, settings: online))
                 {
@@ -118,7 +114,8 @@ namespace Game.Tests
         [Fact]
         public void WinningARestaurantsLastLevelOpensTheFinishWindowWhoseTickedShareBoxPostsOnTheWayToTheIsland()
         {
-            // A copy of the data whose burger shop has one level, sharing open from it.
+            // A copy of the data whose burger shop has one level, sharing open from it: the real last level (1-5, 150 coins
+            // of burgers and colas in 90 s, with a target) is too long a play to win reliably in a test.
             string root = Directory.CreateTempSubdirectory("game-root-").FullName;
             TestServer.CopyDir(Path.Combine(TestServer.Root, "Assets"), Path.Combine(root, "Assets"));
             string levels = Path.Combine(root, "Assets", "StreamingAssets", "data_map1", "data_map1.bdl", "level.json");
@@ -131,7 +128,7 @@ namespace Game.Tests
                 using (var server = new TestServer())
                 {
                     var online = As(server, "fb1:Alice");
-                    string folder = Connected(online, s => { s["guide"]["_steps"] = new JArray(90, 91, 92, 93, 94, 95, 96); s["mapProxy"]["_maps"][0]["_levs"] = new JArray(); });
+                    string folder = Connected(online, s => { s["guide"]["_steps"] = new JsonArray(90, 91, 92, 93, 94, 95, 96); s["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, 0)); });
                     using (var run = LevelTests.Play(new GameRun(folder, settings: online).ToIsland(), 1))
                     {
                         LevelTests.Win(run);
@@ -168,7 +165,7 @@ namespace Game.Tests
                     run.Do("touch Accept", "wait 2", "touch inbox/Close", "wait 3");
                     Assert.DoesNotContain("inbox", run.Screen());
                     Assert.Contains("SendMessageToFriends ----> finish, error:, errorcode:0, result:{\"request\":\"request-1\",\"to\":\"fb2\"}", run.Log);
-                    Assert.Equal(1, (int)Stored(run)["gift"]["_recC"]);
+                    Assert.Equal(1, (int)run.Saved()["gift"]["_recC"]);
                 }
                 var gifts = server.Store["gifts"].AsArray().Select(g => ((string)g["from"], (string)g["to"], (int)g["status"], (bool)g["ask"]));
                 Assert.Equal(new[] { ("fb2", "fb1", 1, false), ("fb3", "fb1", 1, true), ("fb1", "fb3", 0, true), ("fb1", "fb2", 0, false) }, gifts);
@@ -185,7 +182,7 @@ namespace Game.Tests
                 {
                     run.Do("wait 5");
                     Assert.Contains("[OS] GDPR dialog: Privacy: We use your data to run the game and show ads. Please read our privacy policy. [Privacy policy: https://www.example.com/privacy] [Agree]", run.Log);
-                    Assert.Equal(1, (int)Stored(run, "PlayerPrefs.json")["uidUID_key_gdpr"]);
+                    Assert.Equal(1, (int)run.Saved("PlayerPrefs.json")["uidUID_key_gdpr"]);
                     var tracked = ((IEnumerable)Field(run, "Plugins", "com.adjust.sdk.Adjust", "TrackedEvents")).Cast<object>().ToList();
                     var social = tracked.Single(e => (string)e.GetType().GetField("eventToken").GetValue(e) == "adjust-social-login");
                     Assert.Equal("DE", ((Dictionary<string, string>)social.GetType().GetField("callbackParameters").GetValue(social))["Region"]);
@@ -216,10 +213,10 @@ namespace Game.Tests
                     Assert.Contains("Content text=\"This Facebook account already has progress. Use the Facebook progress?\"", run.Screen());
                     run.Do("touch Button1", "wait 1");
                     Assert.Contains("Content text=\"Facebook connection was cancelled.\"", run.Screen());
-                    Assert.Equal(JTokenType.Null, Stored(run)["basic"]["_fbId"].Type);
+                    Assert.Null(run.Saved()["basic"]["_fbId"]);
                     run.Do("touch Button0", "touch Facebook", "wait 3", "touch Button0", "wait 8");
                     Assert.Contains("top_ui(Clone)", run.Screen());
-                    Assert.Equal("fb1", (string)Stored(run)["basic"]["_fbId"]);
+                    Assert.Equal("fb1", (string)run.Saved()["basic"]["_fbId"]);
                     Assert.EndsWith("Login: id=100001", Regex.Matches(run.Log, "Login: id=\\d+").Last().Value);
                 }
             }
@@ -231,14 +228,14 @@ namespace Game.Tests
             using (var server = new TestServer())
             {
                 var online = As(server, "fb1:Alice");
-                Action<JObject, int> levelUpAfter = (s, passed) =>
+                Action<JsonNode, int> levelUpAfter = (s, passed) =>
                 {
                     s["currency"]["_exp"] = 45;
                     s["currency"]["_lv"] = 1;
-                    s["task"]["_taskId"] = new JArray(1, 3, 5);
-                    s["task"]["_taskProgress"] = new JArray(500, 0, 0);
-                    s["task"]["_tastReceived"] = new JArray(0, 0, 0);
-                    s["mapProxy"]["_maps"][0]["_levs"] = new JArray(Enumerable.Range(101, passed).Select(id => new JObject { ["_id"] = id, ["_star"] = 3, ["_times"] = 1, ["_gift"] = 1 }));
+                    s["task"]["_taskId"] = new JsonArray(1, 3, 5);
+                    s["task"]["_taskProgress"] = new JsonArray(500, 0, 0);
+                    s["task"]["_tastReceived"] = new JsonArray(0, 0, 0);
+                    s["mapProxy"]["_maps"] = new JsonArray(GameRun.Map(1, passed));
                 };
                 string folder = Connected(online, s => levelUpAfter(s, 2));
                 using (var run = new GameRun(folder, settings: online))
@@ -246,15 +243,15 @@ namespace Game.Tests
                     run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("level_up\\n\\s+Level text=\"2\"(\\n.*)+\\n\\s+Ok \\[button\\]\\n\\s+Guide", run.Screen());
                 }
-                using (var run = new GameRun(PluginTests.Edit(folder, s => levelUpAfter(s, 3)), settings: online))
+                using (var run = new GameRun(GameRun.Edit(folder, s => levelUpAfter(s, 3)), settings: online))
                 {
                     run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("Share \\[button\\]\\n\\s+Check", run.Screen());
                     run.Do("touch level_up/Share", "touch Ok", "wait 2");
                     Assert.DoesNotContain("me/feed", run.Log);
-                    Assert.Equal("0", (string)Stored(run, "PlayerPrefs.json")["shareKey"]);
+                    Assert.Equal("0", (string)run.Saved("PlayerPrefs.json")["shareKey"]);
                 }
-                using (var run = new GameRun(PluginTests.Edit(folder, s => levelUpAfter(s, 3)), settings: online))
+                using (var run = new GameRun(GameRun.Edit(folder, s => levelUpAfter(s, 3)), settings: online))
                 {
                     run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("Share \\[button\\]\\n\\s+Guide", run.Screen());
@@ -272,13 +269,13 @@ namespace Game.Tests
                 Gifts(server);
                 long today = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                 foreach (var (energies, received, at, message) in new[] { (5, 0, today, "Your energy is full."), (3, 5, today, "You can get 5 energy from friends a day."), (3, 5, today - 86400000L, null) })
-                    using (var run = new GameRun(PluginTests.Edit(folder, s => { s["currency"]["_energies"] = energies; s["currency"]["_energyTime"] = Now; s["gift"]["_recC"] = received; s["gift"]["_recDt"] = at; }), settings: online))
+                    using (var run = new GameRun(GameRun.Edit(folder, s => { s["currency"]["_energies"] = energies; s["currency"]["_energyTime"] = Now; s["gift"]["_recC"] = received; s["gift"]["_recDt"] = at; }), settings: online))
                     {
                         run.ToIsland().Do("touch MailBox", "wait 2", "touch Accept", "wait 2");
                         string screen = run.Screen();
                         Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"" + (message == null ? energies + 1 : energies) + "\"", screen);
                         if (message != null) Assert.Contains("Content text=\"" + message + "\"", screen);
-                        Assert.Equal(message == null ? 1 : received, (int)Stored(run)["gift"]["_recC"]);
+                        Assert.Equal(message == null ? 1 : received, (int)run.Saved()["gift"]["_recC"]);
                     }
             }
         }
@@ -299,7 +296,7 @@ namespace Game.Tests
                 {
                     run.Do("wait 5");
                     Assert.Contains("[OS] GDPR dialog", run.Log);
-                    Assert.Null(Stored(run, "PlayerPrefs.json")["uidUID_key_gdpr"]);
+                    Assert.Null(run.Saved("PlayerPrefs.json")["uidUID_key_gdpr"]);
                 }
             });
         }
