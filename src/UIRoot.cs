@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 // The persistent UI tree: one node per layer, back to front. Nodes the object does not carry are made in Awake.
 public class UIRoot : SingletonPersistent<UIRoot>
@@ -38,8 +39,11 @@ public class UIRoot : SingletonPersistent<UIRoot>
         m_Pool.gameObject.SetActive(false);
         if (m_Mask == null)
         {
-            m_Mask = new GameObject("Mask", typeof(RectTransform));
+            // A graphic over the screen, which takes the clicks meant for what lies behind.
+            m_Mask = new GameObject("Mask", typeof(RectTransform), typeof(Image));
             m_Mask.transform.SetParent(m_Pop, false);
+            ((RectTransform)m_Mask.transform).anchorMin = Vector2.zero;
+            ((RectTransform)m_Mask.transform).anchorMax = Vector2.one;
         }
         ResetMask();
     }

@@ -36,7 +36,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(100, 90)))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
                 Assert.Contains("Story/Prefabs/GuideMask", run.Until("goal\\(Clone\\)"));
                 run.Do("touch grill(Clone)", "wait 1");
                 Assert.DoesNotContain("main_slider", run.Screen());
@@ -74,7 +74,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(100, 90, 91)))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
                 run.Until("OrderFrame");
                 run.Do("touch grill(Clone)");
                 run.Until(Dialog("Oh no, the food burnt! Tap it to take it off.") + "\\n\\s+Story/Prefabs/arrow");
@@ -95,7 +95,7 @@ namespace Game.Tests
             string folder = Save(100, 90);
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
                 run.Until(Dialog("He wants a burger."));
                 run.Do("key Escape", "wait 1", "touch Button0", "wait 10");
                 Assert.Contains("island_scene(Clone)", run.Screen());
@@ -119,7 +119,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(102, 90, 91, 92, 93, 94, 95)))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item3", "wait 2", "touch Start");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item3", "wait 2", "touch Start");
                 run.Until("OrderFrame");
                 run.Do("touch grill(Clone)");
                 run.Until(Dialog("Oh no, the food burnt! Tap it to take it off."));
@@ -192,7 +192,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(100, 90, 91)))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 1", "touch Boosters/MagicShoes/Lock", "frames 2");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 1", "touch Boosters/MagicShoes/Lock", "frames 2");
                 Assert.Matches("Effect\\n\\s+hint_error_font\\(Clone\\)\\n\\s+Text text=\"Unlocks after level 1-4.\"", run.Screen());
                 run.Do("wait 2");
                 Assert.DoesNotContain("hint_error_font", run.Screen());

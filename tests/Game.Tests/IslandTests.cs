@@ -40,14 +40,14 @@ namespace Game.Tests
                 string island = run.ToIsland().Screen();
                 Assert.Matches("Restaurant1\\(Clone\\) \\[button\\]\\n\\s+Normal\\n.*\\n\\s+m_StarText text=\"8/15\"", island);
                 Assert.Matches("Restaurant2\\(Clone\\) \\[button\\]\\n\\s+m_LockedObject", island);
-                run.Do("touch Restaurant2(Clone)", "wait 1");
+                run.Do("touch Close", "wait 1", "touch Restaurant2(Clone)", "wait 1");
                 Assert.Matches("Stars text=\"You have: 8/9\"\\n.*\\n\\s+Find \\[button\\]\\n\\s+Label text=\"Find\"", run.Screen());
                 run.Do("touch Find", "wait 1");
                 Assert.Matches("choose_level\\n\\s+Title text=\"Burger Shop\"", run.Screen());
             }
             using (var run = new GameRun(Save(Stars(3, 3, 3))))
             {
-                run.ToIsland().Do("touch Restaurant2(Clone)", "wait 1", "touch Find", "wait 1");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant2(Clone)", "wait 1", "touch Find", "wait 1");
                 Assert.Matches("Restaurant2\\(Clone\\) \\[button\\]\\n\\s+Normal\\n.*\\n\\s+m_StarText text=\"0/\\d+\"", run.Screen());
                 Assert.Equal(1, (int)run.Saved()["mapProxy"]["_maps"].AsArray().First(m => (int)m["_mapId"] == 2)["_owned"]);
             }
@@ -58,7 +58,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(Stars(3, 2))))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2");
                 string list = run.Screen();
                 Assert.Matches("Stars text=\"5/15\"", list);
                 Assert.Matches("Item1 \\[button\\]\\n\\s+Complete\\n\\s+Star1\\n\\s+Star2\\n\\s+Star3\\n\\s+Gift", list);
@@ -83,7 +83,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(save => save["currency"]["_coins"] = 350)))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Upgrade", "wait 1");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Upgrade", "wait 1");
                 Assert.Matches("m_TitleText text=\"Grill\"\\n(.*\\n)*\\s+m_BuyCoinsText text=\"300\"", run.Screen());
                 run.Do("touch Buy", "wait 1");
                 Assert.Matches("Label text=\"Grill\"\\n\\s+Points\\n\\s+Level2\\n\\s+m_UpgradeObject", run.Screen());
@@ -103,7 +103,7 @@ namespace Game.Tests
             string folder = Save(save => { save["currency"]["_exp"] = 45; save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(500, 0, 0); });
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch ChefLevel", "wait 1");
+                run.ToIsland().Do("touch Close", "wait 1", "touch ChefLevel", "wait 1");
                 Assert.Matches("m_Slider slider=0.9\\n\\s+m_ExpText text=\"45/50\"", run.Screen());
                 run.Do("touch Back", "touch Task", "wait 1", "touch Collect", "wait 1");
                 Assert.Matches("level_up\\n\\s+Level text=\"2\"\\n\\s+Coin\\n\\s+Count text=\"X200\"\\n\\s+Diamond\\n\\s+Count text=\"X1\"", run.Screen());
@@ -130,12 +130,12 @@ namespace Game.Tests
             using (var run = new GameRun(Save(save => { save["currency"]["_energies"] = 0; save["currency"]["_energyUnlimitTime"] = Now() + 600; })))
             {
                 Assert.Matches("Energy \\[button\\]\\n\\s+Time text=\"(09:5\\d|10:00)\"\\n\\s+Unlimited", run.ToIsland().Screen());
-                run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 1", "touch Start", "frames 2");
+                run.Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 1", "touch Start", "frames 2");
                 Assert.Contains("MapUpdatingScene", run.Screen());
             }
             using (var run = new GameRun(Save(save => { })))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 1", "touch Start", "wait 10");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 1", "touch Start", "wait 10");
                 Assert.Equal(4, (int)run.Saved()["currency"]["_energies"]);
             }
         }
@@ -146,7 +146,7 @@ namespace Game.Tests
             string folder = Save(save => { save["task"]["_taskLastRefresh"] = Now() - 25 * 3600; save["task"]["_taskProgress"] = new JsonArray(7, 1, 2); save["currency"]["_diamonds"] = 5; });
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch Task", "wait 1");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1");
                 JsonNode task = run.Saved()["task"];
                 int[] ids = task["_taskId"].AsArray().Select(n => (int)n).ToArray();
                 Assert.Equal(new[] { 1, 2, 3 }, ids.Select(id => (id + 1) / 2).OrderBy(g => g));
@@ -162,7 +162,7 @@ namespace Game.Tests
             GameRun.Edit(folder, save => { save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(0, 2, 0); });
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch Task", "wait 1");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1");
                 Assert.Matches("Name text=\"Ad watcher\"\\n\\s+Progress text=\"2/2\"\\n\\s+Reward text=\"2\"\\n\\s+Collect \\[button\\]", run.Screen());
                 run.Do("touch Collect", "wait 1");
                 Assert.Matches("Name text=\"Ad watcher\"\\n\\s+Progress text=\"2/2\"\\n\\s+Reward text=\"2\"\\n\\s+Done", run.Screen());
@@ -176,7 +176,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(Save(save => save["achieve"]["_steps"] = new JsonArray(new JsonObject { ["_id"] = 2, ["_step"] = 0, ["_v"] = 250 }))))
             {
-                run.ToIsland().Do("touch Task", "wait 1", "touch AchievementTab", "wait 1");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1", "touch AchievementTab", "wait 1");
                 string list = run.Screen();
                 Assert.Matches("Name text=\"Rich chef\"\\n\\s+Progress text=\"0/1000\"(.*\\n)+?\\s+Diamond\\n\\s+m_RewardText text=\"2\"", list);
                 Assert.Matches("Name text=\"Generous guests\"\\n\\s+Progress text=\"200/200\"(.*\\n)+?\\s+Collect \\[button\\]\\n\\s+Coin\\n\\s+m_RewardText text=\"100\"", list);
@@ -226,7 +226,7 @@ namespace Game.Tests
             string folder = Save(save => { });
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2");
                 Assert.Matches("Upgrade \\[button\\]\\n\\s+Close", run.Screen());
                 run.Do("touch Upgrade", "wait 1");
             }
@@ -267,6 +267,17 @@ namespace Game.Tests
                 Assert.Matches("Name text=\"Busy day\"\\n\\s+Progress text=\"1/3\"", run.Screen());
                 run.Do("touch AchievementTab", "wait 1");
                 Assert.Matches("Name text=\"Rich chef\"\\n\\s+Progress text=\"" + coins + "/1000\"", run.Screen());
+            }
+        }
+
+        // The mask under an open window takes the touches meant for the island behind it.
+        [Fact]
+        public void TheLevelListsMaskKeepsTouchesOffTheIslandBehindIt()
+        {
+            using (var run = new GameRun(Save(Stars(3))))
+            {
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Restaurant2(Clone)", "wait 1");
+                Assert.DoesNotContain("Buy_restaurant", run.Screen());
             }
         }
     }

@@ -10,10 +10,10 @@ namespace Game.Tests
     // Step 8: a level played from the island: customers, cooking, serving, the end, the pause window.
     public class LevelTests
     {
-        // From the island to level N of the burger shop through its begin window, until the goal has gone.
+        // From the island, its daily bonus closed, to level N of the burger shop through its begin window, until the goal has gone.
         internal static GameRun Play(GameRun run, int level)
         {
-            run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item" + level, "wait 2", "touch Start");
+            run.Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item" + level, "wait 2", "touch Start");
             run.Until("goal\\(Clone\\)");
             run.Until("OrderFrame", 20);
             return run;
@@ -72,7 +72,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(SaveAt(100, 0)))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Start");
                 string goal = run.Until("goal\\(Clone\\)");
                 Assert.Matches("Customers\\n\\s+Value text=\"3\"\\n\\s+Coins\\n\\s+Value text=\"Earn 37 coins\"", goal);
                 Assert.Matches("CookPanel\\n\\s+grill\\(Clone\\)\\n\\s+level1", goal);
@@ -91,7 +91,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(SaveAt(104, 0)))
             {
-                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item5", "wait 2",
+                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item5", "wait 2",
                     "touch Boosters/SuperCooker", "touch Boosters/MagicShoes", "touch Boosters/Tip", "touch Start");
                 string effects = run.Until("buff_move_effect");
                 Assert.Contains("buff_notburn_effect(Clone)", effects);
@@ -336,7 +336,7 @@ namespace Game.Tests
             string folder = GameRun.Edit(SaveAt(103, 10), save => save["currency"]["_props"] = new JsonArray(new JsonObject { ["_k"] = 1, ["_v"] = 0 }));
             using (var run = new GameRun(folder).ToIsland())
             {
-                run.Do("touch Restaurant1(Clone)", "wait 2", "touch Item4", "wait 2", "touch Boosters/SuperCooker", "wait 1", "touch Buy", "wait 1", "touch Button0", "wait 1");
+                run.Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item4", "wait 2", "touch Boosters/SuperCooker", "wait 1", "touch Buy", "wait 1", "touch Button0", "wait 1");
                 Assert.Matches("SuperCooker \\[button\\]\\n\\s+Count text=\"1\"", run.Screen());
                 run.Do("touch Boosters/SuperCooker", "wait 1");
                 Assert.Matches("SuperCooker \\[button\\]\\n\\s+m_CommonNode\\n\\s+m_ChooseNode", run.Screen());

@@ -107,7 +107,7 @@ namespace Game.Tests
                 });
                 using (var run = new GameRun(folder, settings: online))
                 {
-                    run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
+                    run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("level_up\\n\\s+Level text=\"2\"(\\n.*)+\\n\\s+Share \\[button\\]\\n\\s+Check", run.Screen());
                     run.Do("touch Ok", "wait 2");
                     Assert.Matches("Facebook: POST /me/feed message=[^\\n]+ link=https://\\S+/share0[1-5].html", run.Log);
@@ -160,7 +160,7 @@ namespace Game.Tests
                 Gifts(server);
                 using (var run = new GameRun(folder, settings: online))
                 {
-                    run.ToIsland().Do("touch MailBox", "wait 2");
+                    run.ToIsland().Do("touch Close", "wait 1", "touch MailBox", "wait 2");
                     Assert.Matches("items\\(Clone\\)\\n\\s+Head\\n\\s+Name text=\"Bob\"\\n\\s+Lv text=\"\"\\n\\s+Desc text=\"A friend sent you energy.\"\\n\\s+Energy\\n\\s+Reward text=\"1\"\\n\\s+Accept \\[button\\]\\n\\s+Label text=\"Accept and send\"\\n"
                         + "\\s+items\\(Clone\\)\\n\\s+Head\\n\\s+Name text=\"Carol\"\\n\\s+Lv text=\"\"\\n\\s+Desc text=\"A friend needs your help.\"\\n\\s+Accept \\[button\\]\\n\\s+Label text=\"Help\"", run.Screen());
                     run.Do("touch Accept", "wait 2");
@@ -243,7 +243,7 @@ namespace Game.Tests
                 string folder = Connected(online, s => levelUpAfter(s, 2));
                 using (var run = new GameRun(folder, settings: online))
                 {
-                    run.ToIsland().Do("touch Task", "wait 1", "touch Collect", "wait 1");
+                    run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1", "touch Collect", "wait 1");
                     Assert.Matches("level_up\\n\\s+Level text=\"2\"(\\n.*)+\\n\\s+Ok \\[button\\]\\n\\s+Guide", run.Screen());
                 }
                 using (var run = new GameRun(PluginTests.Edit(folder, s => levelUpAfter(s, 3)), settings: online))
@@ -274,7 +274,7 @@ namespace Game.Tests
                 foreach (var (energies, received, at, message) in new[] { (5, 0, today, "Your energy is full."), (3, 5, today, "You can get 5 energy from friends a day."), (3, 5, today - 86400000L, null) })
                     using (var run = new GameRun(PluginTests.Edit(folder, s => { s["currency"]["_energies"] = energies; s["currency"]["_energyTime"] = Now; s["gift"]["_recC"] = received; s["gift"]["_recDt"] = at; }), settings: online))
                     {
-                        run.ToIsland().Do("touch MailBox", "wait 2", "touch Accept", "wait 2");
+                        run.ToIsland().Do("touch Close", "wait 1", "touch MailBox", "wait 2", "touch Accept", "wait 2");
                         string screen = run.Screen();
                         Assert.Matches("Energy \\[button\\]\\n\\s+Count text=\"" + (message == null ? energies + 1 : energies) + "\"", screen);
                         if (message != null) Assert.Contains("Content text=\"" + message + "\"", screen);
