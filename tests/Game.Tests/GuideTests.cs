@@ -149,6 +149,8 @@ namespace Game.Tests
                 Assert.Matches("choose_level(.|\\n)+Guide\\n\\s+UIGuider\\(Clone\\)\\n\\s+Mask\\(Clone\\)\\n\\s+Skip", run.Screen());
                 run.Do("wait 1");
                 Assert.Contains("Arrow(Clone)", run.Screen());
+                run.Do("touch Item2", "wait 1");
+                Assert.DoesNotContain("Level 1-1", run.Screen());
                 run.Do("touch Item1", "wait 1");
                 Assert.Matches("Title text=\"Level 1-1\"", run.Screen());
                 run.Do("wait 1", "touch Start", "frames 2");
