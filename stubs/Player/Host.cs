@@ -52,6 +52,8 @@ namespace Player
             string[] p = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
             if (p.Length == 0 || p[0].StartsWith("#")) return "";
             string arg = p.Length > 1 ? p[1].Trim() : null;
+            // Every pending Start runs before input is handled, as in Unity.
+            if (new[] { "tap", "touch", "drag", "type", "key" }.Contains(p[0])) Engine.RunStarts();
             switch (p[0])
             {
                 case "wait": Frames((int)Math.Ceiling(float.Parse(arg, CultureInfo.InvariantCulture) / Time.FrameTime - 1e-3)); return "";

@@ -124,10 +124,16 @@ namespace UnityEngine
                         if (c is MonoBehaviour mb) yield return mb;
         }
 
-        public static void Frame()
+        // Runs every pending Start, as Unity does before a frame's updates and before it handles input.
+        public static void RunStarts()
         {
             foreach (MonoBehaviour mb in Behaviours())
                 if (!mb.m_Started && mb.m_Awoken && !mb.m_Destroyed && mb.isActiveAndEnabled) { mb.m_Started = true; Invoke(mb, "Start"); }
+        }
+
+        public static void Frame()
+        {
+            RunStarts();
             foreach (MonoBehaviour mb in Behaviours())
                 if (mb.m_Started && !mb.m_Destroyed && mb.isActiveAndEnabled) Invoke(mb, "Update");
             RunInvokes();
