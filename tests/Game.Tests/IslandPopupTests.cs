@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -40,16 +38,28 @@ namespace Game.Tests
                 ["_levs"] = new JsonArray(Enumerable.Range(id * 100 + 1, passed).Select(l => (JsonNode)new JsonObject { ["_id"] = l, ["_star"] = stars, ["_gift"] = 1, ["_scores"] = 100, ["_times"] = 1 }).ToArray()) };
         }
 
-        // A level's play is the level's own part (step 8): this stands in for a player who has served the VIP customer
-        // and earned the first star, as the customers' bills record them in the level's result.
-        static void VipServedAndFirstStar(GameRun run)
+        // A sushi-bar level (2-1, or 2-2 with its tea pot open) played until it ends: the waiter carries a sushi (rolled of the
+        // rice cooker's rice) and, where open, a tea, and serves the VIP customer when it waits for her, else the newest order.
+        static void ServeTheVipFirst(GameRun run)
         {
-            var context = (AssemblyLoadContext)typeof(GameRun).GetField("m_Context", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run);
-            Type manager = context.Assemblies.First(a => a.GetName().Name == "Game").GetType("LevelManager");
-            object behaviour = manager.GetMethod("GetGameBehaviour").Invoke(manager.GetProperty("Instance").GetValue(null), null);
-            object result = behaviour.GetType().GetMethod("GetLevelResult").Invoke(behaviour, null);
-            result.GetType().GetField("IsVipServed").SetValue(result, true);
-            result.GetType().GetProperty("TotalPoint").SetValue(result, result.GetType().GetProperty("Star1Point").GetValue(result));
+            const string End = "goal\\(Clone\\)|more_quest", Waiter = "waitress_kimono\\(Clone\\)(?>[^\\n]*)", Holds = "(?=(\\n {6,}.+)*\\n {8}food_";
+            for (string screen; !Regex.IsMatch(screen = run.Screen(), End);)
+            {
+                string hands = Regex.Match(screen, Waiter + "(\\n {6,}.+)*").Value, holds = Holds + "3)";
+                if (!hands.Contains("food_3"))
+                {
+                    run.Do("touch rice_cooker(Clone)");
+                    run.Until("sushi_board\\(Clone\\)\\n\\s+level1\\n\\s+food1\\n\\s+food_3|" + End);
+                }
+                if (screen.Contains("tea_pot(Clone)\n      level1")) holds += Holds + "4)";
+                // Touched again, as a player would, when she came before the sushi was rolled or the tea brewed.
+                for (int i = 0; i < 10 && !Regex.IsMatch(screen = run.Screen(), Waiter + holds + "|" + End); i++)
+                    run.Do(Regex.IsMatch(screen, Waiter + Holds + "3)") ? "touch tea_pot(Clone)" : "touch sushi_board(Clone)", "wait 1");
+                run.Until("OrderFrame|" + End);
+                run.Do("touch vip(Clone)");
+                if (!Regex.IsMatch(run.Screen(), "vip\\(Clone\\)(\\n {6,}.+)*\\n {6,}Green")) run.Do("touch OrderFrame(Clone)(Clone)");
+                for (int i = 0; i < 20 && !Regex.IsMatch(run.Screen(), Waiter + "(?!" + holds + ")|" + End); i++) run.Do("wait 0.5");
+            }
         }
 
         [Fact]
@@ -154,12 +164,13 @@ namespace Game.Tests
                     run.Do("touch " + item, "wait 2", "touch Start");
                     run.Until("OrderFrame", 30);
                     Assert.Contains("QA-DEBUG: VIP index", run.Log);
-                    VipServedAndFirstStar(run);
+                    ServeTheVipFirst(run);
                     if (run.Until("goal\\(Clone\\)|more_quest", 100).Contains("more_quest")) run.Do("touch Close");
                     string goal = run.Until("goal\\(Clone\\)", 5);
                     // The VIP pack: coins, and the diamond food of the level's restaurant.
                     Match coins = Regex.Match(goal, "Complete\\n\\s+Reward1\\n\\s+Count text=\"X(\\d+)\"\\n\\s+m_Image sprite=icon_coin\\n\\s+Reward2\\n\\s+Count text=\"X1\"\\n\\s+m_Image sprite=props_diamond_food_2");
                     Assert.True(coins.Success, goal);
+                    run.Do("frames 1"); // the save is written the frame after the pack is given
                     JsonNode saved = run.Saved();
                     Assert.Equal(1, (int)saved["vipc"]["_num"]);
                     Assert.InRange((int)saved["currency"]["_coins"], int.Parse(coins.Groups[1].Value), 100000);
