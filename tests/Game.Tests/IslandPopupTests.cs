@@ -80,7 +80,8 @@ namespace Game.Tests
                     string bonus = run.Screen();
                     Assert.DoesNotContain("thanks_letter", bonus);
                     Assert.Contains("daily_bonus/Prefabs/daily_bonus", bonus);
-                    Assert.Matches("Coin\\n\\s+Count text=\"30\"", bonus);
+                    // The fan page's 30 coins and the daily bonus's day 1: 5, 6 or 7.
+                    Assert.Matches("Coin\\n\\s+Count text=\"3[567]\"", bonus);
                     Assert.DoesNotContain("DealUnfinishedSession", run.Log);
                     run.Do("touch Close", "wait 1");
                     Assert.DoesNotContain("daily_bonus", run.Screen());
@@ -127,6 +128,25 @@ namespace Game.Tests
                     Assert.Contains("daily_bonus/Prefabs/daily_bonus", run.ToIsland().Screen());
                     Assert.Equal((then, max), ((int)run.Saved()["bouns"]["_day"], (int)run.Saved()["bouns"]["_maxDay"]));
                 }
+            }
+        }
+
+        // The streak's third day pays one of the gem rewards of the dailybonus table's day 3 (5, 1 or 2, drawn by
+        // weight): shown, kept and logged.
+        [Fact]
+        public void TheDailyBonusGivesOneOfTheStreakDaysRewardsFromTheTable()
+        {
+            string folder = Save(save => { save["bouns"]["_time"] = Now() - 86400; save["bouns"]["_day"] = 2; });
+            using (var run = new GameRun(folder))
+            {
+                string screen = run.ToIsland().Screen();
+                JsonNode currency = run.Saved()["currency"];
+                int gems = (int)currency["_diamonds"];
+                Assert.Contains(gems, new[] { 5, 1, 2 });
+                Assert.Equal((0, 5), ((int)currency["_coins"], (int)currency["_energies"]));
+                Assert.Matches("m_Image sprite=icon_diamond\\n\\s+m_Text text=\"X" + gems + "\"", screen);
+                run.Do("touch Close", "wait 1", "tap IslandTopController.OnRewardVideo");
+                Assert.Contains("\"items\":[{\"itemId\":5,\"count\":" + gems + "}],\"days\":3", run.Log);
             }
         }
 
