@@ -93,6 +93,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFriendButtonInvitesTheTickedInvitableFriendAndTheEnergyStoreAsksTheTickedGameFriend()
+        {
+            using (var server = new TestServer())
+            using (var run = new GameRun(settings: As(server, "fb1:Alice", "fb2:Bob,fb3:Carol")))
+            {
+                run.Do("wait 5", "touch Facebook", "wait 8", "touch Friend", "wait 1");
+                Assert.Matches("Friend\\(Clone\\) toggle=off\\n\\s+Name text=\"Bob\"\\n\\s+Friend\\(Clone\\) toggle=off\\n\\s+Name text=\"Carol\"", run.Screen());
+                run.Do("touch Friend(Clone)", "touch Invite", "wait 2");
+                Assert.Contains("SendMessageToFriends ----> finish, error:, errorcode:0, result:{\"request\":\"request-1\",\"to\":\"fb3\"}", run.Log);
+                run.Do("touch Energy", "wait 1", "touch Ask", "wait 1", "touch Friend(Clone)", "touch Invite", "wait 2");
+                Assert.DoesNotContain("invite_friends", run.Screen());
+                var gifts = server.Store["gifts"].AsArray().Select(g => ((string)g["from"], (string)g["to"], (int)g["status"], (bool)g["ask"]));
+                Assert.Equal(new[] { ("fb1", "fb3", 2, true) }, gifts);
+            }
+        }
+
+        [Fact]
         public void AfterAChefLevelUpTheTickedShareBoxPostsToFacebook()
         {
             using (var server = new TestServer())
