@@ -75,9 +75,9 @@ namespace Game.Tests
         [Fact]
         public void AKitchenUpgradeIsBoughtWithCoinsSavedAndRefusedWhenShort()
         {
-            using (var run = new GameRun(Save(save => save["currency"]["_coins"] = 350)))
+            using (var run = new GameRun(Save(save => { save["currency"]["_coins"] = 350; save["bouns"]["_time"] = Now(); })))
             {
-                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Upgrade", "wait 1");
+                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Upgrade", "wait 1");
                 Assert.Matches("m_TitleText text=\"Grill\"\\n(.*\\n)*\\s+m_BuyCoinsText text=\"300\"", run.Screen());
                 run.Do("touch Buy", "wait 1");
                 Assert.Matches("Label text=\"Grill\"\\n\\s+Points\\n\\s+Level2\\n\\s+m_UpgradeObject", run.Screen());
@@ -94,10 +94,10 @@ namespace Game.Tests
         [Fact]
         public void TheChefLevelPanelShowsExpAndReachingALevelOpensItsWindowWithCoinsAndGems()
         {
-            string folder = Save(save => { save["currency"]["_exp"] = 45; save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(500, 0, 0); });
+            string folder = Save(save => { save["currency"]["_exp"] = 45; save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(500, 0, 0); save["bouns"]["_time"] = Now(); });
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch Close", "wait 1", "touch ChefLevel", "wait 1");
+                run.ToIsland().Do("touch ChefLevel", "wait 1");
                 Assert.Matches("m_Slider slider=0.9\\n\\s+m_ExpText text=\"45/50\"", run.Screen());
                 run.Do("touch Back", "touch Task", "wait 1", "touch Collect", "wait 1");
                 Assert.Matches("level_up\\n\\s+Level text=\"2\"\\n\\s+Coin\\n\\s+Count text=\"X200\"\\n\\s+Diamond\\n\\s+Count text=\"X1\"", run.Screen());
@@ -137,10 +137,10 @@ namespace Game.Tests
         [Fact]
         public void DailyQuestsAreDrawnOnTheirPeriodRenewedForDiamondsAndCollected()
         {
-            string folder = Save(save => { save["task"]["_taskLastRefresh"] = Now() - 25 * 3600; save["task"]["_taskProgress"] = new JsonArray(7, 1, 2); save["currency"]["_diamonds"] = 5; });
+            string folder = Save(save => { save["task"]["_taskLastRefresh"] = Now() - 25 * 3600; save["task"]["_taskProgress"] = new JsonArray(7, 1, 2); save["currency"]["_diamonds"] = 5; save["bouns"]["_time"] = Now(); });
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1");
+                run.ToIsland().Do("touch Task", "wait 1");
                 JsonNode task = run.Saved()["task"];
                 int[] ids = task["_taskId"].AsArray().Select(n => (int)n).ToArray();
                 Assert.Equal(new[] { 1, 2, 3 }, ids.Select(id => (id + 1) / 2).OrderBy(g => g));
@@ -156,7 +156,7 @@ namespace Game.Tests
             GameRun.Edit(folder, save => { save["task"]["_taskId"] = new JsonArray(1, 3, 5); save["task"]["_taskProgress"] = new JsonArray(0, 2, 0); });
             using (var run = new GameRun(folder))
             {
-                run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1");
+                run.ToIsland().Do("touch Task", "wait 1");
                 Assert.Matches("Name text=\"Ad watcher\"\\n\\s+Progress text=\"2/2\"\\n\\s+Reward text=\"2\"\\n\\s+Collect \\[button\\]", run.Screen());
                 run.Do("touch Collect", "wait 1");
                 Assert.Matches("Name text=\"Ad watcher\"\\n\\s+Progress text=\"2/2\"\\n\\s+Reward text=\"2\"\\n\\s+Done", run.Screen());
@@ -168,9 +168,9 @@ namespace Game.Tests
         [Fact]
         public void AnAchievementShowsItsStepProgressAndPaysItsReward()
         {
-            using (var run = new GameRun(Save(save => save["achieve"]["_steps"] = new JsonArray(new JsonObject { ["_id"] = 2, ["_step"] = 0, ["_v"] = 250 }))))
+            using (var run = new GameRun(Save(save => { save["achieve"]["_steps"] = new JsonArray(new JsonObject { ["_id"] = 2, ["_step"] = 0, ["_v"] = 250 }); save["bouns"]["_time"] = Now(); })))
             {
-                run.ToIsland().Do("touch Close", "wait 1", "touch Task", "wait 1", "touch AchievementTab", "wait 1");
+                run.ToIsland().Do("touch Task", "wait 1", "touch AchievementTab", "wait 1");
                 string list = run.Screen();
                 Assert.Matches("Name text=\"Rich chef\"\\n\\s+Progress text=\"0/1000\"(.*\\n)+?\\s+Diamond\\n\\s+m_RewardText text=\"2\"", list);
                 Assert.Matches("Name text=\"Generous guests\"\\n\\s+Progress text=\"200/200\"(.*\\n)+?\\s+Collect \\[button\\]\\n\\s+Coin\\n\\s+m_RewardText text=\"100\"", list);

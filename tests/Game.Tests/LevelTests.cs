@@ -164,7 +164,7 @@ namespace Game.Tests
         [Fact]
         public void AWonLevelSavesItsStarsCoinsAndExpAndTheIslandShowsThemWithTheNextLevelOpen()
         {
-            using (var run = Play(new GameRun(SaveAt(100, 0)).ToIsland(), 1))
+            using (var run = Play(new GameRun(GameRun.Edit(SaveAt(100, 0), save => save["bouns"]["_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds())).ToIsland(), 1))
             {
                 string end = Win(run);
                 int stars = Regex.Matches(Regex.Match(end, "Stars(\\n\\s{8,}Star\\d)*").Value, "Star\\d").Count;

@@ -169,9 +169,9 @@ namespace Game.Tests
         public void TheBoostersStoreOfTheLevelStartSellsAPackAndShortOfCoinsOrDiamondsSaysSo()
         {
             JsonArray none = new JsonArray(new[] { 1, 2, 12 }.Select(id => (JsonNode)new JsonObject { ["_k"] = id, ["_v"] = 0 }).ToArray());
-            using (var run = new GameRun(Save(s => { Veteran(s); s["currency"]["_props"] = none; s["currency"]["_coins"] = 150; s["currency"]["_diamonds"] = 15; })))
+            using (var run = new GameRun(Save(s => { Veteran(s); s["currency"]["_props"] = none; s["currency"]["_coins"] = 150; s["currency"]["_diamonds"] = 15; s["bouns"]["_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(); })))
             {
-                run.ToIsland().Do("touch Close", "wait 1", "touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Boosters/Tip", "wait 1");
+                run.ToIsland().Do("touch Restaurant1(Clone)", "wait 2", "touch Item1", "wait 2", "touch Boosters/Tip", "wait 1");
                 Assert.Matches("Buy_buff\\n\\s+Title text=\"Booster\"\\n\\s+Close \\[button\\]\\n\\s+Icon sprite=props_tip\\n\\s+Num text=\"X1\"\\n\\s+Desc text=\"Tip jar: customers give more tips.\"\\n\\s+Buy \\[button\\]\\n\\s+Coin\\n\\s+Price text=\"200\"", run.Screen());
                 run.Do("touch Buy_buff/Buy", "wait 1");
                 Assert.Contains("Content text=\"Not enough coins.\"", run.Screen());

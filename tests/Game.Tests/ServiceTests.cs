@@ -163,7 +163,7 @@ namespace Game.Tests
                 JsonNode enter = records.Single(r => r.type == "EnterLevel").value, end = records.Single(r => r.type == "LevelInfo").value;
                 Assert.Equal(101, (int)enter["levelId"]);
                 Assert.Equal("101 -1", end["levelId"] + " " + end["stars"]);
-                JsonNode item = records.Single(r => r.type == "ItemChange").value;
+                JsonNode item = records.Single(r => r.type == "ItemChange" && (string)r.value["itemChangeReason"] == "play_level").value;
                 Assert.Equal("Energy play_level -1", item["item"] + " " + item["itemChangeReason"] + " " + item["delta"]);
                 Assert.Equal("100001 Headless", end["PID"] + " " + end["Model"]);
             }
