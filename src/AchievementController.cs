@@ -66,6 +66,7 @@ public class AchievementController : UIPopWindow
         base.OnOpened(arg);
         m_DailyQuestsTab.Selected = false;
         m_AchievementsTab.Selected = false;
+        selectedTableMark = null;
         m_DailyCheck.SetActive(false);
         CheckAchievement();
 
