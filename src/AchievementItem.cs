@@ -129,7 +129,10 @@ public class AchievementItem : MonoBehaviour
 
     void OnNormal()
     {
-        m_Animator.SetTrigger("reset");
+        if (m_Animator != null)
+            m_Animator.SetTrigger("reset");
+        else
+            m_IsFinished = false;
     }
 
     public void OnCollect()
