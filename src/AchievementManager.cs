@@ -53,6 +53,7 @@ public class AchievementManager
                 storageItem = new StorageAchieveItem() { id = achieveList[i].id, step = target, v = 0 };
                 achieve.steps = Utils.ArrayAdd(achieve.steps, storageItem);
             }
+            storageItem.step = target;
             storageItem.v= achieveList[i].targets[target];
         }
     }
