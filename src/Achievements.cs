@@ -93,6 +93,7 @@ public class Achievements : MonoBehaviour
         }
         else
         {
+            m_ScrollView.SetListItemCount(m_AchieveList.Count, false);
             m_ScrollView.RefreshAllShownItem();
         }       
 
