@@ -468,6 +468,8 @@ public class AdsMan : SingletonPersistent<AdsMan>
             int placeId = (int)place;
             AddInterstitalWatchTimes(placeId);
             m_CurrentShowInterstitalPlace = placeId;
+            m_InterstitalAds[placeId].IsReady = false;
+            m_InterstitalAds[placeId].DeletaTime = m_InterstitalAds[placeId].Interval;
             DebugLog("AdsMan.CanShowInterstitalAds,place:{0} interstital show times:{1}", place, GetShowInterstitalTimesByPlace(placeId));
             // 上报
             List<int> adRequests = Singleton<LogMan>.Instance.m_AdRequests;
