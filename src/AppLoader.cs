@@ -28,6 +28,7 @@ public class AppLoader : MonoBehaviour
         GameObject updatePrefab = bundle.LoadAsset<GameObject>("update");
         updateObj = Instantiate(updatePrefab);
         bundle.Unload(false);
+        www.Dispose();
         Resources.UnloadUnusedAssets();
 
         DontDestroyOnLoad(updateObj);
