@@ -55,7 +55,7 @@ public class AvatarAnimator : MonoBehaviour
         }
         if (hair != null)
         {
-            // Slot names must be unique across all hair views and accessories, since
+            // Slot names must be unique across all hair views, since
             // Dictionary.Add throws on a repeated key.
             for (int i = 0; i < hair.side.Count; i++)
             {
@@ -79,9 +79,9 @@ public class AvatarAnimator : MonoBehaviour
 
             if (adornment != null)
             {
-                sprites.Add(adornment.side.slot, m_AvatarAtlas.GetSprite(adornment.side.sprite));
-                sprites.Add(adornment.positive.slot, m_AvatarAtlas.GetSprite(adornment.positive.sprite));
-                sprites.Add(adornment.back.slot, m_AvatarAtlas.GetSprite(adornment.back.sprite));
+                sprites[adornment.side.slot] = m_AvatarAtlas.GetSprite(adornment.side.sprite);
+                sprites[adornment.positive.slot] = m_AvatarAtlas.GetSprite(adornment.positive.sprite);
+                sprites[adornment.back.slot] = m_AvatarAtlas.GetSprite(adornment.back.sprite);
 
                 // Exclusions run after this accessory's own sprites are added, so they can blank
                 // slots filled by hair or earlier accessories. A null value tells SlotAvatar to
@@ -156,7 +156,10 @@ public class AvatarAnimator : MonoBehaviour
             repackedSkin.Append(customSkin);
             // Repacks all attachments into one texture of at most 1024 pixels with 2 pixels of
             // padding; the resulting material and texture go to runtimeMaterial and runtimeAtlas.
+            Material previousMaterial = runtimeMaterial;
+            Texture2D previousAtlas = runtimeAtlas;
             repackedSkin = repackedSkin.GetRepackedSkin("repacked skin", sourceMaterial, out runtimeMaterial, out runtimeAtlas, 1024, 2, TextureFormat.RGBA32, false);
+            ReleaseRuntimeAssets(previousMaterial, previousAtlas);
             skeleton.SetSkin(repackedSkin);
             skeleton.SetToSetupPose();
 
@@ -190,9 +193,9 @@ public class AvatarAnimator : MonoBehaviour
             string entryName = slot.Data.attachmentName;
             int slotIndex = skeleton.FindSlotIndex(slotName);
 
-            // Slots without a setup attachment fall back to the name recorded earlier in slotMap,
-            // otherwise an empty key.
-            if (entryName == null)
+            // Slots with a name recorded earlier in slotMap use that name; slots without a setup
+            // attachment otherwise fall back to an empty key.
+            if (entryName == null || slotMap.ContainsKey(slotName))
             {
                 if (slotMap.ContainsKey(slotName))
                 {
@@ -248,7 +251,10 @@ public class AvatarAnimator : MonoBehaviour
         // name take the place of default ones.
         mergedSkin.Append(skeleton.Data.DefaultSkin);
         mergedSkin.Append(this.customSkin);
+        Material previousMaterial = runtimeMaterial;
+        Texture2D previousAtlas = runtimeAtlas;
         mergedSkin = mergedSkin.GetRepackedSkin("repacked skin", this.sourceMaterial, out runtimeMaterial, out runtimeAtlas, 1024, 2, TextureFormat.RGBA32, false);
+        ReleaseRuntimeAssets(previousMaterial, previousAtlas);
         skeleton.SetSkin(mergedSkin);
         skeleton.SetToSetupPose();
 
@@ -261,5 +267,11 @@ public class AvatarAnimator : MonoBehaviour
 
         skeletonAnimator.Update();
 
+    }
+
+    private void ReleaseRuntimeAssets(Material material, Texture2D atlas)
+    {
+        if (material != null) Destroy(material);
+        if (atlas != null) Destroy(atlas);
     }
 }
