@@ -20,6 +20,7 @@ public class AvatarController : UIPopWindow
 
     TableAvatarClothes m_ClothesBought;
     List<TableAvatarAdornment> m_AdornmentBoughts = new List<TableAvatarAdornment>();
+    bool m_AdornmentInited = false;
     TableAvatarHairStyle m_HairStyleBought;
 
     public int m_ClothesIndex;
@@ -214,7 +215,7 @@ public class AvatarController : UIPopWindow
             break;
         case AvatarType.Adornment:
             {
-                if(m_AdornmentBoughts != null && m_AdornmentBoughts.Count > 0)
+                if(m_AdornmentBoughts != null && (m_AdornmentBoughts.Count > 0 || m_AdornmentInited))
                 {
                     selected = m_AdornmentBoughts.FindIndex(instance => instance.id == tableId) >= 0;
                 }
@@ -442,6 +443,7 @@ public class AvatarController : UIPopWindow
         }
 
         m_AvatarDressUp.OnAdornmentChanged(m_AdornmentBoughts);
+        m_AdornmentInited = true;
     }
 
 
