@@ -113,16 +113,16 @@ public class AvatarGraphic : MonoBehaviour {
         Dictionary<string, Sprite> tmpMap = new Dictionary<string, Sprite>();
         for (int i = 0; i < tables.Count; ++i)
         {
-            tmpMap.Add(tables[i].side.slot, m_AvatarAtlas.GetSprite(tables[i].side.sprite));
-            tmpMap.Add(tables[i].positive.slot, m_AvatarAtlas.GetSprite(tables[i].positive.sprite));
-            tmpMap.Add(tables[i].back.slot, m_AvatarAtlas.GetSprite(tables[i].back.sprite));
+            tmpMap[tables[i].side.slot] = m_AvatarAtlas.GetSprite(tables[i].side.sprite);
+            tmpMap[tables[i].positive.slot] = m_AvatarAtlas.GetSprite(tables[i].positive.sprite);
+            tmpMap[tables[i].back.slot] = m_AvatarAtlas.GetSprite(tables[i].back.sprite);
             if (tables[i].exclusions != null && tables[i].exclusions.Length > 0)
             {
                 for(int j = 0; j < tables[i].exclusions.Length; ++j)
                 {
                     if (!string.IsNullOrEmpty(tables[i].exclusions[j]))
                     {
-                        tmpMap.Add(tables[i].exclusions[j], null);
+                        tmpMap[tables[i].exclusions[j]] = null;
                     }
                 }
             }
@@ -159,7 +159,7 @@ public class AvatarGraphic : MonoBehaviour {
         {
             if (exclusionSlots.Contains(table.back[i].slot))
             {
-                tmpMap.Add(table.back[i].slot, m_AvatarAtlas.GetSprite(table.back[i].sprite));
+                tmpMap.Add(table.back[i].slot, null);
             }
             else
             {
