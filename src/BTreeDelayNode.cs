@@ -18,7 +18,10 @@ public class BTreeDelayNode : BTreeBaseNode
     {
         timer += dt;
         if (timer >= period)
+        {
+            timer = 0f;
             return BTreeResult.SUCCESS;
+        }
         return BTreeResult.RUNNING;
     }
 }
