@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class BTreeParallelNode : BTreeCompositeNode
 {
+    protected List<BTreeBaseNode> m_FinishedNodes = new List<BTreeBaseNode>();
+
     public BTreeParallelNode(string name) : base(name)
     {
         btType = BTreeType.Parallel;
@@ -24,14 +26,18 @@ public class BTreeParallelNode : BTreeCompositeNode
         for (int i = 0; i < nodes.Count; i++)
         {
             var node = nodes[i];
-            if (node.m_State == BTreeResult.RUNNING)
+            if (!m_FinishedNodes.Contains(node))
             {
                 var ret = node.Run(input, dt);
                 if (ret == BTreeResult.RUNNING)
                     result = ret;
+                else
+                    m_FinishedNodes.Add(node);
             }
         }
 
+        if (result != BTreeResult.RUNNING)
+            m_FinishedNodes.Clear();
         return result;
     }
 }
