@@ -24,13 +24,16 @@ public class BTreeSelectorNode : BTreeCompositeNode
     {
         //没有子节点，直接退出
         if (nodes == null || m_RunningIndex >= nodes.Count)
+        {
+            m_RunningIndex = 0;
             return BTreeResult.FAILURE;
+        }
 
         var node = nodes[m_RunningIndex];
 
         var result = node.Run(input, dt);
 
-        if (result == BTreeResult.SUCCESS) return BTreeResult.SUCCESS;//返回成功，直接退出
+        if (result == BTreeResult.SUCCESS) { m_RunningIndex = 0; return BTreeResult.SUCCESS; }//返回成功，直接退出
         if (result == BTreeResult.FAILURE) m_RunningIndex++; //返回失败，运行下一个子节点
 
         return BTreeResult.RUNNING;
