@@ -34,7 +34,10 @@ public class BTreeSequenceNode : BTreeCompositeNode
     {
         //没有子节点，直接退出
         if (nodes == null || m_RunningIndex >= nodes.Count)
+        {
+            m_RunningIndex = 0;
             return BTreeResult.SUCCESS;
+        }
 
         var node = nodes[m_RunningIndex];
 
