@@ -30,7 +30,7 @@ public class BTreeSwitchNode<T> : BTreeBaseNode where T : struct
         if (curNode == null)
         {
             var value = valueAction(input, dt);
-            curNode = caseNodeMap[value];
+            caseNodeMap.TryGetValue(value, out curNode);
             if (curNode != null)
             {
                 result = BTreeResult.RUNNING;
