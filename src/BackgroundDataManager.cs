@@ -362,7 +362,7 @@ public class BackgroundDataManager : Singleton<BackgroundDataManager>
                     }
 
                     Storage storageData = SingletonPersistent<StorageManager>.Instance.GetStorage();
-                    StorageMap storageMap = storageData.mapProxy.GetStorageMap(Singleton<MainDataManager>.Instance.CurrentMapId, true);
+                    StorageMap storageMap = storageData.mapProxy.GetStorageMap(mapId, true);
                     int maxLevel = storageMap.GetNewestLevel(true);
 
                     UpgradeTableData upgradeData = Singleton<MainDataManager>.Instance.GetUpgradeTableData(mapId);
