@@ -44,6 +44,6 @@ public class ChooseProfileItem : MonoBehaviour
         }
 
         m_ExpText.text = string.Format("{0}/{1}", exp, needExp);
-        m_ExpSlider.value = (float)exp / needExp;
+        m_ExpSlider.value = needExp != 0 ? (float)exp / needExp : 1f;
     }
 }
