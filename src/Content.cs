@@ -802,6 +802,10 @@ public class Content:MonoBehaviour
         {
             GameObject.DestroyObject(m_Progress.gameObject);
         }
+        if (m_FoodsNumber)
+        {
+            GameObject.DestroyObject(m_FoodsNumber.gameObject);
+        }
         GameObject.DestroyObject(gameObject);
     }
 }
