@@ -371,7 +371,7 @@ public partial class Customer : Role
         }
         ResourceManager.LoadLevelObject("Common/Effect/Prefabs/happy_effect", (GameObject obj) =>
         {
-            if (!m_UseFullPatient)
+            if (!m_UseFullPatient || m_FullPatientEffect != null || renderer == null)
             {
                 GameObject.Destroy(obj);
             }
@@ -495,8 +495,17 @@ public partial class Customer : Role
     {
         if (orderFrame == null)
         {
+            m_OrderFrameWanted = true;
             LevelManager.Instance.levelPreLoader.GetLevelUI("Level/Prefabs/OrderFrame", (GameObject obj) =>
             {
+                if (!m_OrderFrameWanted || this.renderer == null)
+                {
+                    if (obj != null)
+                    {
+                        GameObject.Destroy(obj);
+                    }
+                    return;
+                }
                 if (obj != null)
                 {
                     //居中放到订单上方2个tile
@@ -525,6 +534,7 @@ public partial class Customer : Role
 
     public void HideOrderFrame(bool playAnimation = false)
     {
+        m_OrderFrameWanted = false;
         if (orderFrame != null)
         {
             orderFrame.Close(playAnimation);
@@ -570,6 +580,7 @@ public partial class Customer : Role
     }
 
     protected OrderFrameController orderFrame;
+    private bool m_OrderFrameWanted = false;
     protected CustomerBarState m_BarState;
     public override bool OnTouchEnded(Vector3 worldPosition)
     {
