@@ -65,6 +65,7 @@ public class CustomerManagerBase
         TableLevel level = Singleton<MainDataManager>.Instance.CurrentMapTableMan.GetLevelByID(timeLine.id);
         mapConfig = TableManager.GetMapByID(level.mapId);
         Start();
+        m_VipIndex = -1;
         if (Singleton<VipCustomerManager>.Instance.IsActive(level.mapId, level.id))
         {
             m_VipIndex = UnityEngine.Random.Range(0, timeLine.leveltimelineitems.Count);
