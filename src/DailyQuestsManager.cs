@@ -28,6 +28,7 @@ public class DailyQuestsManager
         {
             RefreshTask();
             SingletonPersistent<StorageManager>.Instance.GetStorage().task.taskLastRefresh = nowSeconds;
+            isRefresh = true;
         }
         return isRefresh;
     }
@@ -93,14 +94,16 @@ public class DailyQuestsManager
             if (!currentGroup.Contains(task.group))
             {
                 groupWeight += task.weight;
-                groupRange[task.group] = groupWeight;
+                groupRange[task.group] = (groupRange.ContainsKey(task.group) ? groupRange[task.group] : 0) + task.weight;
             }
         }
         int radomGroup = UnityEngine.Random.Range(0, groupWeight);
         int selectGroupId = 0;
+        int cumulativeGroupWeight = 0;
         foreach (KeyValuePair<int, int> item in groupRange)
         {
-            if (item.Value > radomGroup)
+            cumulativeGroupWeight += item.Value;
+            if (cumulativeGroupWeight > radomGroup)
             {
                 selectGroupId = item.Key;
                 break;
@@ -388,7 +391,7 @@ public class DailyQuestsManager
                 if (taskRule != null && taskRule.taskType == EnumTaskType.keepOnline.ToString())
                 {
                     isHaveOnlineTask = true;
-                    TableTask t = TableManager.GetTaskByID(table.taskid);
+                    TableTask t = table;
                     Singleton<TaskManager>.Instance.SetTaskOnlineTime(t.count);
                     break;
                 }
