@@ -460,6 +460,16 @@ namespace Drarevex
         private void UnloadAds ()
         {
             foreach (var item in m_AllAdUnitMap ) {
+                RewardVideoAdUnit rewardUnit = item.Value as RewardVideoAdUnit;
+                if (rewardUnit != null && rewardUnit.agent != null)
+                {
+                    rewardUnit.agent.OnAdClosed         -= OnAdClosed;
+                    rewardUnit.agent.OnAdFailedToLoad   -= OnAdLoadFail;
+                    rewardUnit.agent.OnAdLeavingApplication -= OnAdLeaveApplication;
+                    rewardUnit.agent.OnAdLoaded         -= OnAdLoaded;
+                    rewardUnit.agent.OnAdOpening        -= OnAdOpening;
+                    rewardUnit.agent.OnAdRewarded       -= OnAdRewarded;
+                }
                 item.Value.Dispose ();
             }
             m_AllAdUnitIndexByAdObject.Clear ();
@@ -503,7 +513,6 @@ namespace Drarevex
             AdUnit adunit = GetAdUnitByAdObject (sender);
             if (adunit != null)
             {
-                adunit.loadedCount++;
                 SDK.GetInstance ().adsDispatcher.ProcessAdsLoaded (adunit.unitDefine, new SDKError() {err = SDKErrNo.AdsProviderError,channelErrno = 0,errmsg = realArgs.Message });
             }
         }
