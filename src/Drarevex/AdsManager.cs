@@ -59,6 +59,10 @@ namespace Drarevex
 
             MergeConfig(jsonConfig, AdsStrategyConfigConflictPolicy.ClearCurrent);
 
+            SDK.GetInstance().adsDispatcher.onAdsLoadFinish         -= OnAdsLoadFinish;
+            SDK.GetInstance().adsDispatcher.onAdsPlayFinish         -= OnAdsPlayFinish;
+            SDK.GetInstance().adsDispatcher.onAdsAvailabilityChanged -= OnAdsAvailabilityChanged;
+            SDK.GetInstance().adsDispatcher.onAdsWatched            -= OnAdsWatched;
             SDK.GetInstance().adsDispatcher.onAdsLoadFinish         += OnAdsLoadFinish;
             SDK.GetInstance().adsDispatcher.onAdsPlayFinish         += OnAdsPlayFinish;
             SDK.GetInstance().adsDispatcher.onAdsAvailabilityChanged += OnAdsAvailabilityChanged;
@@ -312,6 +316,7 @@ namespace Drarevex
                         {
                             SDK.FormatDebug("AdsStandardStrategy.MergeConfigure ----> replace unit {0} with {1}", existing.unit, unit);
                             existing.unit = unit;
+                            existing.preloadCommand.adsUnit = unit;
                         }
                     }
                     else
