@@ -280,7 +280,7 @@ namespace Drarevex
                             bool conflict = false;
                             foreach (var finished in m_IAPSessions)
                             {
-                                if (finished.Value.productInfo.productId == info.productId)
+                                if (finished.Value.productInfo.productId == info.productId && (finished.Value.paymentInfo == null || finished.Value.paymentInfo.paymentId == info.paymentId))
                                 {
                                     SDK.FormatDebug("IAPCenter.OnGetUnfinished ----> product {0} is already under control, won't add again", info.productId);
                                     conflict = true;
