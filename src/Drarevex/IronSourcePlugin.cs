@@ -152,6 +152,11 @@ namespace Drarevex
 		{
 			m_Disposed = true;
 
+			if(null != m_Agent)
+			{
+				GameObject.Destroy(m_Agent.gameObject);
+			}
+
 			IronSourceEvents.onInterstitialAdReadyEvent -= InterstitialAdReadyEvent;
 			IronSourceEvents.onInterstitialAdLoadFailedEvent -= InterstitialAdLoadFailedEvent;
 			IronSourceEvents.onInterstitialAdShowSucceededEvent -= InterstitialAdShowSucceededEvent;
