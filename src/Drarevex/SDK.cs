@@ -224,11 +224,12 @@ namespace Drarevex
             for(int index = 0; index < m_AllPluginManager.Count; ++index)
             {
                 m_AllPluginManager[index].Dispose(pluginId);
-                IEnumerator<IServiceProvider> enumerator = m_AllPluginManager[index].GetServiceProviders((int)ServiceProviderOrder.GeneralService).GetEnumerator();
+                IEnumerable<IServiceProvider> generalProviders = m_AllPluginManager[index].GetServiceProviders((int)ServiceProviderOrder.GeneralService);
+                IEnumerator<IServiceProvider> enumerator = null == generalProviders ? null : generalProviders.GetEnumerator();
                 // A manager with no general providers left is removed. The index is stepped back
                 // so the element shifted into this slot is not skipped. For example, removing
                 // index 0 of [M0, M1] moves M1 to 0, and --index makes the loop visit it next.
-                if (!enumerator.MoveNext())
+                if (null == enumerator || !enumerator.MoveNext())
                 {
                     m_AllPluginManager.RemoveAt(index);
                     --index;
