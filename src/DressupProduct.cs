@@ -194,9 +194,9 @@ public class DressupProduct : MonoBehaviour
             }
         }
         var avatar = SingletonPersistent<StorageManager>.Instance.GetStorage().avatar;
-        var csownedBefore = avatar.csowned;
-        var hsownedBefore = avatar.hsowned;
-        var asownedBefore = avatar.asowned;
+        var csownedBefore = new List<int>(avatar.csowned);
+        var hsownedBefore = new List<int>(avatar.hsowned);
+        var asownedBefore = new List<int>(avatar.asowned);
         switch (m_Type)
         {
             case AvatarType.Clothes:
