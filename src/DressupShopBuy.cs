@@ -265,9 +265,9 @@ public class DressupShopBuy : DressupShop
             Singleton<CoinManager>.Instance.CostCoin(coinAmount, "dressup_all");
         }
         var avatar = SingletonPersistent<StorageManager>.Instance.GetStorage().avatar;
-        var csownedBefore = avatar.csowned;
-        var hsownedBefore = avatar.hsowned;
-        var asownedBefore = avatar.asowned;
+        var csownedBefore = new List<int>(avatar.csowned);
+        var hsownedBefore = new List<int>(avatar.hsowned);
+        var asownedBefore = new List<int>(avatar.asowned);
         if (clothes != null && flagClothes)
         {
             avatar.clothes = clothes.id;
