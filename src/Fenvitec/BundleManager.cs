@@ -67,6 +67,7 @@ namespace Fenvitec
         public void Clean(bool unloadAllLoadedObjects = true)
         {
             this.StopAllCoroutines();
+            countLoading = 0;
 
 
             foreach (Transform child in transform)
@@ -119,7 +120,8 @@ namespace Fenvitec
                 return null;
             }
 
-            T t = Instantiate(res) as T;
+            Object obj = Instantiate(res);
+            T t = obj is GameObject ? ((GameObject)obj).GetComponent<T>() : obj as T;
             if (t != null)
             {
                 t.transform.localPosition = Vector3.zero;
@@ -384,7 +386,7 @@ namespace Fenvitec
                         continue;
 
                     string key = objs[i].name;
-                    res.Add(key, objs[i] as T);
+                    res[key] = objs[i] as T;
                 }
             }
 
