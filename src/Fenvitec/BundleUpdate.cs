@@ -336,7 +336,16 @@ namespace Fenvitec
             // so at most one task completes per call.
             foreach (var item in frameRunners)
             {
-                FrameState state = item.Update();
+                FrameState state;
+                try
+                {
+                    state = item.Update();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    state = FrameState.Finish;
+                }
                 if (state == FrameState.Slow) break;
                 if (state == FrameState.Finish)
                 {
@@ -345,9 +354,9 @@ namespace Fenvitec
                 }
             }
 
-            // Idle check for WaitForTaskFinish: all three queues and both WWW runner lists must be
+            // Idle check for WaitForTaskFinish: all three queues and all three runner lists must be
             // empty.
-            if (downTasks.Count == 0 && runnners.Count == 0 && loadTasks.Count == 0 && loadRunners.Count == 0 && frameTasks.Count == 0)
+            if (downTasks.Count == 0 && runnners.Count == 0 && loadTasks.Count == 0 && loadRunners.Count == 0 && frameTasks.Count == 0 && frameRunners.Count == 0)
             {
                 if (TaskFinish != null)
                 {
@@ -660,9 +669,10 @@ namespace Fenvitec
                     {
                         //重新下载
                         dt = Utils.Now();
-                        // The new request targets the task path with the .timeout suffix appended,
-                        // and the stall timer starts again.
-                        string fullPath = task.path + ".timeout";
+                        // The new request targets the task path again, and the stall timer starts
+                        // again.
+                        string fullPath = task.path;
+                        www.Dispose();
                         www = new WWW(fullPath);
                     }
                 }
