@@ -381,6 +381,7 @@ public class GameManager : SingletonPersistent<GameManager>
         snap.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0); // Rect（rectLeft, rectUp, rectWidth, rectHeight）
         snap.Apply();
         byte[] screenshot = snap.EncodeToPNG();
+        Destroy(snap);
         if (callback != null)
         {
             callback(screenshot);
