@@ -371,11 +371,11 @@ public class GiftBoxController : UIPopWindow
 
     void SendGifts(List<string> ids)
     {
-        Singleton<LogMan>.Instance.EnergyExchangeRecord("send", m_FriendsToSend.Count);
-        EventManager.Instance.Trigger<TaskEvent>().Data(EnumTaskType.presentEnergy, m_FriendsToSend.Count).Trigger();
+        Singleton<LogMan>.Instance.EnergyExchangeRecord("send", ids.Count);
+        EventManager.Instance.Trigger<TaskEvent>().Data(EnumTaskType.presentEnergy, ids.Count).Trigger();
 
         C2SSendGifts msg = new C2SSendGifts();
-        msg.targets = m_FriendsToSend;
+        msg.targets = ids;
         msg.ask = false;
         msg.content = new SendGiftData();
         Singleton<UIManager>.Instance.ShowIndicator();
@@ -571,6 +571,7 @@ public class GiftBoxController : UIPopWindow
             else
             {
                 m_AllGiftDatas.Clear();
+                m_ShowGiftDatas.Clear();
             }
 
             RefreshScrollview();
