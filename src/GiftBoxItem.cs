@@ -41,7 +41,7 @@ public class GiftBoxItem : MonoBehaviour
 			{
 				Singleton<WWWCache>.Instance.LoadAsync(url, userId, delegate (string tag, Sprite imageSprite)
 				{
-					if (this != null && gameObject != null && imageSprite != null && tag == gift.from)
+					if (this != null && gameObject != null && imageSprite != null && m_Gift != null && tag == m_Gift.from)
 					{
 						m_HeaderImage.sprite = imageSprite;
 						if (!m_Parent.m_IconCache.ContainsKey(userId))
@@ -85,7 +85,6 @@ public class GiftBoxItem : MonoBehaviour
             {
                 m_DescText.text = Singleton<LanguageManager>.Instance.GetStringByKey(EnumTextKey.ui_mailbox_needhelp);
                 UIUtils.SetButtonText(m_Button, Singleton<LanguageManager>.Instance.GetStringByKey(EnumTextKey.ui_mailbox_panel_help));
-            EventManager.Instance.Trigger<TaskEvent>().Data(EnumTaskType.useFriendHelp, 1).Trigger();
             } 
         }
         else if (type == GiftType.FriendHelpReward)
@@ -120,6 +119,10 @@ public class GiftBoxItem : MonoBehaviour
 
     public void OnAcceptSend()
     {
+        if ((GiftType)m_Gift.type == GiftType.FriendHelp && m_Gift.status == 2)
+        {
+            EventManager.Instance.Trigger<TaskEvent>().Data(EnumTaskType.useFriendHelp, 1).Trigger();
+        }
         m_Parent.OnAcceptSend(m_Gift);
     }
 }
