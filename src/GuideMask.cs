@@ -116,7 +116,7 @@ public class GuideMask : UIGuideWindow
         material.SetVector("_Center", center);
 
         //半径
-        ((RectTransform)m_Canvas.transform).GetWorldCorners(corners);
+        t.rectTransform.GetWorldCorners(corners);
         targetRadius = Vector2.Distance(WordToCanvasPos(m_Canvas, corners[0]), WordToCanvasPos(m_Canvas, corners[2])) / 2;
         currentRadius = targetRadius * 1.5f;
         material.SetFloat("_Silder", currentRadius);
@@ -131,9 +131,7 @@ public class GuideMask : UIGuideWindow
     {
         IsTransparent = false;
         targetRadius = Mathf.Max(rectTransform.rect.width, rectTransform.rect.height) / 2;
-        worldCenter = new Vector2(rectTransform.position.x, rectTransform.position.y);
-        worldCenter.x += (0.5f - rectTransform.pivot.x) * rectTransform.rect.width;
-        worldCenter.y += (0.5f - rectTransform.pivot.y) * rectTransform.rect.height;
+        worldCenter = rectTransform.TransformPoint(rectTransform.rect.center);
 
         Vector2 tmpVec = Vector2.zero;
         tmpVec = (Vector2)transform.InverseTransformPoint(worldCenter);
