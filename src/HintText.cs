@@ -49,7 +49,7 @@ public class HintText : MonoBehaviour
                     
                     // 修正Y轴：确保文本不超出上下边界
                     textPos.y = Mathf.Min(canvasPoints[2].y - textRect.height * (1f - texPivot.y), textPos.y);
-                    textPos.y = Mathf.Max(canvasPoints[0].y + textRect.height * 0.5f, textPos.y);
+                    textPos.y = Mathf.Max(canvasPoints[0].y + textRect.height * texPivot.y, textPos.y);
                     
                     // 修正X轴：确保文本不超出左右边界
                     textPos.x = Mathf.Max(canvasPoints[0].x + textRect.width * texPivot.x, textPos.x);
