@@ -415,6 +415,11 @@ public class InputSystem : MonoBehaviour {
             return customStack;
         }
 
+        public override InputSystem.StateStack OnSwipe(SwipeGesture g)
+        {
+            return customStack;
+        }
+
         public override InputSystem.StateStack OnHold(LongPressGesture g)
         {
             return customStack;
