@@ -275,12 +275,12 @@ public class LoadingScreenManager : MonoBehaviour
 
     private void NextRandomTip()
     {
-        ++currentTipIdx;
-        if (m_randomTips.Count > currentTipIdx + 1)
+        if (m_randomTips.Count > currentTipIdx)
         {
             m_textRandom.text = m_randomTips[currentTipIdx];
             m_textRandom.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_textRandom.preferredWidth);
         }
+        ++currentTipIdx;
     } 
 
     private IEnumerator LoadingEmptyScene() {
