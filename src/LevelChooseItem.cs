@@ -62,7 +62,7 @@ public class LevelChooseItem : MonoBehaviour
         {
             // check if the pre level has stars
             int preLevelId = table.id - 1;
-            StorageLevel preLevel = storageMap.GetLevel(preLevelId);
+            StorageLevel preLevel = storageMap != null ? storageMap.GetLevel(preLevelId) : null;
             TableLevel preTable = null;
             MapTableManager man = Singleton<MainDataManager>.Instance.GetMapTableManByMapId(table.mapId);
             if (man != null)
