@@ -147,7 +147,7 @@ public class LevelGoalController : UIPopWindow
 				// target failed
 				m_GoalAllNode.SetActive(false);
 				m_GoalFailNode.SetActive(true);
-				m_GoalFailGoalNode.SetActive(false);
+				m_GoalFailGoalNode.SetActive(true);
 				PlayFail();
 			}
 			else if (m_LevelResult.TotalPoint >= m_LevelResult.Star1Point)
