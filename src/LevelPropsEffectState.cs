@@ -92,7 +92,7 @@ public class LevelPropsEffectState : LevelState
             });
         }
 
-        if(!info.UseMagicShoes && !info.UseSuperCooker && !info.UseAddTip)
+        if(!info.UseMagicShoes && !(info.UseSuperCooker && supercooker.Count > 0) && !info.UseAddTip)
         {
             OnEffectEnded();
         }
