@@ -75,6 +75,10 @@ public class LikeUsController : UIPopWindow
                 CloseWindow();
             });
         }
+        else
+        {
+            CloseWindow();
+        }
     }
 
     private void GetReward(System.Action callBack)
@@ -112,8 +116,10 @@ public class LikeUsController : UIPopWindow
                         tmpArg.rewards = rewards;
                         Singleton<UIManager>.Instance.OpenPopWindow("popup/Prefabs/thanks_letter", null, tmpArg, likeUsCallBack);
                         Close();
+                        return;
                     }
                 }
+                callBack();
             }
             else
             {
