@@ -165,11 +165,15 @@ public class MapEditorManager : LevelManager {
 	}
 	
 	private void ChangeState(MapEditorState ns, MapEditData editData) {
-		// A request for the state already active is dropped along with its edit data; two requests
-		// in one frame leave only the later one.
+		// A request for the state already active is dropped along with its edit data and cancels
+		// any queued switch; two requests in one frame leave only the later one.
 		if (ns != m_State) {
 			m_StateNext = ns;
 			m_EditDataNext = editData;
+		}
+		else {
+			m_StateNext = null;
+			m_EditDataNext = null;
 		}
 	}
 	
