@@ -131,7 +131,7 @@ public class MessageDispatcher {
         }
 
         ArrayList removeList = new ArrayList();
-        foreach (GameObject observer in notifyList) {
+        foreach (GameObject observer in new ArrayList(notifyList)) {
             if (!observer) {
                 removeList.Add(observer);
             } else {
