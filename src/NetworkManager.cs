@@ -124,43 +124,49 @@ public class NetworkManager : Singleton<NetworkManager>
                 if (www.isDone || !string.IsNullOrEmpty(www.error))
                 {
                     state = TaskState.DONE;
-                    if (!www.isHttpError && !www.isNetworkError && string.IsNullOrEmpty(www.error))
+                    try
                     {
-                        if (onFinished != null)
+                        if (!www.isHttpError && !www.isNetworkError && string.IsNullOrEmpty(www.error))
                         {
-                            S2CBaseProtocol data = S2CBaseProtocol.Decode(protocolName, www.downloadHandler.text);
-                            onFinished(data, www.downloadHandler.text);
-                            if (data.errno != Singleton<HttpErrorCode>.Instance.V.SUCCESS)
+                            if (onFinished != null)
                             {
-                                Singleton<LogMan>.Instance.ErrorRecord(protocol, data.ToString(), data.errno, data.errmsg);
-                            }
+                                S2CBaseProtocol data = S2CBaseProtocol.Decode(protocolName, www.downloadHandler.text);
+                                onFinished(data, www.downloadHandler.text);
+                                if (data.errno != Singleton<HttpErrorCode>.Instance.V.SUCCESS)
+                                {
+                                    Singleton<LogMan>.Instance.ErrorRecord(protocol, data.ToString(), data.errno, data.errmsg);
+                                }
 
-                            // resume from offline         
-                            if (data.errno == Singleton<HttpErrorCode>.Instance.V.SUCCESS && 
-                                Singleton<LoginManager>.Instance.m_IsOffLine &&
-                                !string.IsNullOrEmpty(NetworkManager.instance.token))
+                                // resume from offline         
+                                if (data.errno == Singleton<HttpErrorCode>.Instance.V.SUCCESS && 
+                                    Singleton<LoginManager>.Instance.m_IsOffLine &&
+                                    !string.IsNullOrEmpty(NetworkManager.instance.token))
+                                {
+                                    Singleton<LoginManager>.Instance.m_IsOffLine = false;
+                                    EventManager.Instance.Trigger<OfflineStateChangeEvent>().Data().Trigger();
+                                }
+
+                                Singleton<HttpManager>.Instance.CheckSessionError(data);
+                            }
+                        }
+                        else
+                        {
+                            if (onError != null)
+                                onError(www.responseCode, www.error);
+
+                            int errCode = Singleton<HttpErrorCode>.Instance.V.NET_ERR;
+                            if (www.error == "Request timeout")
                             {
-                                Singleton<LoginManager>.Instance.m_IsOffLine = false;
-                                EventManager.Instance.Trigger<OfflineStateChangeEvent>().Data().Trigger();
+                                errCode = Singleton<HttpErrorCode>.Instance.V.NET_TIMEOUT;
                             }
-
-                            Singleton<HttpManager>.Instance.CheckSessionError(data);
+                            Debug.LogWarning("www download error : " + www.error);
+                            Singleton<LogMan>.Instance.ErrorRecord(protocol, "Net error", errCode, www.error);
                         }
                     }
-                    else
+                    finally
                     {
-                        if (onError != null)
-                            onError(www.responseCode, www.error);
-
-                        int errCode = Singleton<HttpErrorCode>.Instance.V.NET_ERR;
-                        if (www.error == "Request timeout")
-                        {
-                            errCode = Singleton<HttpErrorCode>.Instance.V.NET_TIMEOUT;
-                        }
-                        Debug.LogWarning("www download error : " + www.error);
-                        Singleton<LogMan>.Instance.ErrorRecord(protocol, "Net error", errCode, www.error);
+                        www.Dispose();
                     }
-                    www.Dispose();
                 }
             }
             return state;
