@@ -85,10 +85,20 @@ namespace NewAStar
         public void Update(T item)
         {
             int c = InnerList.Count;
-            while (item.Index - 1 >= 0 && OnCompare(item.Index - 1, item.Index) > 0)
-                SwitchElements(item.Index - 1, item.Index);
-            while (item.Index + 1 < c && OnCompare(item.Index + 1, item.Index) < 0)
-                SwitchElements(item.Index + 1, item.Index);
+            while (item.Index > 0 && OnCompare((item.Index - 1) / 2, item.Index) > 0)
+                SwitchElements((item.Index - 1) / 2, item.Index);
+            while (true)
+            {
+                int pn = item.Index;
+                int p = pn;
+                int p1 = 2 * pn + 1;
+                int p2 = 2 * pn + 2;
+                if (c > p1 && OnCompare(p, p1) > 0) p = p1;
+                if (c > p2 && OnCompare(p, p2) > 0) p = p2;
+
+                if (p == pn) break;
+                SwitchElements(p, pn);
+            }
         }
 
         public T Peek()
