@@ -12,6 +12,9 @@ public class PrototypeContent : MouseDragger {
 			if (selectedSr == null) {
 				var cl = GetComponentInChildren<Collider2D> ();
 				selectedSr = new GameObject ("selected").AddComponent<SpriteRenderer> ();
+#if UNITY_EDITOR
+				selectedSr.sprite = UnityEditor.AssetDatabase.LoadAssetAtPath<Sprite> (selectedIcon);
+#endif
 				selectedSr.drawMode = SpriteDrawMode.Tiled;
 				selectedSr.transform.SetParent (transform, false);
 				if (cl != null) {
