@@ -76,7 +76,7 @@ public class ResourceManager {
 		string fullPath = string.Format(extract, assetPath, bgName);
 
 		GameObject bg = null;
-		if (assetPath.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) {
+		if (bgName.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) {
 			LoadAsyncWithAssetPath<GameObject>(fullPath, (GameObject prefab) => {
 				if (prefab == null) {
 					Debug.LogErrorFormat("Load background prefab error. path invalid. {0}", fullPath);
