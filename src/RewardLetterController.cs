@@ -44,6 +44,12 @@ public class RewardLetterController : UIPopWindow
         base.OnOpened(arg);
         this.m_RewardLetterArg = (RewardLetterArg)arg;
         List<LetterRewards> rewards = this.m_RewardLetterArg.rewards;
+        if (rewards.Count == 0)
+        {
+            Debug.Log("RewardLetterController rewards is empty");
+            this.OnBtnClose();
+            return;
+        }
         this.m_Reward = rewards[0];
         if (rewards.Count > 0)
         {
