@@ -64,7 +64,7 @@ public class SceneMan : SingletonPersistent<SceneMan> {
 					LoadingController lc = obj.GetComponent<LoadingController>();
 					StartCoroutine(OnChangeNextScene(lc, nextSceneId, onProgress, onFinished, onPostProgress, onPostFinished));
 				} else {
-					ChangeScene (nextSceneId);
+					StartCoroutine(OnChangeNextScene(null, nextSceneId, onProgress, onFinished, onPostProgress, onPostFinished));
 				}
 			});
 		} else {
