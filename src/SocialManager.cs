@@ -371,6 +371,8 @@ public class SocialManager : Singleton <SocialManager>
     {
         RequestPermission(3, (ret, msg) =>
         {
+            if (!ret)
+                return;
             var form = new WWWForm();
             form.AddBinaryData("image", screenshot);
             form.AddField("caption", shareMsg);
@@ -429,7 +431,9 @@ public class SocialManager : Singleton <SocialManager>
 
     public void OnLoggedOut(string context, string pluginId, SDKError error)
     {
-        // do nothing
+        m_UserInfo = null;
+        m_GameFriends = null;
+        m_InvitableFriends = null;
     }
 
     public void OnUserInfoRefreshed(string context, string pluginId, SDKError error)
@@ -460,6 +464,9 @@ public class SocialManager : Singleton <SocialManager>
                 status = error.errmsg;
                 Debug.LogErrorFormat("SocialManager: OnPermissionChanged error. {0}", error.ToString());
             }
+
+            if (ret)
+                m_UserInfo = null;
 
             if (onPermissionRequested != null)
             {
