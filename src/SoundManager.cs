@@ -344,6 +344,8 @@ public class SoundManager : SingletonPersistent<SoundManager>
             {
                 m_BgFadeInDuration = 0;
                 volume = 1;
+                if (m_FadeTargetSource != null)
+                    m_FadeTargetSource.volume = volume;
                 m_FadeTargetSource = null;
             }
 
@@ -358,6 +360,8 @@ public class SoundManager : SingletonPersistent<SoundManager>
             {
                 m_BgFadeOutDuration = 0;
                 volume = 0;
+                if (m_FadeTargetSource != null)
+                    m_FadeTargetSource.volume = volume;
                 m_FadeTargetSource = null;
             }
 
