@@ -29,7 +29,7 @@ public class StateAnimatorController : MonoBehaviour
 
     public void ChangeState(int state, Action<int> onAnimationEnded)
     {
-        if (gameObject.activeSelf)
+        if (gameObject.activeInHierarchy)
         {
             this.onAnimationEnded = onAnimationEnded;
             ChangeState(state);
@@ -45,8 +45,9 @@ public class StateAnimatorController : MonoBehaviour
         Debug.Log("LevelTargetAnimation: ended.");
         if (onAnimationEnded != null)
         {
-            onAnimationEnded.Invoke(state);
+            Action<int> callback = onAnimationEnded;
             onAnimationEnded = null;
+            callback.Invoke(state);
         }
     }
 
