@@ -63,7 +63,7 @@ public class StoryController : UITopWindow
         {
             if (obj != null)
             {
-                if (this.gameObject)
+                if (this)
                 {
                     graphics.Add(role, obj.GetComponent<StoryGraphic>());
                     LoadCycle(assetList);
