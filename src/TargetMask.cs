@@ -16,6 +16,7 @@ public class TargetMask : MonoBehaviour
     public float currentRadius { get; set; }
 
     private Vector2 worldCenter = Vector2.zero;
+    private Coroutine timeoutRoutine;
 
     void Start() { }
 
@@ -52,9 +53,7 @@ public class TargetMask : MonoBehaviour
     {
         targetRadius = Mathf.Max(rectTransform.rect.width, rectTransform.rect.height) / 2;
 
-        worldCenter = new Vector2(rectTransform.position.x, rectTransform.position.y);
-        worldCenter.x += (0.5f - rectTransform.pivot.x) * rectTransform.rect.width;
-        worldCenter.y += (0.5f - rectTransform.pivot.y) * rectTransform.rect.height;
+        worldCenter = rectTransform.TransformPoint(rectTransform.rect.center);
         Vector2 targetLocalScreen = Vector2.zero;
         targetLocalScreen = transform.InverseTransformPoint(worldCenter);
         center = new Vector4(targetLocalScreen.x, targetLocalScreen.y, 0, 0);
@@ -66,9 +65,14 @@ public class TargetMask : MonoBehaviour
 
         Show();
         ShowText(description);
+        if (timeoutRoutine != null)
+        {
+            StopCoroutine(timeoutRoutine);
+            timeoutRoutine = null;
+        }
         if (onTimeout != null)
         {
-            StartCoroutine(OnTimeout(timeout, onTimeout));
+            timeoutRoutine = StartCoroutine(OnTimeout(timeout, onTimeout));
         }
     }
 
@@ -85,9 +89,14 @@ public class TargetMask : MonoBehaviour
 
         Show();
         ShowText(description);
+        if (timeoutRoutine != null)
+        {
+            StopCoroutine(timeoutRoutine);
+            timeoutRoutine = null;
+        }
         if (onTimeout != null)
         {
-            StartCoroutine(OnTimeout(timeout, onTimeout));
+            timeoutRoutine = StartCoroutine(OnTimeout(timeout, onTimeout));
         }
     }
 
@@ -118,7 +127,7 @@ public class TargetMask : MonoBehaviour
                 var corners = new Vector3[4];
                 panelTransform.GetLocalCorners(corners);
                 pos.y = Mathf.Min(corners[2].y - rect.height * (1 - pivot.y), pos.y);
-                pos.y = Mathf.Max(corners[0].y + rect.height * 0.5f, pos.y);
+                pos.y = Mathf.Max(corners[0].y + rect.height * pivot.y, pos.y);
                 pos.x = Mathf.Max(corners[0].x + rect.width * pivot.x, pos.x);
                 pos.x = Mathf.Min(corners[2].x - rect.width * (1 - pivot.x), pos.x);
             }
