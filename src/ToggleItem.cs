@@ -12,8 +12,11 @@ public class ToggleItem : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
-        m_Animator = GetComponent<Animator>();
-        SetSelected(m_Selected, m_HasAnimation);
+        if (m_Animator == null)
+        {
+            m_Animator = GetComponent<Animator>();
+            SetSelected(m_Selected, m_HasAnimation);
+        }
 	}
 
     public void SetSelected(bool selected, bool hasAnimation)
