@@ -101,8 +101,13 @@ public class UIManager : Singleton<UIManager>
                 else
                 {
                     Debug.LogErrorFormat("Error: UIPopWindow component NOT found! [{0}]", name);
+                    m_OpenWindows.Remove(name);
                     GameObject.Destroy(obj);
                 }
+            }
+            else
+            {
+                m_OpenWindows.Remove(name);
             }
         });
     }
@@ -203,6 +208,7 @@ public class UIManager : Singleton<UIManager>
     {
         if (m_TopPopWindow != null)
         {
+            m_OpenWindows.Remove(m_TopPopWindow.name);
             m_TopPopWindow.Release();
             m_PopUpWindows.Remove(m_TopPopWindow);
             m_TopPopWindow = null;
@@ -436,7 +442,7 @@ public class UIManager : Singleton<UIManager>
             {
                 if (obj != null)
                 {
-                    if (m_IndicatorShowCount > 0)
+                    if (m_IndicatorShowCount > 0 && m_Indicatorwindow == null)
                     {
                         m_Indicatorwindow = obj.GetComponent<ProgressIndicatorController>();
                         m_Indicatorwindow.transform.SetParent(UIRoot.Instance.m_Loading, false);
