@@ -102,6 +102,7 @@ public class UIMsgBox : UIPopWindow
 
         // 參數存起來
         m_arg = arg as UIMsgBoxArg;
+        m_IsClosed = false;
 
         // 設定文字內容, 標題標籤若不為 null 才設定
         txtContent.text = m_arg.content;
