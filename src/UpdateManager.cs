@@ -27,6 +27,8 @@ public class UpdateManager : MonoBehaviour
 
     private bool m_checkRemote = true;
     private bool m_autoDownload = true;
+    private Coroutine m_initRoutine;
+    private Coroutine m_groupRoutine;
 
     /// <summary>
     /// 更新资源文件
@@ -42,8 +44,11 @@ public class UpdateManager : MonoBehaviour
         m_groups = _groups;
         m_checkRemote = checkRemote;
         m_autoDownload = autoDownload;
-        StopCoroutine(OnInit());
-        StartCoroutine(OnInit());
+        if (m_initRoutine != null)
+        {
+            StopCoroutine(m_initRoutine);
+        }
+        m_initRoutine = StartCoroutine(OnInit());
     }
 
     /// <summary>
@@ -51,8 +56,11 @@ public class UpdateManager : MonoBehaviour
     /// </summary>
     public void Retry()
     {
-        StopCoroutine(OnInit());
-        StartCoroutine(OnInit());
+        if (m_initRoutine != null)
+        {
+            StopCoroutine(m_initRoutine);
+        }
+        m_initRoutine = StartCoroutine(OnInit());
     }
 
     private IEnumerator OnInit()
@@ -182,8 +190,11 @@ public class UpdateManager : MonoBehaviour
     public void UpdateGroup(bool checkRemote)
     {
         m_checkRemote = checkRemote;
-        StopCoroutine(OnUpdateGroup());
-        StartCoroutine(OnUpdateGroup());
+        if (m_groupRoutine != null)
+        {
+            StopCoroutine(m_groupRoutine);
+        }
+        m_groupRoutine = StartCoroutine(OnUpdateGroup());
     }
 
     public string RemoteURL
