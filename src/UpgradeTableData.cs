@@ -184,7 +184,7 @@ public class UpgradeTableData
         if (m_UpgradeDic.ContainsKey(itemId))
         {
             UpgradeData upgradeData = m_UpgradeDic[itemId];
-            if (upgradeData != null && level <= upgradeData.m_TableDatas.Count)
+            if (upgradeData != null && upgradeData.m_TableDatas.ContainsKey(level))
             {
                 ret = upgradeData.m_TableDatas[level];
             }
@@ -197,7 +197,7 @@ public class UpgradeTableData
         TableUpgrade ret = null;
         foreach (var kv in m_UpgradeDic)
         {
-            if (kv.Value.m_Type == type && kv.Value.m_TargetId == targetId && level <= kv.Value.m_TableDatas.Count)
+            if (kv.Value.m_Type == type && kv.Value.m_TargetId == targetId && kv.Value.m_TableDatas.ContainsKey(level))
             {
                 ret = kv.Value.m_TableDatas[level];
                 break;
