@@ -215,5 +215,20 @@ namespace Game.Tests
                 Assert.Matches("Coin\\n\\s+Count text=\"2000\"", run.Screen());
             }
         }
+
+        // The saved hat taken off shows as not worn when its tab is shown again, and a touch puts it back on.
+        [Fact]
+        public void AWornHatTakenOffShowsAsNotWornAndATouchPutsItBackOn()
+        {
+            using (var run = DressUp(Save(102, lv: 3, dressed: true)))
+            {
+                run.Do("touch Adornment", "touch Content/Item(Clone)", "wait 0.5", "touch Clothes", "touch Adornment");
+                string adorn = run.Screen();
+                Assert.Contains("Icon sprite=adorn_1", adorn);
+                Assert.DoesNotMatch("Worn\\n\\s+Icon sprite=adorn_1", adorn);
+                run.Do("touch Content/Item(Clone)", "wait 0.5");
+                Assert.Contains("hat_back:adorn_1_back,hat_side:adorn_1_side,hat_front:adorn_1_front", run.Screen());
+            }
+        }
     }
 }
