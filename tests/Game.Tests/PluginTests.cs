@@ -126,6 +126,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondPaidPurchaseOfTheSameProductLeftUnfinishedIsAlsoGranted()
+        {
+            using (var server = new TestServer())
+            {
+                var online = server.Settings();
+                using (var run = new GameRun(settings: online))
+                {
+                    PaidAndUnconsumed(run, "GPA.1", "com.restaurant.cooking.diamond1");
+                    run.ToIsland();
+                    Assert.Contains("Content text=\"Purchase complete! You get 60.\"", run.Screen());
+                    run.Do("touch Button0", "wait 1");
+                    PaidAndUnconsumed(run, "GPA.2", "com.restaurant.cooking.diamond1");
+                    run.Do("touch Diamond", "wait 2");
+                    Assert.Contains("Content text=\"Purchase complete! You get 60.\"", run.Screen());
+                    run.Do("touch Button0", "wait 1");
+                    JsonNode currency = run.Saved()["currency"];
+                    Assert.Equal(120, (int)currency["_diamonds"]);
+                    Assert.Equal(2, (int)currency["_purchase"]);
+                    Assert.Empty((List<JObject>)run.Assembly("UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null));
+                }
+            }
+        }
+
+        [Fact]
         public void TheEnergyStoreRefillsForDiamondsAndShortOfThemOpensTheStore()
         {
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
