@@ -132,6 +132,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LikeUsClosesWhenTheServerHasTheLikeAlreadyAndBringsNoLetter()
+        {
+            using (var server = new TestServer())
+            {
+                string folder = Veteran(5, "WebGLPlayer");
+                using (var run = new GameRun(folder, settings: server.Settings("WebGLPlayer")))
+                {
+                    run.ToIsland().Do("touch Close", "wait 2", "touch Like", "wait 2", "touch Collect", "wait 2");
+                    Assert.True((bool)server.Player["liked"]);
+                }
+                // The save loses its like (as on another device): the window asks again the next day, and the like the
+                // server already has brings no letter.
+                GameRun.Edit(folder, save => save["like"]["_liked"] = 0);
+                GameRun.Edit(folder, prefs => prefs["LikeUsDt"] = (int)prefs["LikeUsDt"] - 86400, "PlayerPrefs.json");
+                using (var run = new GameRun(folder, settings: server.Settings("WebGLPlayer")))
+                {
+                    run.ToIsland();
+                    Assert.Contains("Facebook/Prefabs/facebook_like", Pop(run));
+                    run.Do("touch Like", "wait 2");
+                    Assert.DoesNotContain("facebook_like", Pop(run));
+                    Assert.DoesNotContain("thanks_letter", Pop(run));
+                }
+            }
+        }
+
+        [Fact]
         public void BelowLevel105NoneOfThemOpens()
         {
             using (var server = new TestServer())
