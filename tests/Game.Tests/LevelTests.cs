@@ -200,6 +200,20 @@ namespace Game.Tests
             }
         }
 
+        // The sushi bar's customers level 2-3, lost with its all-happy target missed: the failed goal shows the missed target.
+        [Fact]
+        public void ACustomersLevelLostOnItsTargetShowsTheMissedTargetOnTheFailedGoal()
+        {
+            string folder = GameRun.Edit(SaveAt(105, 0), save => save["mapProxy"]["_maps"].AsArray().Add(GameRun.Map(2, 2, 3, 0)));
+            using (var run = new GameRun(folder).ToIsland())
+            {
+                run.Do("touch Close", "wait 1", "touch Restaurant2(Clone)", "wait 2", "touch Item3", "wait 2", "touch Start");
+                run.Until("OrderFrame", 30);
+                string fail = run.Until("\\n\\s+Fail\\n", 150);
+                Assert.Matches("Fail\\n\\s+Coins\\n\\s+Value text=\"Earn 160 coins\"\\n\\s+X\\n\\s+Goal\\n\\s+Target\\n\\s+Text text=\"Keep every customer happy\"\\n\\s+Failed", fail);
+            }
+        }
+
         [Fact]
         public void ThePauseWindowStopsTheLevelResumesItRestartsItAfreshAndLeavesIt()
         {
