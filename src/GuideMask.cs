@@ -110,8 +110,7 @@ public class GuideMask : UIGuideWindow
         float y = corners[0].y + (corners[1].y - corners[0].y) / 2.0f;
         worldCenter = new Vector2(x, y);
 
-        Vector2 c = Vector2.zero;
-        c = transform.InverseTransformPoint(worldCenter);
+        Vector2 c = transform.InverseTransformPoint(worldCenter);
         center = new Vector4(c.x, c.y, 0, 0);
         material.SetVector("_Center", center);
 
@@ -133,8 +132,7 @@ public class GuideMask : UIGuideWindow
         targetRadius = Mathf.Max(rectTransform.rect.width, rectTransform.rect.height) / 2;
         worldCenter = rectTransform.TransformPoint(rectTransform.rect.center);
 
-        Vector2 tmpVec = Vector2.zero;
-        tmpVec = (Vector2)transform.InverseTransformPoint(worldCenter);
+        Vector2 tmpVec = transform.InverseTransformPoint(worldCenter);
         center = new Vector4(tmpVec.x, tmpVec.y, 0, 0);
         material.SetVector("_Center", center);
         currentRadius = targetRadius * 1.5f;
@@ -171,8 +169,7 @@ public class GuideMask : UIGuideWindow
         {
             return false;
         }
-        Vector3 clickPoint = Vector3.zero;
-        clickPoint = m_Canvas.worldCamera.ScreenToWorldPoint(screenPoint);
+        Vector3 clickPoint = m_Canvas.worldCamera.ScreenToWorldPoint(screenPoint);
         float d = Vector2.Distance(new Vector2(clickPoint.x, clickPoint.y), worldCenter);
         if (d > targetRadius)
         {

@@ -105,8 +105,7 @@ public class DebugUtil
     }
     private static string GetLogString(string str, params object[] args)
     {
-        string ret = string.Empty;
-        ret = DateTime.Now.ToString("HH:mm:ss.fff")+" ";
+        string ret = DateTime.Now.ToString("HH:mm:ss.fff")+" ";
         ret += string.Format(str, args);
         return ret;
     }

@@ -50,8 +50,7 @@ public class LevelChooseItem : MonoBehaviour
         m_Complete.SetVisible(false, string.Empty, 1);
         m_Unlock.SetVisible(false, string.Empty, 1);
 
-        StorageMap storageMap = null;
-        storageMap = SingletonPersistent<StorageManager>.Instance.GetStorage().mapProxy.GetStorageMap(table.mapId);
+        StorageMap storageMap = SingletonPersistent<StorageManager>.Instance.GetStorage().mapProxy.GetStorageMap(table.mapId);
         // check whether locked
         StorageLevel storage = null;
         if (storageMap != null)

@@ -111,7 +111,7 @@ public class NetworkManager : Singleton<NetworkManager>
                     byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(content);
 
                     www = new UnityWebRequest(url, "POST");
-                    www.uploadHandler = (UploadHandler)new UploadHandlerRaw(bodyRaw);
+                    www.uploadHandler = new UploadHandlerRaw(bodyRaw);
                     www.downloadHandler = new DownloadHandlerBuffer();
                     www.SetRequestHeader("Content-Type", "application/json");
                 }

@@ -54,8 +54,7 @@ public class TargetMask : MonoBehaviour
         targetRadius = Mathf.Max(rectTransform.rect.width, rectTransform.rect.height) / 2;
 
         worldCenter = rectTransform.TransformPoint(rectTransform.rect.center);
-        Vector2 targetLocalScreen = Vector2.zero;
-        targetLocalScreen = transform.InverseTransformPoint(worldCenter);
+        Vector2 targetLocalScreen = transform.InverseTransformPoint(worldCenter);
         center = new Vector4(targetLocalScreen.x, targetLocalScreen.y, 0, 0);
 
         material = GetComponent<Image>().material;

@@ -32,8 +32,7 @@ public partial class Waiter : Role
 
     public float SpeedUp()
     {
-        float addSpeedUp = 0;
-        addSpeedUp = (Singleton<BackgroundDataManager>.Instance.UseAvataInfo().SpeedAdd + Singleton<BackgroundDataManager>.Instance.UseLevelPropsInfo().GetSpeedAdd())/100f;
+        float addSpeedUp = (Singleton<BackgroundDataManager>.Instance.UseAvataInfo().SpeedAdd + Singleton<BackgroundDataManager>.Instance.UseLevelPropsInfo().GetSpeedAdd())/100f;
         return speedUp+ addSpeedUp;
     }
 
