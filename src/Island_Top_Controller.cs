@@ -674,7 +674,7 @@ IEventHandler<PromotionEvent>
 		{
 			var tempRes = obj as S2CGetGiftTo;
 			var errNo = obj.errno;
-			if (errNo == (int) Singleton<HttpErrorCode>.Instance.V.SUCCESS)
+			if (errNo == Singleton<HttpErrorCode>.Instance.V.SUCCESS)
 			{
 				EventManager.Instance.Trigger<GiftBoxChangeEvent>().Data(tempRes.data.Count > 0).Trigger();
 			}

@@ -296,7 +296,7 @@ public class LevelChooseController : UIPopWindow, IEventHandler<UpgradeEvent>
         {
             if (levels[i].id == level)
             {
-                line = (int)Mathf.FloorToInt(i / 5);
+                line = Mathf.FloorToInt(i / 5);
 				if (line > 0)
 				{
 					line--;

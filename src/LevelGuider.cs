@@ -151,7 +151,7 @@ public class LevelGuider : BaseGuider, IEventHandler<GuideEvent>, IEventHandler<
 
         TableGuide guide = TableManager.GetGuide((item) =>
         {
-            return item.triggerType == (int)GuideTriggerType.BurnEvent;
+            return item.triggerType == GuideTriggerType.BurnEvent;
         });
 
         if (guide == null)
