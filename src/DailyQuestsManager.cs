@@ -391,8 +391,7 @@ public class DailyQuestsManager
                 if (taskRule != null && taskRule.taskType == EnumTaskType.keepOnline.ToString())
                 {
                     isHaveOnlineTask = true;
-                    TableTask t = table;
-                    Singleton<TaskManager>.Instance.SetTaskOnlineTime(t.count);
+                    Singleton<TaskManager>.Instance.SetTaskOnlineTime(table.count);
                     break;
                 }
             }
