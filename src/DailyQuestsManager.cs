@@ -323,7 +323,7 @@ public class DailyQuestsManager
     public bool IsTaskCompleteNoReceived()
     {
         bool complete = false;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < QuestsMaxCount; i++)
         {
             if (IsTaskComplete(i) && !IsTaskReceivedReward(i))
             {
@@ -360,7 +360,7 @@ public class DailyQuestsManager
 
     public void AddTaskProgress(EnumTaskType taskType, int count)
     {
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < QuestsMaxCount; i++)
         {
             TableTask table = GetTaskByIndex(i);
             if (table != null)
@@ -382,7 +382,7 @@ public class DailyQuestsManager
     public bool IsHaveOnlineTask()
     {
         bool isHaveOnlineTask = false;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < QuestsMaxCount; i++)
         {
             TableTask table = GetTaskByIndex(i);
             if (table != null)
