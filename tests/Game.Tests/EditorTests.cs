@@ -155,7 +155,7 @@ namespace Game.Tests
             }
         }
 
-        // Rules the jobs rest on.
+        // Rules the editor rests on.
 
         [Fact]
         public void AFileTheMapTableDoesNotNameIsNotLoaded()
