@@ -120,30 +120,12 @@ namespace Game.Tests
                     Assert.Equal(390, (int)currency["_diamonds"]);
                     Assert.Equal(2, (int)currency["_purchase"]);
                     Assert.Equal(5.98, (double)currency["_totalPaymentUS"], 2);
-                    Assert.Empty((List<JObject>)run.Assembly("UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null));
-                }
-            }
-        }
-
-        [Fact]
-        public void ASecondPaidPurchaseOfTheSameProductLeftUnfinishedIsAlsoGranted()
-        {
-            using (var server = new TestServer())
-            {
-                var online = server.Settings();
-                using (var run = new GameRun(settings: online))
-                {
-                    PaidAndUnconsumed(run, "GPA.1", "com.restaurant.cooking.diamond1");
-                    run.ToIsland();
+                    // A later payment of a product already granted once is granted too.
+                    PaidAndUnconsumed(run, "GPA.3", "com.restaurant.cooking.diamond1");
+                    run.Do("touch Close", "wait 1", "touch Diamond", "wait 2");
                     Assert.Contains("Content text=\"Purchase complete! You get 60.\"", run.Screen());
                     run.Do("touch Button0", "wait 1");
-                    PaidAndUnconsumed(run, "GPA.2", "com.restaurant.cooking.diamond1");
-                    run.Do("touch Diamond", "wait 2");
-                    Assert.Contains("Content text=\"Purchase complete! You get 60.\"", run.Screen());
-                    run.Do("touch Button0", "wait 1");
-                    JsonNode currency = run.Saved()["currency"];
-                    Assert.Equal(120, (int)currency["_diamonds"]);
-                    Assert.Equal(2, (int)currency["_purchase"]);
+                    Assert.Equal(450, (int)run.Saved()["currency"]["_diamonds"]);
                     Assert.Empty((List<JObject>)run.Assembly("UnityEngine").GetType("UnityEngine.AndroidJavaObject").GetField("Unconsumed").GetValue(null));
                 }
             }
