@@ -657,6 +657,9 @@ public class LogMan : Singleton<LogMan>
         logData.buy_cloths = buy_cloths;
         logData.buy_haris = buy_hairs;
         logData.buy_adorns = buy_adorns;
+        logData.cur_cloths = cur_cloths;
+        logData.cur_hairs = cur_hairs;
+        logData.cur_adorns = cur_adorns;
         logData.cur_diamond = currentDiamond;
         logData.cur_coin = currentCoin;
         logData.cur_level = BackgroundDataManager.Instance.LastEnterLevelId;

@@ -36,9 +36,9 @@ namespace Game.Tests
             });
         }
 
-        static GameRun DressUp(string folder)
+        static GameRun DressUp(string folder, System.Collections.Generic.Dictionary<string, string> settings = null)
         {
-            var run = new GameRun(folder);
+            var run = new GameRun(folder, settings: settings);
             run.ToIsland().Do("touch Avatar", "wait 1");
             return run;
         }
@@ -109,6 +109,20 @@ namespace Game.Tests
                 JsonNode avatar = Avatar(run);
                 Assert.Equal("1", Ids(avatar["_asowned"]));
                 Assert.Equal("", Ids(avatar["_csowned"]) + Ids(avatar["_hsowned"]));
+            }
+        }
+
+        // Online, the buy record on the log server lists what was owned before the buy.
+        [Fact]
+        public void TheBuyRecordListsWhatWasOwnedBefore()
+        {
+            using (var server = new TestServer())
+            {
+                string folder = GameRun.Edit(Save(102, lv: 3, coins: 1000), save => save["avatar"]["_hsowned"] = new JsonArray(2));
+                using (var run = DressUp(folder, server.Settings()))
+                    run.Do("touch Adornment", "touch Content/Item(Clone)/Buy", "wait 0.5", "touch Button0", "wait 3");
+                JsonNode buy = server.Records.Single(r => r.type == "AvataBuy").value;
+                Assert.Equal("buy_one [] [2] []", $"{buy["status"]} {buy["cur_cloths"]?.ToJsonString()} {buy["cur_hairs"]?.ToJsonString()} {buy["cur_adorns"]?.ToJsonString()}");
             }
         }
 
