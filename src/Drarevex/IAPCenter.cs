@@ -211,8 +211,14 @@ namespace Drarevex
             {
                 if (error != null && error.err != 0)
                 {
+                    // A session already in Error is the answer to the one reconsume: it stays in Error.
+                    bool reconsumed = session.state == IAPSession.State.Error;
                     session.error = error;
                     session.state = IAPSession.State.Error;
+                    if (reconsumed)
+                    {
+                        return;
+                    }
                     SDK.FormatWarning("IAPCenter.OnConsumeOver ----> error happened {0}, try reconsume", error);
                     SDK.GetInstance().iapService.Consume(session.paymentInfo, context);
                 }
