@@ -64,5 +64,11 @@ public class ScrollRectSmoother : MonoBehaviour
 		rectTrans.anchoredPosition = target;
 		isRunning = false;
 	}
+
+	// The engine stops the coroutine with the object, so a later Scroll starts a new one.
+	private void OnDisable()
+	{
+		isRunning = false;
+	}
 	
 }
