@@ -544,6 +544,7 @@ public class GiftBoxController : UIPopWindow
             }
             else
             {
+                RefreshScrollview();
             }
         });
     }
